@@ -1,0 +1,121 @@
+using System.IO;
+using System.Collections.Generic;
+using UnityEngine;
+using System.Collections;
+
+
+public class Check : MonoBehaviour
+{
+	private Queue<string> sFile = new Queue<string>();
+    
+	private List<string> update = new List<string>();
+	
+	void Start()
+	{
+		if (Application.internetReachability == NetworkReachability.NotReachable)
+        {
+			Debug.Log("没有网络");
+			Application.LoadLevel("Login");
+		}
+        else
+        {
+			StartCoroutine(loadVersion());
+		}
+	}
+	
+	IEnumerator loadVersion()
+	{
+		WWW www = new WWW("http://203.0.113.10:8988/res/version.dy");
+		yield return www;
+		if(www.isDone)
+		{
+			string[] line = www.text.Split('\n');
+			string ver = Util.RES_PATH + "version.dy";
+            Debug.Log(ver);
+			if (File.Exists(ver)) 
+			{
+				FileStream fs = new FileStream(ver, FileMode.Open);
+				StreamReader sr = new StreamReader(fs);
+				string ids = sr.ReadLine();
+				string[] node = ids.Split(';');
+				while (node.Length >= 3)
+				{
+					update.Add(node[3]);
+					ids = sr.ReadLine();
+					if(ids == null){ break; }
+					node = ids.Split(';');
+				}
+				fs.Close();
+				sr.Close();
+			}
+
+			for(int i = 0; i < line.Length; i++)
+			{
+				if(line[i].IndexOf(';') != -1)
+				{
+					string[] node = line[i].Split(';');
+					if(!update.Contains(node[3]))
+					{
+						sFile.Enqueue(node[0]);
+					}
+				}
+			}
+			Util.writeAssets(ver, www.text);
+
+			StartCoroutine(loadAssets());
+		}
+		else
+		{
+			Debug.LogError(www.error);
+		}
+	}
+
+	IEnumerator loadAssets()
+	{
+		if(sFile.Count > 0)
+		{
+			string file = sFile.Dequeue();
+			string path = Util.RES_PATH + file;
+			if (!isInResPath(path))
+			{
+				Debug.LogError("invalid path: " + file);
+				StartCoroutine(loadAssets());
+				yield break;
+			}
+			WWW www = new WWW("http://203.0.113.10:8988/res/" + file);
+			yield return www;
+			if(www.isDone)
+			{
+				Debug.Log("path: " + path);
+				Util.writeAssets(path, www.text);
+				StartCoroutine(loadAssets());
+			}
+			else
+			{
+				Debug.LogError(www.error);
+			}
+		}
+		else
+		{
+			Application.LoadLevel("Login");
+		}
+	}
+
+	private static bool isInResPath(string path)
+	{
+		try
+		{
+			string root = Path.GetFullPath(Util.RES_PATH);
+			if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()))
+			{
+				root += Path.DirectorySeparatorChar;
+			}
+			string full = Path.GetFullPath(path);
+			return full.Length > root.Length && full.StartsWith(root, System.StringComparison.Ordinal);
+		}
+		catch (System.Exception)
+		{
+			return false;
+		}
+	}
+}

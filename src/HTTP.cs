@@ -1,0 +1,131 @@
+using System;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Collections;
+using System.Collections.Generic;
+using LitJson;
+using UnityEngine;
+using libs.util;
+
+public class HTTP : BaseMonoBehaviour<HTTP>
+{
+    /// <summary>
+    /// Set true when a ping connect completes, and false when a connect times out.
+    /// </summary>
+    public static bool connect = false;
+
+    private Socket socket;
+    private IPAddress ip;
+    private IPEndPoint ipe;
+    private bool isLoading;
+    private IAsyncResult result;
+
+    void Start()
+    {
+        DontDestroyOnLoad(gameObject);
+        socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        ip = IPAddress.Parse("203.0.113.10");
+        ipe = new IPEndPoint(ip, int.Parse("8988"));
+    }
+
+    public Vector3 mousePos()
+    {
+        if (Camera.main == null)
+        {
+            return Vector3.zero;
+        }
+        return Camera.main.transform.localPosition;
+    }
+
+    public void get(string url, Const.HttpDelegate callback)
+    {
+        // Reset before each request. showLoading sets it only after 0.2 s.
+        isLoading = false;
+        StartCoroutine("showLoading");
+        StartCoroutine(request(url, null, callback, "GET"));
+    }
+
+    public void post(string url, Dictionary<string, string> param, Const.HttpDelegate callback)
+    {
+        isLoading = false;
+        StartCoroutine("showLoading");
+        StartCoroutine(request(url, param, callback, "POST"));
+    }
+
+    IEnumerator showLoading()
+    {
+        yield return new WaitForSeconds(0.2f);
+        if (!isLoading)
+        {
+            isLoading = true;
+        }
+    }
+
+    public IEnumerator request(string url, Dictionary<string, string> param, Const.HttpDelegate callback, string method)
+    {
+        WWW www;
+        if (method == "GET")
+        {
+            www = new WWW(url);
+        }
+        else
+        {
+            // The query string is built only for the log line. The data is sent as form fields,
+            // and userId travels in the UUID header.
+            var query = "/?";
+            var form = new WWWForm();
+            // POST requires a non-null param, or this throws.
+            foreach (var key in param.Keys)
+            {
+                form.AddField(key, param[key]);
+                query += key + "=" + param[key] + "&";
+            }
+            Dictionary<string, string> headers = new Dictionary<string, string>();
+            headers.Add("UUID", Const.Session.userId.ToString());
+            Debug.Log("send: " + url + query.Substring(0, query.Length - 1) + "&userId=" + Const.Session.userId);
+
+            www = new WWW(url, form.data, headers);
+        }
+
+        yield return www;
+
+
+        // The response is split on NUL characters. The callback runs whether or not the request
+        // failed.
+        string[] ret = www.text.Split('\0');
+        if (callback != null)
+        {
+            callback(ret);
+        }
+    }
+
+    /// <summary>
+    /// Every 30 s, tries a TCP connect and waits up to 5 s. WaitOne blocks the calling thread for
+    /// that time. Each run starts the next one.
+    /// </summary>
+    public IEnumerator ping()
+    {
+        yield return new WaitForSeconds(30);
+        result = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket
+        );
+        bool success = result.AsyncWaitHandle.WaitOne(5000, true);
+
+        if (!success)
+        {
+            connect = false;
+            Debug.LogError("connect Time Out");
+        }
+        StartCoroutine(ping());
+    }
+
+    private void connectCallback(IAsyncResult asyncConnect)
+    {
+        connect = true;
+        // Runs on a thread-pool thread, not Unity's main thread. Disconnect(true) keeps the socket
+        // reusable for the next BeginConnect.
+        socket.EndConnect(result);
+        socket.Disconnect(true);
+        result = null;
+    }
+}

@@ -1,0 +1,402 @@
+using System;
+using System.Security.Cryptography;
+using UnityEngine;
+using Spine;
+using System.Collections;
+using System.Collections.Generic;
+using DG.Tweening;
+using Spine.Unity;
+using AssemblyCSharp;
+
+/// <summary>
+/// Worker that walks a grid with A* over four-way neighbours, either wandering to random spots or
+/// heading to an assigned job.
+/// </summary>
+public class Role : MonoBehaviour
+{
+	public SkeletonAnimation skeleton;
+
+	
+
+	public Vector2 position = new Vector2();
+
+	private RoleDelegate _callback;
+	private Vector2 _target;
+	public bool _gotoLabour;
+	public bool _cancelWork;
+	public bool doWork;
+	private bool isNew;
+	
+	void Awake () {
+		skeleton = GetComponent<SkeletonAnimation>();
+	}
+
+	public Node[,] nodes { get; set; }
+	
+	/// <summary>
+	/// Wander step: picks a random target from Worker.normalList and walks there, then repeats
+	/// through randomAnimation.
+	/// </summary>
+	private IEnumerator findPath() {
+		yield return null;
+		if(skeleton.AnimationName != "yidong"){
+			skeleton.AnimationName = "yidong";
+			skeleton.Reset();
+		}
+		// This array holds the shared Worker nodes themselves, so reset() and the parent and cost
+		// writes below change the global grid that every worker uses.
+		nodes = new Node[Worker.instance.cols, Worker.instance.rows];
+		for (int x = 0; x < Worker.instance.cols; x++) {
+			for (int y = 0; y < Worker.instance.rows; y++) {
+				nodes[x, y] = Worker.instance.nodes[x, y];
+				nodes[x, y].reset();
+			}
+		}
+		// The int upper bound is exclusive, so the last entry of normalList is never chosen; a
+		// list of one entry always yields index 0.
+		int rd = UnityEngine.Random.Range(0,Worker.normalList.Count-1);
+		Vector2 target = Worker.normalList[rd].pos;
+		PriorityQueue openList = new PriorityQueue();
+		// Negative grid coordinates from the mouse conversion are clamped to 0 before indexing.
+		if(position.x < 0){
+			position.x = 0;
+		}
+		if(position.y < 0){
+			position.y = 0; 
+		}
+		Node start = nodes[(int)position.x,(int)position.y];
+		Node goals = nodes[(int)target.x,(int)target.y];
+		openList.Push(start);
+		start.nodeTotalCost = 0.0f;
+		start.estimatedCost = HeuristicEstimateCost(start.pos, goals.pos);
+
+		PriorityQueue closeList = new PriorityQueue();
+		Node node = null;
+		int next = 0;
+		while (openList.Length != 0) {
+			node = openList.First();
+			if (node.pos == goals.pos) {
+				break;
+			}
+
+			// Caps the search at 200 expansions; if the cap is hit, the worker walks toward the
+			// last node expanded rather than the goal.
+			if(next >= 200){
+				break;
+			}
+
+            ArrayList neighbours = new ArrayList();
+            GetNeighbour(node.pos, neighbours);
+			for (int i = 0; i < neighbours.Count; i++)
+            {
+				Node neighbourNode = (Node)(neighbours[i]);
+				if (!closeList.Contains(neighbourNode))
+				{
+					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
+					float totalCost = node.nodeTotalCost + cost;
+					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
+					// Costs and parent are overwritten on every visit, even when the new route is
+					// longer, so the path found is not guaranteed to be the shortest.
+					neighbourNode.nodeTotalCost = totalCost;
+					neighbourNode.parent = node;
+					neighbourNode.estimatedCost = totalCost + neighbourNodeEstCost;
+					if (!openList.Contains(neighbourNode)) {
+						openList.Push(neighbourNode);
+					}
+				}
+			}
+			closeList.Push(node);
+			openList.Remove(node);
+			next ++;
+		}
+		ArrayList al = new ArrayList();
+		while (node != null){
+			al.Add(node.pos);
+			node = node.parent;
+		}
+		al.Reverse();
+		// Drops the start cell so the walk does not begin by stepping onto the worker's own
+		// position.
+		al.RemoveAt(0);
+		Vector3[] path = new Vector3[al.Count];
+		for (int i = 0; i < al.Count; i++) {
+			Vector2 pos = (Vector2)al[i];
+			path[i] = Util.GridPoint(pos.x, pos.y) - new Vector3(0, 0, 1);
+		}
+		if (path.Length <= 0) {
+			randomAnimation ();
+		} else {
+			// 1.2 seconds per cell while wandering.
+			doMove (path, path.Length * 1.2f, delegate {
+				randomAnimation();
+			}) ;
+		}
+	}
+	
+	/// <summary>
+	/// Job step: same search toward a fixed target with no iteration cap; _callback runs only if
+	/// the goal was reached and the path is not empty.
+	/// </summary>
+	private IEnumerator findYield(Vector2 target) {
+		yield return null;
+		Debug.Log ("findYield: " + target);
+		if(skeleton.AnimationName != "run"){
+			skeleton.AnimationName = "run";
+			skeleton.Reset();
+		}
+		nodes = new Node[Worker.instance.cols, Worker.instance.rows];
+		for (int x = 0; x < Worker.instance.cols; x++) {
+			for (int y = 0; y < Worker.instance.rows; y++) {
+				nodes[x, y] = Worker.instance.nodes[x, y];
+				nodes[x, y].reset();
+			}
+		}
+		PriorityQueue openList = new PriorityQueue();
+		if(position.x < 0){
+			position.x = 0;
+		}
+		if(position.y < 0){
+			position.y = 0; 
+		}
+		Node start = nodes[(int)position.x,(int)position.y];
+		Node goals = nodes[(int)target.x,(int)target.y];
+		openList.Push(start);
+		start.nodeTotalCost = 0.0f;
+		start.estimatedCost = HeuristicEstimateCost(start.pos, goals.pos);
+		
+		PriorityQueue closeList = new PriorityQueue();
+		Node node = null;
+		
+		while (openList.Length != 0) {
+			node = openList.First();
+			if (node.pos == goals.pos) {
+				Debug.Log(node.pos + " == " + goals.pos);
+				break;
+			}
+			
+			ArrayList neighbours = new ArrayList();
+			GetNeighbour(node.pos, neighbours);
+			for (int i = 0; i < neighbours.Count; i++)
+			{
+				Node neighbourNode = (Node)(neighbours[i]);
+				if (!closeList.Contains(neighbourNode))
+				{
+					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
+					float totalCost = node.nodeTotalCost + cost;
+					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
+					neighbourNode.nodeTotalCost = totalCost;
+					neighbourNode.parent = node;
+					neighbourNode.estimatedCost = totalCost + neighbourNodeEstCost;
+					if (!openList.Contains(neighbourNode)) {			
+						openList.Push(neighbourNode);
+					}
+				}
+			}
+			closeList.Push(node);
+			openList.Remove(node);
+		}
+		// node is the last node dequeued, so reaching the target is checked by position.
+		if (node.pos != target) {
+			Debug.Log ("没有找到");
+		}else {
+			ArrayList al = new ArrayList();
+			while (node != null){
+				al.Add(node.pos);
+				node = node.parent;
+			}
+			al.Reverse();
+			al.RemoveAt(0);
+			Vector3[] path = new Vector3[al.Count];
+			for (int i = 0; i < al.Count; i++) {
+				Vector2 pos = (Vector2)al[i];
+				path[i] = Util.GridPoint(pos.x, pos.y) - new Vector3(0, 0, 1);
+			}
+			if(path.Length <= 0){
+				Debug.Log("path.Length <= 0");
+			}else{
+				// 0.4 seconds per cell, three times faster than wandering.
+				doMove(path, path.Length * 0.4f, delegate {
+					_callback();
+				}) ;
+			}
+		}
+	}
+
+	private void GetNeighbour(Vector2 pos, ArrayList neighbours) {
+		int col = (int)pos.x;
+		int row = (int)pos.y;
+		int neighbourCol = 0; 
+		int neighbourRow = 0;	
+		neighbourCol = col - 1; 
+		neighbourRow = row;	
+		AssignNeighbour(neighbourCol, neighbourRow, neighbours);
+		neighbourCol = col + 1; 
+		neighbourRow = row;	
+		AssignNeighbour(neighbourCol, neighbourRow, neighbours);
+		neighbourCol = col;   
+		neighbourRow = row + 1;
+		AssignNeighbour(neighbourCol, neighbourRow, neighbours);
+		neighbourCol = col;   
+		neighbourRow = row - 1;
+		AssignNeighbour(neighbourCol, neighbourRow, neighbours);
+	}
+	
+	private void AssignNeighbour(int col, int row, ArrayList neighbours) {
+		// Cells outside the grid or marked obstacle are never neighbours.
+		if (col >= 0 && row >= 0 && col < Worker.instance.cols && row < Worker.instance.rows)
+		{
+			Node neighbour = nodes[col, row];
+			if (!neighbour.obstacle)
+				neighbours.Add(neighbour);
+		}
+	}
+	
+	private ArrayList CalculatePath(Node node) {
+		ArrayList list = new ArrayList();
+		while (node != null)
+		{
+			list.Add(node);
+			node = node.parent; 
+		}
+		list.Reverse();
+		return list;
+	}
+	
+	/// <summary>
+	/// Straight-line distance; with unit four-way steps each move costs 1.
+	/// </summary>
+	private float HeuristicEstimateCost(Vector2 curNode, Vector2 goalNode) {
+		Vector2 vecCost = curNode - goalNode;
+		return vecCost.magnitude;
+	}
+
+	public void begin(){
+		changeAvatar ();
+		// The +78 and +812 offsets map the local position back into grid space for Util.getMouse;
+		// doMove uses the same offsets.
+		position = Util.getMouse (transform.localPosition.x + 78f,transform.localPosition.y + 780f + 32);
+		StartCoroutine (findPath());
+	}
+
+	public delegate void RoleDelegate();
+
+	/// <summary>
+	/// Does not move at once: the request is picked up at the next waypoint of the current walk.
+	/// </summary>
+	public void gotoPos(Vector2 target,RoleDelegate callback)
+	{
+		_gotoLabour = true;
+		_callback = callback;
+		_target = target;
+	}
+
+	private void doMove(Vector3[] path,float speed,Const.PathDelegate callback){
+		setRotation (path [0]);
+		// At each waypoint a cancel or job request stops the tween and replans from the previous
+		// waypoint (index-1); cancel takes priority over a job.
+		transform.DOLocalPath (path, speed).OnWaypointChange ((int index) => {
+			if(_cancelWork){
+				_cancelWork = false;
+				transform.DOKill(false);
+				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
+				StartCoroutine (findPath());
+				return;
+			}
+			if(_gotoLabour){
+				_gotoLabour = false;
+				transform.DOKill(false);
+				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
+				StartCoroutine (findYield(_target));
+				return;
+			}
+			if(index < path.Length){
+				setRotation(path [index]);
+			}else{
+				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
+				callback();
+			}
+		}).SetEase(Ease.Linear);//匀速缓动效果
+	}
+
+	private void setRotation(Vector3 next){
+		if (isNew) {
+			return;
+		}
+		// Bearing in degrees from the current spot to next; 0..180 and 180..360 pick the mirrored
+		// side, and the back-facing data is used for 0..90 and 270..360.
+		float angle = 180-Mathf.Atan2(transform.localPosition.x-next.x,transform.localPosition.y-next.y)*180/Mathf.PI;
+		
+		if (0 <= angle && angle < 90){
+			if(skeleton.skeletonDataAsset.name != "longmao_bei_SkeletonData"){
+				skeleton.skeletonDataAsset = Worker.instance.longmao_bei_SkeletonData;
+				skeleton.Reset();
+			}
+			transform.localEulerAngles = new Vector3(0,0,0);
+		}else if(90 <= angle && angle < 180 ){
+			if(skeleton.skeletonDataAsset.name != "longmao_SkeletonData"){
+				skeleton.skeletonDataAsset = Worker.instance.longmao_SkeletonData;
+				skeleton.Reset();
+			}
+			transform.localEulerAngles = new Vector3(0,0,0);
+		}else if(180 <= angle && angle < 270 ){
+			if(skeleton.skeletonDataAsset.name != "longmao_SkeletonData"){
+				skeleton.skeletonDataAsset = Worker.instance.longmao_SkeletonData;
+				skeleton.Reset();
+			}
+			transform.localEulerAngles = new Vector3(0,180,0);
+		}else if(270 <= angle && angle < 360 ){
+			if(skeleton.skeletonDataAsset.name != "longmao_bei_SkeletonData"){
+				skeleton.skeletonDataAsset = Worker.instance.longmao_bei_SkeletonData;
+				skeleton.Reset();
+			}
+			transform.localEulerAngles = new Vector3(0,180,0);
+		}
+	}
+
+	/// <summary>
+	/// Entrance for a newly hired worker: shrinks from 250 to 100 scale while walking to a fixed
+	/// point, then cheers. isNew blocks setRotation meanwhile.
+	/// </summary>
+	public void newRole(){
+		changeAvatar ();
+		skeleton.AnimationName = "1xingongren";
+		skeleton.Reset ();
+		isNew = true;
+		TweenScale scale = gameObject.AddComponent<TweenScale> ();
+		scale.from = new Vector3 (250, 250, 250);
+		scale.to = new Vector3 (100, 100, 100);
+		scale.duration = 3;
+		scale.ResetToBeginning ();
+		doMove (new Vector3[]{new Vector3(-725,-18,-73)},3, delegate {
+			skeleton.AnimationName = "huanhu";
+			skeleton.Reset ();
+			gameObject.GetComponent<TweenScale>().enabled = false;
+			transform.localScale = new Vector3(100,100,100);
+			skeleton.state.Complete += CompleteAnimation;
+		});
+	}
+
+	void CompleteAnimation (AnimationState state, int trackIndex, int loopCount) {
+		// After the cheer has completed twice, the hire counts toward workerCount and the worker
+		// starts wandering.
+		if (loopCount >= 2) {
+			skeleton.AnimationName = "yidong";
+			skeleton.Reset ();
+			skeleton.state.Complete -= CompleteAnimation;	
+			UserData.instance.workerCount ++;
+			doWork = false;
+			UIStatus.instance.update();
+			isNew = false;
+			StartCoroutine (findPath());
+		}
+	}
+
+	private void randomAnimation(){
+		StartCoroutine (findPath());
+	}
+
+	public void changeAvatar(){
+		skeleton.initialSkinName = Tools.RoleStyleById (UserData.instance.roleStyle);
+		skeleton.Reset();
+	}
+}

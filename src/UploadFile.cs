@@ -1,0 +1,79 @@
+using UnityEngine;
+using System.Collections;
+using System.IO;
+
+
+public class UploadFile : MonoBehaviour
+{
+
+    /// <summary>
+    /// Holds the most recently awakened component, and is null until one wakes.
+    /// </summary>
+    private static UploadFile Instance;
+    private string url = "http://203.0.113.20:8988/upload.php";
+    private string path = Application.persistentDataPath + "/ceshi.png";
+
+    void Awake()
+    {
+        Instance = this;
+    }
+    public static UploadFile GetSingleton()
+    {
+        return Instance;
+    }
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    public void AddTexture(byte[] bytes)
+    {
+        StartCoroutine(UploadTexture2d(bytes));
+    }
+
+    IEnumerator UploadTexture2d(byte[] bytes)
+    {
+
+        yield return new WaitForEndOfFrame();
+
+        WWWForm form = new WWWForm();
+        form.AddBinaryData("avatar", bytes);
+        WWW www = new WWW(url, form);
+
+        StartCoroutine(PostData(www));
+
+    }
+
+    IEnumerator PostData(WWW www)
+    {
+        yield return www;
+        // Logged once the request finishes, whether or not the upload succeeded.
+        Debug.Log("上传成功");
+    }
+
+    public void GetTexture(int tag, UITexture Tex)
+    {
+    }
+
+    public IEnumerator NetworkTexture(string name, UITexture Tex)
+    {
+
+        string path = "http://203.0.113.10:8988/" + name;
+        WWW www = new WWW(path);
+        yield return www;
+        // Assigned once the download finishes, including when it failed.
+        Tex.mainTexture = www.texture;
+    }
+
+    public void StorePhoto(string name, byte[] byt)
+    {
+        // The name is ignored. Every call overwrites the same file.
+        File.WriteAllBytes(path, byt);
+    }
+
+
+
+
+}
