@@ -531,7 +531,7 @@ public class Build : MonoBehaviour {
         __go_camera.transform.DOLocalMoveY(205f + 13f, 1f).OnComplete(() => {
             UIMain.instance.firstPurdah();
             if (UserData.instance.firstLogin == 0&&Const.Session.userId == Const.Session.viewId) {
-                UIDialog.instance.show(Const.UI_DIALOG_SET_NICKNAME);
+                UIDialog.instance.show(UIDialog.SET_NICKNAME);
             }
         });
     }
@@ -566,16 +566,16 @@ public class Build : MonoBehaviour {
             vo.go = container;
             container.name = "widget_" + vo.icon + "-x" + vo.x + "y" + vo.y;
             container.transform.SetParent(this.transform);
-            container.o().pos(pos.x, pos.y, pos.z);
-            container.o().scale(1, 1, 1);
+            Util.o(container).pos(pos.x, pos.y, pos.z);
+            Util.o(container).scale(1, 1, 1);
 
             string RESOURCE_PATH = "Builds/Decoration/" + vo.icon;
             GameObject widget = (GameObject)Instantiate(Resources.Load<GameObject>(RESOURCE_PATH));
             widget.name = "Build";
             widget.SetActive(true);
             widget.transform.SetParent(container.transform);
-            widget.o().pos(0, 0, 0);
-            widget.o().scale(1, 1, 1);
+            Util.o(widget).pos(0, 0, 0);
+            Util.o(widget).scale(1, 1, 1);
             vo.rotate();
 
             // Continuous decorations show connecting backgrounds when an identical piece sits at
@@ -597,19 +597,19 @@ public class Build : MonoBehaviour {
             container.name = "plant_" + vo.icon + "-x" + vo.x + "y" + vo.y;
             container.transform.SetParent(this.transform);
             // Plots are pushed 5 units deeper on z, so they draw behind the other buildings.
-            container.o().pos(pos.x, pos.y, pos.z + 5f);
-            container.o().scale(1, 1, 1);
+            Util.o(container).pos(pos.x, pos.y, pos.z + 5f);
+            Util.o(container).scale(1, 1, 1);
 
             GameObject plant = (GameObject)Instantiate(__go_adorn);
             plant.SetActive(true);
 
-            plant.GetComponent<SpriteRenderer>().setName(vo.icon);
+            common.Atlas.setName(plant.GetComponent<SpriteRenderer>(), vo.icon);
 
             plant.name = "Build";
             plant.SetActive(true);
             plant.transform.SetParent(container.transform);
-            plant.o().pos(0, 0, 0);
-            plant.o().scale(100, 100, 100);
+            Util.o(plant).pos(0, 0, 0);
+            Util.o(plant).scale(100, 100, 100);
 
             // The plot status is forced to 3 on creation.
             vo.status = 3;

@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using entity;
 using System.Linq;
-using libs.res;
 using LitJson;
+using Spine.Unity;
 
 /// <summary>
 /// 建筑数据

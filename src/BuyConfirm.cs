@@ -1,10 +1,8 @@
 using DG.Tweening;
 using libs.util;
-using LansaNix.GameSystem;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UtilTools;
 using LitJson;
 
 /// <summary>
@@ -227,7 +225,7 @@ public class BuyConfirm : UIDialogBase
             }
             // Keyed on vo.id, but the owned count is looked up by vo.itemId.
             int petId = vo.id * 100 + petNum;
-            entity.RolePriceVo petVo = Conf.roleprice(petId);
+            entity.RolepriceVo petVo = Conf.roleprice(petId);
             price = petVo.money;
         }
         else

@@ -25,7 +25,7 @@ public class Check : MonoBehaviour
 	
 	IEnumerator loadVersion()
 	{
-		WWW www = new WWW("http://203.0.113.10:8988/res/version.dy");
+		WWW www = new WWW(Const.NET.APP_RES + Const.NET.APP_VER);
 		yield return www;
 		if(www.isDone)
 		{
@@ -82,7 +82,7 @@ public class Check : MonoBehaviour
 				StartCoroutine(loadAssets());
 				yield break;
 			}
-			WWW www = new WWW("http://203.0.113.10:8988/res/" + file);
+			WWW www = new WWW(Const.NET.APP_RES + file);
 			yield return www;
 			if(www.isDone)
 			{

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UtilTools;
 using UnityEngine.UI;
-using LansaNix.GameSystem;
 using libs.util;
 
 /// <summary>

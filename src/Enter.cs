@@ -1,6 +1,5 @@
 using libs.core;
 using entity;
-using libs.debug;
 using libs.util;
 
 using System.Collections.Generic;
@@ -154,6 +153,14 @@ public class Enter : MonoBehaviour {
 	public void hide()
 	{
 		this.transform.DOLocalMoveY(-1000, 0.5f);
+	}
+	
+	public void tips(string msg)
+	{
+		__txt_tips.gameObject.SetActive(true);
+		__txt_tips.GetComponentInChildren<Text>().text = msg;
+		CancelInvoke("dx");
+		Invoke("dx", 2f);
 	}
 	
 	void dx()

@@ -7,7 +7,6 @@ using DG.Tweening;
 using LitJson;
 
 using common;
-using UtilTools;
 using entity;
 
 public partial class Factory : MonoBehaviour {
@@ -395,5 +394,39 @@ public partial class Factory : MonoBehaviour {
 
 		update(true);
 	}
-	
+
+	public void hide() {
+		isShow = false;
+		__go_detail.SetActive(false);
+		this.__go_list.GetComponent<RectTransform>().DOAnchorPos(new Vector2(0, 500), 0.4f, false);
+		this.__go_rank.GetComponent<RectTransform>().DOAnchorPos(new Vector2(0, -300), 0.3f, false);
+		Guide.instance.CloseFactory();
+	}
+
+	/*
+	 *显示产品详情，记下所需材料
+	 */
+	public void detial(GameObject go, string args) {
+		Sound.Play("ButtonOn");
+		ItemVo vo = Conf.item(int.Parse(go.name));
+		if (UserData.instance.level < vo.unlock) {
+			UIDialog.instance.tips("需要达到" + vo.unlock + "级解锁");
+			return;
+		}
+		selectItemId = vo.id;
+		__go_detail.SetActive(true);
+		__txt_name.text = vo.name;
+		__txt_time.text = Util.sec2cd(vo.ctime);
+		int[,] use = { { vo.useItem1, vo.useNum1 }, { vo.useItem2, vo.useNum2 }, { vo.useItem3, vo.useNum3 }, { vo.useItem4, vo.useNum4 } };
+		expend.Clear();
+		for (int i = 0; i < 4; i++) {
+			detailItem[i + 1].SetActive(use[i, 0] > 0);
+			if (use[i, 0] > 0) {
+				expend.Add(use[i, 0], use[i, 1]);
+				Atlas.setName(detailItem[i + 1].transform.FindChild("Icon").GetComponent<Image>(), Conf.item(use[i, 0]).icon, 60);
+				detailItem[i + 1].transform.FindChild("Num").GetComponent<Text>().text = UserData.instance.itemNum(use[i, 0]) + "/" + use[i, 1];
+			}
+		}
+		Guide.instance.ClickFactoryItem();
+	}
 }

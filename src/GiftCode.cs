@@ -1,5 +1,4 @@
 using UnityEngine;
-using UtilTools;
 using UnityEngine.UI;
 using libs.util;
 using LitJson;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UtilTools;
 using UnityEngine.UI;
 using libs.util;
 using LitJson;

@@ -1,9 +1,7 @@
-using LansaNix.GameSystem;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
-using UtilTools;
 using libs.util;
 
 /// <summary>

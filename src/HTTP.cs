@@ -25,8 +25,8 @@ public class HTTP : BaseMonoBehaviour<HTTP>
     {
         DontDestroyOnLoad(gameObject);
         socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-        ip = IPAddress.Parse("203.0.113.10");
-        ipe = new IPEndPoint(ip, int.Parse("8988"));
+        ip = IPAddress.Parse(Const.NET.APP_IP);
+        ipe = new IPEndPoint(ip, int.Parse(Const.NET.APP_PORT));
     }
 
     public Vector3 mousePos()

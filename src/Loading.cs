@@ -1,5 +1,3 @@
-using libs.net;
-using libs.debug;
 using libs.util;
 using libs.core;
 using entity;

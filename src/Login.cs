@@ -1,6 +1,4 @@
 using libs.core;
-using libs.net;
-using libs.debug;
 using libs.util;
 using entity;
 
@@ -8,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using DG.Tweening;
-using PingPong.Pooling;
 
 using LitJson;
 using Spine.Unity;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using DG.Tweening;
-using libs.proto;
 using libs.core;
 using entity;
 
@@ -314,7 +313,7 @@ public class Lottery : UIDialogBase
                 rand += vo.odds;                
             }
         }
-        List<int> resultList =  Util.rands(dict, num);
+        List<int> resultList =  Util.rands(dict, num, false);
 
         int len = resultList.Count;
 

@@ -195,6 +195,55 @@ public partial class MasterStore : UIDialogBase
 	}
 
 	/// <summary>
+	/// Takes the unit from storage, flies it into the basket and marks its line; once every line
+	/// is filled the rewards show and the order completes when the last unit lands.
+	/// </summary>
+	void sellItem(Vector3 pos, int itemId)
+	{
+		UserData.instance.addItem(itemId, -1);
+		OrderRole order = UserData.instance.ORDER[index];
+		bool full = true;
+		for(int i = 0 ; i < order.item.Count ; i ++)
+		{
+			int id = int.Parse(order.item[i]["itemId"].ToString());
+			int num = int.Parse(order.item[i]["num"].ToString());
+			int got = memory.ContainsKey(id) ? memory[id] : 0;
+			if (id == itemId)
+			{
+				__have_item[i].transform.FindChild("num").GetComponent<Text>().text = UserData.instance.itemNum(id, 999).ToString();
+				Text basketVal = __sell_item[i].transform.FindChild("basketVal").GetComponent<Text>();
+				basketVal.text = got.ToString();
+				basketVal.gameObject.SetActive(true);
+				__sell_item[i].transform.FindChild("basket").gameObject.SetActive(true);
+				__sell_item[i].transform.FindChild("complete").gameObject.SetActive(got >= num);
+				__sell_item[i].transform.FindChild("num").GetComponent<Text>().enabled = got < num;
+			}
+			full = full && got >= num;
+		}
+		GameObject tmp = new GameObject();
+		RectTransform trans = tmp.AddComponent<RectTransform>();
+		trans.SetParent(this.transform);
+		trans.localScale = new Vector3(1, 1, 1);
+		Atlas.setName(tmp.AddComponent<Image>(), Conf.item(itemId).icon, 80f);
+		trans.position = pos;
+		trans.DOMove(__go_basket.transform.position, 0.5f).OnComplete(() => {
+			Destroy(tmp);
+			if (dl != null)
+			{
+				dl(__go_basket);
+			}
+		});
+		if (full)
+		{
+			__go_money.SetActive(true);
+			__go_gold.SetActive(true);
+			__go_money_val.text = "+" + order.gold;
+			__go_gold_val.text = "+" + order.exp;
+			dl = (GameObject go) => { dl = null; selled(order); };
+		}
+	}
+
+	/// <summary>
 	/// Completes the order, then adds the order's gold and exp to the player.
 	/// </summary>
 	private void selled(OrderRole data)

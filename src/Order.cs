@@ -5,6 +5,7 @@ using DG.Tweening;
 using System.Runtime.CompilerServices;
 using LitJson;
 using entity;
+using Spine.Unity;
 
 /// <summary>
 /// Drives the customer order queue held in UserData.instance.ORDER, spawning a Spine body for each

@@ -4,6 +4,7 @@ using LitJson;
 using System;
 using System.Collections;
 using UnityEngine;
+using Spine.Unity;
 
 public class OrderRole
 {

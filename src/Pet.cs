@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using DG.Tweening;
+using Spine.Unity;
 
 /// <summary>
 /// A pet that rests, eats, or wanders; status 0 and 2 rest in place, 1 eats and then starts

@@ -13,7 +13,7 @@ public class Recv
         _param.Add("op", op.ToString());
         _param.Add("param", param);
         
-        HTTP.GetInstance().post("http://203.0.113.10:8988", _param, callback);
+        HTTP.GetInstance().post(Const.NET.APP_HOST + ":" + Const.NET.APP_PORT, _param, callback);
     }
 
     // 发送请求

@@ -1,5 +1,3 @@
-using libs.net;
-using libs.debug;
 using libs.util;
 using libs.core;
 using entity;
@@ -9,7 +7,6 @@ using UnityEngine.UI;
 
 using DG.Tweening;
 using LitJson;
-using MiniJSON;
 
 public class Register : MonoBehaviour {
 	

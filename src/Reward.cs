@@ -1,5 +1,4 @@
 using common;
-using UtilTools;
 using LitJson;
 using DG.Tweening;
 using entity;

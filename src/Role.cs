@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using Spine.Unity;
-using AssemblyCSharp;
+using AnimationState = Spine.AnimationState;
 
 /// <summary>
 /// Worker that walks a grid with A* over four-way neighbours, either wandering to random spots or
@@ -121,7 +121,7 @@ public class Role : MonoBehaviour
 		Vector3[] path = new Vector3[al.Count];
 		for (int i = 0; i < al.Count; i++) {
 			Vector2 pos = (Vector2)al[i];
-			path[i] = Util.GridPoint(pos.x, pos.y) - new Vector3(0, 0, 1);
+			path[i] = Util.GridPoint(pos.x, pos.y, 1f, 1f) - new Vector3(0, 0, 1);
 		}
 		if (path.Length <= 0) {
 			randomAnimation ();
@@ -209,7 +209,7 @@ public class Role : MonoBehaviour
 			Vector3[] path = new Vector3[al.Count];
 			for (int i = 0; i < al.Count; i++) {
 				Vector2 pos = (Vector2)al[i];
-				path[i] = Util.GridPoint(pos.x, pos.y) - new Vector3(0, 0, 1);
+				path[i] = Util.GridPoint(pos.x, pos.y, 1f, 1f) - new Vector3(0, 0, 1);
 			}
 			if(path.Length <= 0){
 				Debug.Log("path.Length <= 0");

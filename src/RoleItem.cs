@@ -1,4 +1,3 @@
-using View;
 using libs.util;
 using System.Collections.Generic;
 using DG.Tweening;
@@ -6,11 +5,9 @@ using entity;
 using dialog;
 using UnityEngine;
 using UnityEngine.UI;
-using FastBuilder.SceneModule;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using common;
-using FastBuilder.UI;
 
 /// <summary>
 /// Card for one role on the role selection screen: shows name, icon and up to two bonus stats, and
@@ -107,7 +104,7 @@ public class RoleItem : MonoBehaviour,IPointerDownHandler,IPointerUpHandler
         // A press on a role the user does not own only animates; it never selects.
         if (UserData.instance.ROLE.ContainsKey(id))
         {
-            Role.instance.select(id);
+            dialog.Role.instance.select(id);
 
         }
         __rect_content.DOScale(new Vector3(1f, 1f, 1f), 0.3f);

@@ -1,10 +1,8 @@
-using View;
 using libs.util;
 using DG.Tweening;
 using entity;
 using UnityEngine;
 using UnityEngine.UI;
-using FastBuilder.SceneModule;
 using common;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using View;
 using libs.util;
 using System.Collections.Generic;
 using DG.Tweening;
@@ -6,7 +5,6 @@ using libs.core;
 using entity;
 using UnityEngine;
 using UnityEngine.UI;
-using FastBuilder.SceneModule;
 
 /// <summary>
 /// First-login dialog: the player chooses a nickname and gender, then submits them to the server

@@ -1,11 +1,9 @@
-using View;
 using libs.util;
 using DG.Tweening;
 using libs.core;
 using entity;
 using UnityEngine;
 using UnityEngine.UI;
-using FastBuilder.SceneModule;
 
 /// <summary>
 /// Settings dialog; only logout does anything here, and the music, sound and bind handlers are

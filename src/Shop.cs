@@ -1,4 +1,3 @@
-using View;
 using libs.util;
 using System.Collections.Generic;
 using DG.Tweening;
@@ -6,7 +5,6 @@ using libs.core;
 using entity;
 using UnityEngine;
 using UnityEngine.UI;
-using FastBuilder.SceneModule;
 
 public partial class Shop : UIDialogBase {
     public static Shop instance = null;
@@ -149,5 +147,14 @@ public partial class Shop : UIDialogBase {
         }
         __go_loading.SetActive(false);
         __go_content.SetActive(true);
+    }
+
+    void cloudTween()
+    {
+        for (int i = 0; i < __img_cloud.Length; i++)
+        {
+            RectTransform cloud = __img_cloud[i].GetComponent<RectTransform>();
+            cloud.DOAnchorPos(cloud.anchoredPosition + new Vector2(40f, 0f), 4f + i).SetEase(Ease.Linear).SetLoops(9999, LoopType.Yoyo);
+        }
     }
 }

@@ -1,11 +1,9 @@
-using View;
 using libs.util;
 using DG.Tweening;
 using libs.core;
 using entity;
 using UnityEngine;
 using UnityEngine.UI;
-using FastBuilder.SceneModule;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -148,7 +146,7 @@ public class ShopItem : MonoBehaviour,IPointerClickHandler,IPointerDownHandler,I
             __txt_size.text = "1x1";
             __txt_complete.text = "0";
         }
-        Atlas.setName(__img_icon, xicon,120);
+        common.Atlas.setName(__img_icon, xicon,120);
         // Role price depends on how many are already held: the key is store id times 100 plus
         // count, with a count of 0 treated as 1. For example, store 12 with 3 held looks up 1203.
         if (vo.typeId == 1 || vo.typeId == 6)

@@ -1,4 +1,3 @@
-using View;
 using libs.util;
 using DG.Tweening;
 using libs.core;
@@ -6,8 +5,6 @@ using entity;
 using common;
 using UnityEngine;
 using UnityEngine.UI;
-using FastBuilder.SceneModule;
-using FastBuilder.UI;
 
 /// <summary>
 /// Speed-up popup with two modes: mode 1 for a placed building's timer, mode 2 for other timed

@@ -4,7 +4,6 @@ using DG.Tweening;
 using entity;
 using LitJson;
 using common;
-using UtilTools;
 using Const;
 
 public class SpeedUpConfirm : UIDialogBase
@@ -49,7 +48,7 @@ public class SpeedUpConfirm : UIDialogBase
 		// it reports success.
 		if (SpeedType == 1) {
 			if (args.Equals ("sig")) {
-				flag = UserData.instance.BUILD [buildId].speedup ();
+				flag = UserData.instance.BUILD [buildId].speedup (false);
 			} else {
 				flag = UserData.instance.BUILD [buildId].speedup (true);
 			}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Sprite2DAnim;
 using DG.Tweening;
 using UnityEngine.UI;
 

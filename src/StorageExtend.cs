@@ -2,7 +2,6 @@ using UnityEngine;
 using common;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using UtilTools;
 
 public class StorageExtend : UIDialogBase
 {

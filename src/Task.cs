@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UtilTools;
 using entity;
 using LitJson;
 using libs.core;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UtilTools;
 using entity;
 using LitJson;
 using DG.Tweening;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UtilTools;
 using UnityEngine.UI;
 using LitJson;
 

@@ -205,6 +205,18 @@ public partial class UIDialog : MonoBehaviour {
 		this.tips(txt, false);
 	}
 
+	// pop: the tip answers a dialog request, so it pops in the way show() opens a dialog.
+	public void tips(string txt, bool pop){
+		this.__go_txt_tips.SetActive(true);
+		this.__go_txt_tips.GetComponentInChildren<UnityEngine.UI.Text>().text = txt;
+		if(pop){
+			this.__go_txt_tips.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+			this.__go_txt_tips.transform.DOScale(new Vector3(1, 1, 1), 0.3f).SetEase(Ease.OutBack);
+		}
+		CancelInvoke("OnCloseTips");
+		Invoke("OnCloseTips", 2f);
+	}
+
 	void OnCloseTips(){
 		this.__go_txt_tips.SetActive(false);
 	}

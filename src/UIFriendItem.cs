@@ -4,7 +4,6 @@ using DG.Tweening;
 using LitJson;
 using UnityEngine.EventSystems;
 using libs.util;
-using Cn.UI;
 
 /// <summary>
 /// One entry in the friend list; pressing shrinks it slightly, releasing restores it, and a click

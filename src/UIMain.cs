@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using libs.util;
-using manager;
 using DG.Tweening;
 using common;
-using Cn.UI;
 
 public class UIMain : MonoBehaviour {
 

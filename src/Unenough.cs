@@ -2,7 +2,6 @@ using UnityEngine;
 using entity;
 using common;
 using UnityEngine.UI;
-using UtilTools;
 using System.Collections.Generic;
 using libs.core;
 

@@ -60,7 +60,7 @@ public class UploadFile : MonoBehaviour
     public IEnumerator NetworkTexture(string name, UITexture Tex)
     {
 
-        string path = "http://203.0.113.10:8988/" + name;
+        string path = Const.NET.UPLOAD_FILE + name;
         WWW www = new WWW(path);
         yield return www;
         // Assigned once the download finishes, including when it failed.

@@ -138,7 +138,7 @@ public class Worker : MonoBehaviour {
 			target = normalList[r].pos;
 		}
 
-		role.transform.localPosition = Util.GridPoint( target.x , target.y );
+		role.transform.localPosition = Util.GridPoint( target.x , target.y , 1f , 1f );
 
 		Util.o (role).scale ( 100 , 100 , 100 );
 
@@ -167,7 +167,7 @@ public class Worker : MonoBehaviour {
 
 		RoleScript.position = Util.getMouse( x , y );
 
-		role.transform.localPosition = Util.GridPoint( RoleScript.position.x , RoleScript.position.y ) - new Vector3( 0,0, 100);
+		role.transform.localPosition = Util.GridPoint( RoleScript.position.x , RoleScript.position.y , 1f , 1f ) - new Vector3( 0,0, 100);
 		
 		Util.o (role).scale ( 100 , 100 , 100 );
 		

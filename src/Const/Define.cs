@@ -19,12 +19,12 @@ namespace Const {
 		/// <summary>
 		/// Server address, port and resource paths used for network requests.
 		/// </summary>
-		public const string APP_IP = "203.0.113.10";
-		public const string APP_HOST = "http://203.0.113.10";
-		public const string APP_PORT = "8988";
-		public const string APP_RES = "http://203.0.113.10:8988/res/";
+		public static string APP_IP = "203.0.113.10";
+		public static string APP_HOST = "http://203.0.113.10";
+		public static string APP_PORT = "8988";
+		public static string APP_RES = "http://203.0.113.10:8988/res/";
 		public const string APP_VER = "version.dy";
-		public const string UPLOAD_FILE = "http://203.0.113.10:8988/";
+		public static string UPLOAD_FILE = "http://203.0.113.10:8988/";
 	}
 	public struct SCENES {
 		public const string LOGIN = "Login";

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UtilTools;
 using UnityEngine.UI;
 using libs.util;
 using LitJson;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UtilTools;
 using UnityEngine.UI;
 
 namespace dialog{
@@ -41,18 +40,18 @@ namespace dialog{
 			UserData.instance.addDiamond ( price * -1 );
 			if (types == 1) {
 				// Each type sends its own code and mirrors the change locally.
-				Recv.send (9008);
+				Recv.send (9008, "{}", null);
 				UserData.instance.BOAT_COUNT ++ ;
 				Boat.instance.update();
 			}
 			if (types == 2) {
-				Recv.send (9009);
+				Recv.send (9009, "{}", null);
 				UserData.instance.BOAT_EXTEND ++ ;
 				UserData.instance.BOAT_TOTAL ++ ;
 				Boat.instance.update();
 			}
 			if (types == 3) {
-				Recv.send (7004);
+				Recv.send (7004, "{}", null);
 				UserData.instance.FRIEND_TOTAL += 5;
 				UserData.instance.FRIEND_EXTEND ++ ;
 				Friend.instance.update();

@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class EventTriggerListener : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler {
+
+	public delegate void VoidDelegate(GameObject go);
+	public VoidDelegate onClick;
+	public VoidDelegate onDown;
+	public VoidDelegate onUp;
+
+	public static EventTriggerListener Get(GameObject go){
+		EventTriggerListener listener = go.GetComponent<EventTriggerListener>();
+		if(listener == null){
+			listener = go.AddComponent<EventTriggerListener>();
+		}
+		return listener;
+	}
+
+	public static EventTriggerListener Get(Transform transform){
+		return Get(transform.gameObject);
+	}
+
+	public void OnPointerClick(PointerEventData eventData){
+		if(onClick != null) onClick(gameObject);
+	}
+
+	public void OnPointerDown(PointerEventData eventData){
+		if(onDown != null) onDown(gameObject);
+	}
+
+	public void OnPointerUp(PointerEventData eventData){
+		if(onUp != null) onUp(gameObject);
+	}
+}
