@@ -347,7 +347,6 @@ public class Util
 		}
 		
 		bw.Close();
-		sw.Close();
 		
 		
 		return true;
