@@ -274,7 +274,7 @@ public class Util
         if (x > 38) { x = -1; }
         if (y > 35) { y = -1; }
 
-        return new Vector2(y, x);
+        return new Vector2(x, y);
     }
 
 	public static void writeAssets(string path, string context)
