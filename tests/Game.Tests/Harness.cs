@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Text;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the jobs as the start joins the game: the server stand-in in-process on a free loopback
+// port, the scenes from play's scene table, and the start's typed commands.
+public static class Game
+{
+	static GameServer server;
+	static StringWriter errors;
+	public static string Repo = FindRepo();
+	public static string ServerData;
+
+	static string FindRepo()
+	{
+		var dir = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
+		return dir;
+	}
+
+	public static string NewDir(string name)
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "game-tests", name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	// A fresh start on its own data folder (or the given one), against the one server of the run.
+	public static string Start(string dataDir = null, string platform = null, string account = null)
+	{
+		if (server == null)
+		{
+			ServerData = NewDir("server");
+			server = new GameServer();
+			server.Start(0, Path.Combine(Repo, "res"), ServerData);
+		}
+		errors = new StringWriter();
+		Console.SetError(errors);
+		var r = Play.Setup(server.Url, dataDir ?? NewDir("client"), platform, account);
+		Assert.Equal("", r);
+		return dataDir;
+	}
+
+	// Typed commands, one a line; returns what they printed.
+	public static string Do(params string[] lines)
+	{
+		var o = new StringBuilder();
+		foreach (var l in lines) o.Append(Play.Command(l));
+		return o.ToString();
+	}
+
+	// What the game wrote to stderr: exceptions and errors.
+	public static string Errors => errors.ToString();
+
+	public static void NoErrors() => Assert.DoesNotContain("Exception", Errors);
+}
