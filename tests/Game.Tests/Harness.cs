@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Xunit;
 
@@ -14,9 +15,9 @@ public static class Game
 	public static string Repo = FindRepo();
 	public static string ServerData;
 
-	static string FindRepo()
+	static string FindRepo([CallerFilePath] string file = null)
 	{
-		var dir = AppContext.BaseDirectory;
+		var dir = Path.GetDirectoryName(file);
 		while (!File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
 		return dir;
 	}
@@ -42,6 +43,28 @@ public static class Game
 		var r = Play.Setup(server.Url, dataDir ?? NewDir("client"), platform, account);
 		Assert.Equal("", r);
 		return dataDir;
+	}
+
+	// A new account through the quick login, at its farm.
+	public static void Login(string dataDir = null)
+	{
+		Start(dataDir);
+		Do("click Canvas/Login/Enter/__btn_quick", "wait 3");
+	}
+
+	// A new account past its first entry (nickname set, tutorial done), with `change` made to the
+	// player's data, saved by the game's own save (op 1013 and the local files) and loaded again.
+	public static void Farm(Action<UserData> change = null)
+	{
+		Login();
+		var u = UserData.instance;
+		u.nickname = "农夫" + u.userId;
+		u.step = 100;
+		u.firstLogin = Util.dt2time();
+		change?.Invoke(u);
+		Recv.time_save();
+		Util.Go("NMain");
+		Do("wait 3");
 	}
 
 	// Typed commands, one a line; returns what they printed.
