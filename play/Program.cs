@@ -67,6 +67,9 @@ public static class Play
 		EngineHost.Reset();
 		Const.Session.userId = Const.Session.viewId = Const.Session.level = -1;
 		UserData.instance = null;
+		// Sound keeps the clips it loaded, which Reset has destroyed; a new start begins with sound on.
+		((System.Collections.IDictionary)typeof(Sound).GetField("audio", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		Sound.isPause = false;
 		Quit = false;
 		pressed = null;
 		pressData = null;
@@ -98,11 +101,12 @@ public static class Play
 				case "tap": if (Need(o, a, 2)) Touch(o, new Vector3(F(a[0]), F(a[1]), 0), 2 * Step); break;
 				case "hold": if (Need(o, a, 3)) Touch(o, new Vector3(F(a[0]), F(a[1]), 0), F(a[2])); break;
 				case "tapcell": if (Need(o, a, 2) && Cell(o, (int)F(a[0]), (int)F(a[1])) is Vector3 c) Touch(o, c, 2 * Step); break;
+				case "swipecell": if (Need(o, a, 5) && Cell(o, (int)F(a[0]), (int)F(a[1])) is Vector3 s0 && Cell(o, (int)F(a[2]), (int)F(a[3])) is Vector3 s1) Touch(o, s0, F(a[4]), s1); break;
 				case "dragcell": if (Need(o, a, 3) && Cell(o, (int)F(a[1]), (int)F(a[2])) is Vector3 d) Drag(o, a[0], d.x, d.y); break;
 				case "wait": if (Need(o, a, 1)) Run(F(a[0])); break;
 				case "show": Show(o, a.Length > 0 ? a[0] : null); break;
 				case "quit": Quit = true; break;
-				default: o.AppendLine("error: unknown command " + cmd + " (click down up drag dragcell type tap hold tapcell wait show quit)"); break;
+				default: o.AppendLine("error: unknown command " + cmd + " (click down up drag dragcell type tap hold tapcell swipecell wait show quit)"); break;
 			}
 		}
 		catch (FormatException) { o.AppendLine("error: a number was expected: " + line); }
@@ -208,6 +212,7 @@ public static class Play
 		if (press == null && ngui == null) { o.AppendLine("error: nothing at " + path + " takes a click"); return; }
 		var data = Data(ScreenOf(g), g);
 		Send<IPointerDownHandler>(press, h => h.OnPointerDown(data));
+		Frame();   // a tap lasts a frame: what runs while the finger is down (e.g. a count held on +/-) shows it
 		Send<IPointerUpHandler>(press, h => h.OnPointerUp(data));
 		if (press != null && Nearest<IPointerClickHandler>(g) == press) Send<IPointerClickHandler>(press, h => h.OnPointerClick(data));
 		if (ngui != null) Safe(() => ngui.GetComponent<UIEventListener>().onClick?.Invoke(ngui));
@@ -238,8 +243,9 @@ public static class Play
 		if (press != null && Nearest<IPointerClickHandler>(g) == press) Send<IPointerClickHandler>(press, h => h.OnPointerClick(data));
 		Settle();
 	}
-	// Press on the object, begin a drag, move to the screen point in ten frames, end the drag and lift the finger
-	// there (no click: the finger is no longer on the object).
+	// Press on the object, begin a drag, move to the screen point in ten frames and lift the finger there: as in uGUI,
+	// pointer up, a click when the pressed object is still under the finger (a part of it that followed the finger),
+	// then the end of the drag.
 	static void Drag(StringBuilder o, string path, float x, float y)
 	{
 		var g = Target(o, path, true);
@@ -260,8 +266,10 @@ public static class Play
 			Send<IDragHandler>(drag, h => h.OnDrag(data));
 			Frame();
 		}
-		Send<IEndDragHandler>(drag, h => h.OnEndDrag(data));
 		Send<IPointerUpHandler>(press, h => h.OnPointerUp(data));
+		if (press != null && press.GetComponentsInChildren<Transform>().Any(t => (ScreenOf(t.gameObject) - to).magnitude < 1) && Nearest<IPointerClickHandler>(press) == press)
+			Send<IPointerClickHandler>(press, h => h.OnPointerClick(data));
+		Send<IEndDragHandler>(drag, h => h.OnEndDrag(data));
 		EngineHost.SetPointer(to, false);
 		Settle();
 	}
@@ -277,8 +285,9 @@ public static class Play
 		for (int i = 0; i < 3; i++) Frame();
 	}
 
-	// A finger on the map: UITouchArea gets down and up, Build reads Input in the frames between.
-	static void Touch(StringBuilder o, Vector3 screen, float seconds)
+	// A finger on the map: UITouchArea gets down and up, Build reads Input in the frames between; with `to`
+	// the finger moves there in ten frames before it lifts.
+	static void Touch(StringBuilder o, Vector3 screen, float seconds, Vector3? to = null)
 	{
 		var area = UnityEngine.Object.FindObjectOfType<UITouchArea>();
 		if (area == null) { o.AppendLine("error: no map here (UITouchArea)"); return; }
@@ -288,6 +297,11 @@ public static class Play
 		EngineHost.SetPointer(screen, true);
 		Safe(() => area.OnPointerDown(data));
 		Run(Math.Max(seconds, 2 * Step));
+		for (int i = 1; to != null && i <= 10; i++)
+		{
+			EngineHost.SetPointer(screen = screen + (to.Value - screen) / (11 - i), true);
+			Frame();
+		}
 		Safe(() => area.OnPointerUp(data));
 		EngineHost.SetPointer(screen, false);
 		Settle();
@@ -323,7 +337,7 @@ public static class Play
 		foreach (var c in g.GetComponents<Component>())
 			switch (c)
 			{
-				case Text x: o.Append("  \"").Append(x.text).Append('"'); break;
+				case Text x when x.enabled: o.Append("  \"").Append(x.text).Append('"'); break;
 				case InputField x: o.Append("  input \"").Append(x.text).Append('"'); break;
 				case Toggle x: o.Append(x.isOn ? "  [on]" : "  [off]"); break;
 				case Button: o.Append("  [button]"); break;
@@ -332,9 +346,15 @@ public static class Play
 					if (x.fillAmount < 1) o.Append("  fill ").Append(x.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
 					break;
 				case SpriteRenderer x when x.sprite != null: o.Append("  sprite:").Append(x.sprite.name); break;
-				case SkeletonAnimation x when !string.IsNullOrEmpty(x.AnimationName): o.Append("  anim:").Append(x.AnimationName); break;
+				case SkeletonAnimation x:
+					if (!string.IsNullOrEmpty(x.AnimationName)) o.Append("  anim:").Append(x.AnimationName);
+					if (!string.IsNullOrEmpty(x.initialSkinName)) o.Append("  skin:").Append(x.initialSkinName);
+					break;
 			}
 		if (builds.TryGetValue(g, out var b)) o.Append("  cell ").Append(b.x).Append(',').Append(b.y);
+		if (g.GetComponent<CoalGhost>() is CoalGhost cg) o.Append("  cell ").Append(cg.position.x).Append(',').Append(cg.position.y);
+		// the atlas sprites are not here (Resources.LoadAll is empty): a plot's crop shows as its shape's name
+		if (b != null && b.typeId == 1 && b.args1 > 0) o.Append("  shape ").Append(b.shape);
 		var p = t.position;
 		if (depth > 0 && Ui(g) && (p.x < 0 || p.x > 1280 || p.y < 0 || p.y > 720)) { o.AppendLine("  (off-screen)"); return; }
 		o.AppendLine();

@@ -34,8 +34,11 @@ public static class Scenes
 			+ "__go_storage_extend!=StorageExtend; __go_tips_extend!=TipsExtend; __go_buy_confirm!=BuyConfirm;"
 			+ "__go_sell_confirm!=SellConfirm; __go_user_detail!=UserDetail; __go_speed_up_confirm!=SpeedUpConfirm;"
 			+ "__go_speed_up!=SpeedUp; __go_add_rank!=AddRank; __go_txt_tips!=Text",
-		[typeof(UIMain)] = "__rect_left_up=UIStatus; __rect_storage=Storage; __go_friend=UIFriend; __go_task_new!",
+		[typeof(UIMain)] = "__rect_left_up=UIStatus; __rect_storage=Storage; __go_friend=UIFriend; __go_task_new!; __go_right_up_friend; __go_right_down_friend;"
+			+ "__btn_goback>__go_right_up_friend; __btn_good>__go_right_down_friend; __txt_good>__go_right_down_friend; __img_good>__go_right_down_friend;"
+			+ "__img_gooded>__go_right_down_friend; __btn_guestbook>__go_right_down_friend",
 		[typeof(Storage)] = "__go_content!; __go_item=StorageItem",
+		[typeof(StorageItem)] = "__go_num; __txt_num>__go_num",
 		[typeof(UIFriend)] = "__go_item!=UIFriendItem",
 		[typeof(UITouchArea)] = "__ui_drag_camera[1]",
 		// closed: the list is up at (0,500), the queue down at (0,-300), no detail (Factory.hide)
@@ -52,16 +55,24 @@ public static class Scenes
 		[typeof(UIBoat)] = "__go_gangkou[5]{Boat; Active!; Bad}",
 		[typeof(Adorn)] = "__go_ghost!=CoalGhost",
 		// the dialogs
-		[typeof(dialog.Friend)] = "__go_item=FriendItem",
-		[typeof(dialog.Boat)] = "__go_item=BoatItem",
-		[typeof(dialog.Role)] = "__go_item=RoleItem",
-		[typeof(RoleItem)] = "__tran_pro1{expIcon!; goldIcon!; sellIcon!; timeIcon!}; __tran_pro2{expIcon!; goldIcon!; sellIcon!; timeIcon!}",
+		[typeof(dialog.Friend)] = "__go_item!=FriendItem",
+		[typeof(dialog.Boat)] = "__go_item!=BoatItem",
+		[typeof(dialog.Role)] = "__go_item!=RoleItem",
+		[typeof(RoleItem)] = "__img_active_bg!; __img_selected!; __tran_pro1{expIcon!; goldIcon!; sellIcon!; timeIcon!}; __tran_pro2{expIcon!; goldIcon!; sellIcon!; timeIcon!}",
 		[typeof(dialog.Pay)] = "__go_item=PayItem; __go_explain=PayExItem",
 		[typeof(PayExItem)] = "__go_rows[8]{Price1=Text}",
-		[typeof(Task)] = "__go_item=TaskItem",
+		[typeof(Task)] = "__go_item!=TaskItem",
 		[typeof(ShopItem)] = "__go_unlock{UnlockVal=Text}",
-		[typeof(Market)] = "__tr_toggle_group=ToggleGroup{Menu01..02=Toggle{Icon=Image}}; __btn_menu[4]; __btn_time(3,12,24);"
-			+ "__go_list_item!=MarketListItem; __go_item_item!=StorageItem; __go_items[5]=MarketMyItem",
+		// browsing others' goods on __go_list (tab 1), posting own goods and the own listings on __go_sell (tab 2)
+		[typeof(Market)] = "__tr_toggle_group=ToggleGroup{Menu01..02=Toggle{Icon=Image}}; __go_list; __go_sell!; __btn_menu[4]>__go_list; __btn_search>__go_list;"
+			+ "__txt_keyword>__go_list; __go_list_scroll>__go_list; __go_list_content>__go_list; __go_list_item!>__go_list=MarketListItem; __go_tips>__go_list;"
+			+ "__go_loading>__go_list; __go_item_scroll>__go_sell; __go_item_content>__go_sell; __go_item_item!>__go_sell=StorageItem; __img_icon>__go_sell;"
+			+ "__txt_price>__go_sell; __txt_fees>__go_sell; __txt_num>__go_sell; __btn_time(3,12,24)>__go_sell; __btn_add>__go_sell; __btn_duce>__go_sell;"
+			+ "__btn_submit>__go_sell; __go_items[5]>__go_sell=MarketMyItem",
+		[typeof(MarketMyItem)] = "__go_item; __go_mask!; __img_icon>__go_item; __btn_del>__go_item; __txt_price>__go_item; __txt_num>__go_item; __txt_unlevel>__go_mask",
+		// a role (worker, pet) on __go_role, an item with its count on __go_item; the seller for market goods
+		[typeof(BuyConfirm)] = "__go_item; __go_role!; __img_icon>__go_item; __txt_price>__go_item; __txt_num>__go_item; __btn_add>__go_item; __btn_reduce>__go_item;"
+			+ "__txt_rolePrice>__go_role; __img_roleIcon>__go_role; __lbl_nickname!; __txt_nickname>__lbl_nickname",
 		// the order on __go_main, or the order list (MasterStoreList.show/close activate it)
 		[typeof(MasterStore)] = "__go_main; __ms_order_list!; __have_item[3]>__go_main=Button{icon=Image; num=Text; question=Image};"
 			+ "__sell_item[3]>__go_main{icon=Image; num=Text; complete=Image; basket=Image; basketVal=Text}; __go_star[5]>__go_main;"
@@ -76,7 +87,13 @@ public static class Scenes
 			+ "__go_items[4]>__go_mail_content{icon=Image; numbg/num=Text}; __txt_title>__go_mail_content; __txt_content>__go_mail_content;"
 			+ "__btn_give>__go_mail_content; __btn_back>__go_mail_content",
 		[typeof(GuestBook)] = "__go_item!=GuestBookItem",
-		[typeof(Unenough)] = "__go_items[4]{ItemIcon=Image; ItemName=Text}",
+		// the others' layout (1) or the player's own (2)
+		[typeof(GuestBookItem)] = "__go_content1; __go_content2; __img_icon1>__go_content1; __img_gender1>__go_content1; __txt_nickname1>__go_content1;"
+			+ "__txt_time1>__go_content1; __txt_content1>__go_content1; __btn_del1>__go_content1; __img_icon2>__go_content2; __img_gender2>__go_content2;"
+			+ "__txt_nickname2>__go_content2; __txt_time2>__go_content2; __txt_content2>__go_content2; __btn_del2>__go_content2",
+		// one missing item and where it is made (mode 1), or the missing items for diamonds (mode 2)
+		[typeof(Unenough)] = "__go_mode1; __go_mode2; __img_m1_icon>__go_mode1; __txt_m1_name>__go_mode1; __txt_m1_tips>__go_mode1; __txt_m1_nums>__go_mode1;"
+			+ "__go_items[4]>__go_mode2{ItemIcon=Image; ItemName=Text}; __txt_m2_price>__go_mode2; __btn_submit>__go_mode2",
 		[typeof(StorageExtend)] = "__go_items[5]=Button{Icon=Image; Num=Text; Full; Price{PriceVal=Text}}",
 	};
 
@@ -85,10 +102,10 @@ public static class Scenes
 	{
 		[typeof(UIStatus)] = () => $"__spr_vip[{VipVo.list.Keys.DefaultIfEmpty(0).Max() + 1}]; __spr_gender[2]; __spr_avatar[2]",
 		[typeof(Shop)] = () => $"__tr_toggle_group=ToggleGroup{{Menu01..{Math.Max(4, StoreVo.list.Values.Select(v => v.lableId).DefaultIfEmpty(0).Max()):00}=Toggle{{Icon=Image}}}};"
-			+ "__go_item=ShopItem; __img_cloud[2]",
+			+ "__go_item!=ShopItem; __img_cloud[2]",
 		// the results (cards on __tran_content, __btn_submit closes them) are over __go_mask (Lottery.cs)
-		[typeof(Lottery)] = () => $"__go_item=LotteryItem; __go_label[{LotlabelVo.list.Count}]=Button{{txt=Text}}; __go_rewitem!=Image{{Num=Text; Name=Text}};"
-			+ "__btn_submit1; __btn_submit2; __go_mask!; __tran_content; __btn_submit",
+		[typeof(Lottery)] = () => $"__go_item!=LotteryItem; __go_label[{LotlabelVo.list.Count}]=Button{{txt=Text}}; __go_rewitem!=Image{{Num=Text; Name=Text}};"
+			+ "__btn_submit1; __btn_submit2; __go_mask!; __tran_content; __btn_submit!",
 		[typeof(Bubble)] = () => $"__go_content[{Math.Max(CropVo.list.Count, 2)}]",
 	};
 
@@ -97,7 +114,27 @@ public static class Scenes
 	{
 		[typeof(Enter)] = c => ((Enter)c).__ske_movie.AnimationName = "movie",
 		[typeof(Factory)] = c => { ((Factory)c).__go_list.transform.localPosition = new Vector3(0, 500, 0); ((Factory)c).__go_rank.transform.localPosition = new Vector3(0, -300, 0); },
+		// the shop's cards (120 wide) from the screen's left edge, all within the view (Shop.Update hides the others)
+		[typeof(Shop)] = c =>
+		{
+			var s = (Shop)c;
+			((RectTransform)s.__go_scroll.transform).sizeDelta = new Vector2(1280, 400);
+			((RectTransform)s.__go_item.transform).sizeDelta = new Vector2(120, 300);
+			s.__go_content.transform.localPosition = new Vector3(-580, 0, 0);
+		},
+		// a locked listing slot's mask covers that slot only (the start takes a __go_mask for one over the screen)
+		[typeof(MarketMyItem)] = c => ((MarketMyItem)c).__go_mask.name = "__go_lock",
+		// the storage's three columns on screen when it is open (at x 480)
+		[typeof(Storage)] = c => ((Storage)c).__go_content.transform.localPosition = new Vector3(-250, 0, 0),
 		[typeof(Worker)] = c => Spine(((Worker)c).__go_spine),
+		// scroll views that show their rows within this size (rows are 100 high and wide)
+		[typeof(dialog.Friend)] = c => View(((dialog.Friend)c).__go_scroll),
+		[typeof(dialog.Boat)] = c => View(((dialog.Boat)c).__go_scroll),
+		[typeof(GuestBook)] = c => View(((GuestBook)c).__go_scroll),
+		[typeof(EMail)] = c => View(((EMail)c).__go_scroll),
+		[typeof(Task)] = c => View(((Task)c).__go_scroll),
+		[typeof(Lottery)] = c => View(((Lottery)c).__go_scroll),
+		[typeof(dialog.Role)] = c => View(((dialog.Role)c).__go_scroll),
 		[typeof(Order)] = c => Spine(((Order)c).__go_spine),
 		// __go_content[n] holds n+1 BubbleItem buttons (Bubble.cs).
 		[typeof(Bubble)] = c =>
@@ -107,8 +144,13 @@ public static class Scenes
 				for (int k = 1; k <= i + 1; k++) Apply(Child(b.__go_content[i].transform, "Item" + k), new Node { Kids = Parse("Icon=Image; Num=Text"), Types = { typeof(Button), typeof(BubbleItem) } });
 		},
 	};
-	static void Spine(GameObject g) =>
-		g.GetComponent<SkeletonAnimation>().skeletonDataAsset = Resources.Load<SkeletonDataAsset>("Builds/ProductionAnimation/longmao_SkeletonData");
+	static void View(GameObject g) => ((RectTransform)g.transform).sizeDelta = new Vector2(1000, 600);
+	static void Spine(GameObject g)
+	{
+		var s = g.GetComponent<SkeletonAnimation>();
+		s.skeletonDataAsset = Resources.Load<SkeletonDataAsset>("Builds/ProductionAnimation/longmao_SkeletonData");
+		s.loop = true;
+	}
 
 	// The prefabs that Build loads by the names in the data tables (the others are blank: the shop, the boats).
 	static void Prefabs()
@@ -247,13 +289,20 @@ public static class Scenes
 		if (n.Off) g.SetActive(false);
 	}
 
-	// An object by its path from a root, active or not (the first root of that name that has it).
+	// An object by its path from a root, active or not (the first root of that name that has it); "name#n" is the
+	// n-th child of that name (list rows cloned from one template share their name).
 	public static GameObject Find(string path)
 	{
-		var parts = path.Trim('/').Split('/', 2);
+		var parts = path.Trim('/').Split('/');
 		foreach (var r in EngineHost.Roots().Where(r => r.name == parts[0]))
 		{
-			var t = parts.Length == 1 ? r.transform : r.transform.Find(parts[1]);
+			var t = r.transform;
+			foreach (var part in parts.Skip(1))
+			{
+				var m = Regex.Match(part, @"^(.*)#(\d+)$");
+				var kids = Enumerable.Range(0, t.childCount).Select(t.GetChild).Where(k => k.name == (m.Success ? m.Groups[1].Value : part));
+				if ((t = kids.Skip(m.Success ? int.Parse(m.Groups[2].Value) - 1 : 0).FirstOrDefault()) == null) break;
+			}
 			if (t != null) return t.gameObject;
 		}
 		return null;

@@ -85,7 +85,20 @@ public class Loading : MonoBehaviour {
 		
 		string orderTmp = Util.load(Util.DATA_PATH + "/order.dy");
 		init_order (JsonMapper.ToObject(orderTmp));
-		StartCoroutine (show());
+		// friends, boats and berths are kept by the server only
+		Recv.send(1000, "{\"uid\":"+ Const.Session.viewId +"}", (string[] res)=>{
+			for (int i=0; i<res.Length; i++) {
+				Parse parse = Json.parse (res [i]);
+				if (parse.op.Contains("7001")) {
+					init_friend (parse.msg);
+				} else if (parse.op.Contains("9001")) {
+					init_boat (parse.msg);
+				} else if (parse.op.Contains("9003")) {
+					init_berth (parse.msg);
+				}
+			}
+			StartCoroutine (show());
+		});
 	}
 	// loading data from net.
 	void ServerLoadData() {

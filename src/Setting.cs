@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Settings dialog; only logout does anything here, and the music, sound and bind handlers are
-/// empty.
+/// Settings dialog; the sound button turns the game's sounds off and on, logout logs out, and the
+/// music and bind handlers are empty.
 /// </summary>
 public class Setting : UIDialogBase
 {
@@ -33,7 +33,7 @@ public class Setting : UIDialogBase
         }
         else if (args.Equals("sound"))
         {
-
+            Sound.isPause = !Sound.isPause;
         }
         else if (args.Equals("logout"))
         {

@@ -295,7 +295,7 @@ public class UIBoat : MonoBehaviour {
 		Recv.send(Proto.N9006, Json.encode(new Dictionary<string, string>() { { "toId", toId.ToString()}, { "posId" , this.pos}, {"boatId", boatId.ToString()}}), callbackExpel);
 	}
 	/// <summary>
-	/// Only reloads the boat list; nothing is redrawn here.
+	/// Reloads the boat list and redraws the boat dialog once it has been opened.
 	/// </summary>
 	public void addBoat(int boatSid){
 		Recv.send(Proto.N9010, "{\"boatSid\":\""+ boatSid +"\"}", delegate(string[] res) {
@@ -312,6 +312,9 @@ public class UIBoat : MonoBehaviour {
 					UserData.instance.BOAT_TOTAL = int.Parse(entity["total"].ToString());
 					UserData.instance.BOAT_EXTEND = int.Parse(entity["extend"].ToString());
 					UserData.instance.BOAT_COUNT = int.Parse(entity["count"].ToString());
+					if(dialog.Boat.instance != null){
+						dialog.Boat.instance.display();
+					}
 					break;
 				}
 			}

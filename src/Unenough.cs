@@ -69,8 +69,7 @@ public class Unenough : UIDialogBase
 			foreach (int k in ids.Keys) {
 				__go_items[index].SetActive(true);
 				entity.ItemVo __item = Conf.item (k);
-				// Price adds each item's diamond cost once, regardless of the required count.
-				price += __item.diamond;
+				price += __item.diamond * ids[k];
 
 				Image __icon = __go_items[index].transform.FindChild("ItemIcon").GetComponent<Image>();
 				Atlas.setName(__icon, __item.icon,70);

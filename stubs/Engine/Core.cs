@@ -166,10 +166,12 @@ namespace UnityEngine {
 		internal bool done;
 	}
 
+	// A scene loaded in the background: progress climbs to 0.9 while it reads, then it comes in (1, isDone).
 	public class AsyncOperation : YieldInstruction {
 		internal bool ready;
+		internal float read;
 		public bool isDone => ready;
-		public float progress => ready ? 1 : 0;
+		public float progress => ready ? 1 : read;
 	}
 
 	// Positions ignore rotation: a point maps through each parent by scale, then translation.

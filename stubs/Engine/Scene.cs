@@ -42,7 +42,7 @@ namespace UnityEngine {
 		internal static readonly List<Object> destroys = new();
 		static readonly Dictionary<(string, Type), Object> assets = new();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new();
-		static string pendingLevel;
+		static string pendingLevel, asyncLevel;
 		static AsyncOperation pendingOp;
 		internal sealed class Timer { public MonoBehaviour owner; public string method; public double at; }
 
@@ -220,6 +220,8 @@ namespace UnityEngine {
 		internal static void Frame() {
 			inFrame = true;
 			try { Step(); } finally { inFrame = false; }
+			// a background load climbs 0.3 a frame to 0.9, then comes in at the end of the frame after
+			if (pendingOp != null && pendingLevel == null) { if (pendingOp.read >= 0.9f) pendingLevel = asyncLevel; else pendingOp.read = Math.Min(0.9f, pendingOp.read + 0.3f); }
 			if (pendingLevel != null) { var n = pendingLevel; pendingLevel = null; Load(n); }
 			Input.Tick();
 		}
@@ -250,7 +252,7 @@ namespace UnityEngine {
 			}
 		}
 
-		internal static void LoadLevel(string name, AsyncOperation op) { pendingLevel = name; pendingOp = op; }
+		internal static void LoadLevel(string name, AsyncOperation op) { if (op == null) pendingLevel = name; else asyncLevel = name; pendingOp = op; }
 		internal static void Load(string name) {
 			int level = EngineHost.scenes.FindIndex(s => s.name == name);
 			if (level < 0) { Debug.LogError("Level '" + name + "' couldn't be loaded because it is not registered."); return; }

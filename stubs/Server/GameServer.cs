@@ -265,7 +265,8 @@ public class World
 
 public class Acct
 {
-    public int id, logins, friendExtend, boatSeq, boatExtend, docks, addGold, addGood;
+    public int id, logins, friendExtend, boatSeq, boatExtend, docks, addGold, addGood, gotGold, gotGood;
+    public long mark;
     public string passport, password, docksDay = "";
     public Dictionary<string, string> sec = new Dictionary<string, string>();   // reply op -> section JSON
     public List<int> friends = new List<int>();

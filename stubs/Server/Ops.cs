@@ -52,8 +52,10 @@ public partial class GameServer
             case "1000":
                 if ((t = User(I(p, "uid"))) == null) return Msg(op, J("code", 0, "tips", "用户不存在"));
                 viewing[uuid] = t.id;
-                if (t == me) { me.addGold = me.addGood = 0; Dirty(me); }
                 JsonData info = Info(t);
+                // The client loads its farm from here or from its own files (then it asks only for friends,
+                // boats and berths): the credits in this reply are its own once it saves this lastTime back.
+                if (t == me) { info["lastTime"] = me.mark = Math.Max(now, me.mark + 1); me.gotGold = me.addGold; me.gotGood = me.addGood; Dirty(me); }
                 info["isGood"] = t.likedBy.TryGetValue(uuid.ToString(), out string day) && day == Today ? 1 : 0;
                 return string.Join("\0", Msg("2001", info), Msg("2008", JsonMapper.ToObject(t.sec["2008"])),
                     Msg("3001", JsonMapper.ToObject(t.sec["3001"])), Msg("6001", JsonMapper.ToObject(t.sec["6001"])),
@@ -72,6 +74,7 @@ public partial class GameServer
                 JsonData sec = JsonMapper.ToObject(Encoding.UTF8.GetString(Convert.FromBase64String(js)));
                 if (key == "2001")
                 {
+                    if (Int(sec["lastTime"]) == me.mark) { me.addGold -= me.gotGold; me.addGood -= me.gotGood; me.gotGold = me.gotGood = 0; }
                     sec["gold"] = Int(sec["gold"]) + me.addGold;
                     sec["good"] = Int(sec["good"]) + me.addGood;
                 }

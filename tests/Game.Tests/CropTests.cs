@@ -1,0 +1,99 @@
+using Xunit;
+
+// Plots, speed-up, trees and pens (J12-J15), played on the map of a new account: plots at (18..22,6..8).
+public class CropTests
+{
+	static string Show(string path) => Game.Do("show " + path);
+	static BuildDataVo At(int x, int y) => UserData.instance.BUILD[UserData.instance.TouchBuild(x, y)];
+	static BuildDataVo Add(UserData u, string s)
+	{
+		var vo = new BuildDataVo((++u.buildCount).ToString(), s.Replace("T", Util.dt2time().ToString()));
+		u.BUILD[vo.id.ToString()] = vo;
+		return vo;
+	}
+
+	[Fact]
+	public void PlotsArePlantedGrowAndAreHarvested()
+	{
+		Game.Farm();
+		Game.Do("tapcell 18 6");
+		Assert.Contains("Item1  [button]\n    Icon\n    Num  \"6\"", Show("Canvas/Bubble/__go_content0"));
+		Game.Do("click Canvas/Bubble/__go_content0/Item1", "tapcell 20 6", "dragcell Canvas/Bubble/__go_content0/Item1 22 6");
+		Assert.Contains("shape xiaomai_2", Show("Build/plant_nongtian-x22y6"));
+		Assert.Equal(3, UserData.instance.itemNum(1001));
+		Game.Do("wait 18");
+		Assert.Contains("shape xiaomai_3", Show("Build/plant_nongtian-x18y6"));
+		Game.Do("wait 14");
+		var ripe = Show("Build");
+		Assert.Equal(3, ripe.Split("shape xiaomai_4").Length - 1);
+		Assert.Equal(3, ripe.Split("\n    tx").Length - 1);
+		Game.Do("tapcell 18 6", "swipecell 20 6 22 6 0.1");
+		Assert.DoesNotContain("plant", Show("Build/plant_nongtian-x20y6").Replace("plant_", ""));
+		Assert.Equal(9, UserData.instance.itemNum(1001));
+		Assert.Contains("__txt_exp_next  \"3\"", Show("Canvas/UIMain/__rect_left_up"));
+		Game.Do("click Canvas/UIMain/__rect_storage/__btn_storage");
+		Assert.Contains("__txt_num  \"9\"", Show("Canvas/UIMain/__rect_storage/__go_content"));
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void SpeedUpPaysDiamondsForOneOrAll()
+	{
+		Game.Farm(u => { Add(u, "2001|3|T|22|11|1|T|0|[]|T"); Add(u, "3001|1|T|18|11|1|T|0|[]|T"); u.ITEM[1019] = 2; u.diamond = 3; });
+		UserData.instance.buyPet(301, 0, 3);
+		UserData.instance.buyPet(301, 0, 3);
+		Game.Do("tapcell 18 6", "click Canvas/Bubble/__go_content0/Item1", "tapcell 20 6", "click Canvas/Bubble/__go_content0/Item1",
+			"tapcell 19 12", "click Canvas/Bubble/__go_content0/Item1", "tapcell 19 12", "click Canvas/Bubble/__go_content0/Item1");
+		Game.Do("tapcell 18 6");
+		Assert.Contains("__txt_cdtime  \"00:", Show("Canvas/UIDialog/__go_speed_up"));
+		Game.Do("click Canvas/UIDialog/__go_speed_up/__btn_submit");
+		Assert.Contains("__txt_submit1  \"1\"", Show("Canvas/UIDialog/__go_speed_up_confirm"));
+		Game.Do("click Canvas/UIDialog/__go_speed_up_confirm/__btn_submit1");
+		Assert.Equal((4, 3), (At(18, 6).status, At(20, 6).status));
+		foreach (var cell in new[] { "22 11", "19 12" })
+			Game.Do("tapcell " + cell, "click Canvas/UIDialog/__go_speed_up/__btn_submit", "click Canvas/UIDialog/__go_speed_up_confirm/__btn_submit2");
+		Assert.Contains("Guoshi", Show("Build/pingguoshu(Clone)"));
+		Assert.Contains("Item2", Show("Build/jishe(Clone)/PutItemEff"));
+		Assert.Contains("__txt_diamond  \"0\"", Show("Canvas/UIMain/__rect_left_up"));
+		Game.Do("tapcell 20 6", "click Canvas/UIDialog/__go_speed_up/__btn_submit", "click Canvas/UIDialog/__go_speed_up_confirm/__btn_submit1");
+		Assert.Contains("\"钻石不足\"", Show("Canvas/UIDialog"));
+		Assert.Contains("__go_speed_up_confirm", Show("Canvas/UIDialog"));
+		Assert.Equal((3, 0), (At(20, 6).status, UserData.instance.diamond));
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void TreeRipensOnTheClockAndIsCollected()
+	{
+		Game.Farm(u => Add(u, "2001|3|" + (Util.dt2time() - 117) + "|22|11|1|T|0|[]|T"));
+		Assert.DoesNotContain("Guoshi", Show("Build/pingguoshu(Clone)"));
+		Game.Do("wait 8");
+		Assert.Contains("Guoshi\n  tx", Show("Build/pingguoshu(Clone)"));
+		Game.Do("tapcell 22 11");
+		Assert.Equal("pingguoshu(Clone)  cell 22,11\n", Show("Build/pingguoshu(Clone)"));
+		Assert.Equal((1, 3, 3), (UserData.instance.itemNum(1014), UserData.instance.exp, At(22, 11).status));
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void PenPetsAreBoughtFedAndGiveProduce()
+	{
+		Game.Farm(u => { u.level = 3; Add(u, "3001|1|T|18|11|1|T|0|[]|T"); u.ITEM[1019] = 3; });
+		Game.Do("tapcell 19 12");
+		Assert.Contains("\"需要购买\"", Show("Canvas/UIDialog"));
+		for (int i = 0; i < 2; i++)
+			Game.Do("click Canvas/UIMain/__btn_shop", "click Canvas/UIDialog/__go_shop/__tr_toggle_group/Menu03",
+				"click Canvas/UIDialog/__go_shop/__go_content/3002", "click Canvas/UIDialog/__go_buy_confirm/__btn_submit");
+		Assert.Equal(2, Show("Build/jishe(Clone)").Split("anim:jixiuxi").Length - 1);
+		Assert.Contains("__txt_gold  \"800\"", Show("Canvas/UIMain/__rect_left_up"));
+		Game.Do("tapcell 19 12", "dragcell Canvas/Bubble/__go_content0/Item1 19 12");
+		Assert.Equal(1, Show("Build/jishe(Clone)").Split("anim:jixiuxi").Length - 1);
+		Game.Do("tapcell 19 12", "click Canvas/Bubble/__go_content0/Item1");
+		Assert.Equal((0, 1), (Show("Build/jishe(Clone)").Split("anim:jixiuxi").Length - 1, UserData.instance.itemNum(1019)));
+		Game.Do("wait 60");
+		Assert.Contains("Item2", Show("Build/jishe(Clone)/PutItemEff"));
+		Game.Do("tapcell 19 12", "tapcell 19 12");
+		Assert.Equal((2, 6), (UserData.instance.itemNum(1009), UserData.instance.exp));
+		Game.NoErrors();
+	}
+}
