@@ -353,6 +353,9 @@ public static class Play
 			}
 		if (builds.TryGetValue(g, out var b)) o.Append("  cell ").Append(b.x).Append(',').Append(b.y);
 		if (g.GetComponent<CoalGhost>() is CoalGhost cg) o.Append("  cell ").Append(cg.position.x).Append(',').Append(cg.position.y);
+		// the guide's world arrow stands on a building (Guide.setPos): the nearest one
+		if (t.parent?.GetComponent<Guide>() is Guide gd && g == gd.__st_arrow && builds.Keys.OrderBy(k => (k.transform.position - t.position).magnitude).FirstOrDefault() is GameObject on)
+			o.Append("  on ").Append(on.name);
 		// the atlas sprites are not here (Resources.LoadAll is empty): a plot's crop shows as its shape's name
 		if (b != null && b.typeId == 1 && b.args1 > 0) o.Append("  shape ").Append(b.shape);
 		var p = t.position;

@@ -46,7 +46,8 @@ public static class Scenes
 			+ "__go_rankItem*>__go_rank!{Icon!=Image}; __btn_addRank>__go_rank{PriceVal=Text}; __btn_speed>__go_rank; __go_cdtime>__go_rank;"
 			+ "__txt_cdtime>__go_cdtime; __txt_name>__go_detail; __txt_time>__go_detail; __btn_dowork>__go_detail;"
 			+ "__go_detailItem*>__go_detail{Icon=Image; Num=Text}",
-		[typeof(Guide)] = "__go_mask; __go_npc; __go_txt=Button; __txt_txt>__go_txt; __go_camera@Build/__go_camera",
+		// the pointer (__ui_guide) carries the arrow and the hand: FactoryDoWork hides it with them
+		[typeof(Guide)] = "__go_mask; __go_npc; __go_txt=Button; __txt_txt>__go_txt; __ui_guide; __ui_arrow>__ui_guide; __ui_hand>__ui_guide; __go_camera@Build/__go_camera",
 		[typeof(Build)] = "__go_camera=Camera,UICamera; __go_adorn!=SpriteRenderer; __go_pet!=SkeletonAnimation; __tx_light_star!;"
 			+ "__ui_move_bar!",
 		[typeof(UIMoveBar)] = "__go_adorn!=SpriteRenderer",
