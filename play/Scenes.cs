@@ -63,7 +63,7 @@ public static class Scenes
 		[typeof(dialog.Pay)] = "__go_item=PayItem; __go_explain=PayExItem",
 		[typeof(PayExItem)] = "__go_rows[8]{Price1=Text}",
 		[typeof(Task)] = "__go_item!=TaskItem",
-		[typeof(ShopItem)] = "__go_unlock{UnlockVal=Text}",
+		[typeof(ShopItem)] = "__go_unlock{UnlockVal=Text}; __go_exists!",
 		// browsing others' goods on __go_list (tab 1), posting own goods and the own listings on __go_sell (tab 2)
 		[typeof(Market)] = "__tr_toggle_group=ToggleGroup{Menu01..02=Toggle{Icon=Image}}; __go_list; __go_sell!; __btn_menu[4]>__go_list; __btn_search>__go_list;"
 			+ "__txt_keyword>__go_list; __go_list_scroll>__go_list; __go_list_content>__go_list; __go_list_item!>__go_list=MarketListItem; __go_tips>__go_list;"
@@ -80,7 +80,10 @@ public static class Scenes
 			+ "__go_basket>__go_main; __txt_gold>__go_main; __txt_exp>__go_main; __btn_openList>__go_main; __go_money>__go_main;"
 			+ "__go_gold>__go_main; __go_money_val>__go_money; __go_gold_val>__go_gold",
 		[typeof(MasterStoreList)] = "__go_item=MasterStoreItem",
-		[typeof(MasterStoreItem)] = "__go_item[3]{icon=Image; num=Text; complete=Image}; __go_star[5]",
+		// an order on its way (the countdown) or come (its items, stars, reward, hand in and reject)
+		[typeof(MasterStoreItem)] = "__go_detial; __go_wait; __go_item[3]>__go_detial{icon=Image; num=Text; complete=Image}; __go_star[5]>__go_detial;"
+			+ "__txt_gold>__go_detial; __txt_exp>__go_detial; __btn_submit>__go_detial; __btn_cancel>__go_detial; __btn_refresh>__go_wait;"
+			+ "__txt_cdtime>__go_wait; __img_slider>__go_wait",
 		[typeof(Reward)] = "__go_item[4]{icon=Image; num=Text; name=Text}",
 		[typeof(LevelUp)] = "__go_item[5]{icon=Image; name=Text}",
 		// the list, or one mail (EMail.detial)

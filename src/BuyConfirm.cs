@@ -193,6 +193,8 @@ public class BuyConfirm : UIDialogBase
         price = _price;
         total = _total;
         priceType = 3;//跳蚤市场默认用金子购买
+        __go_item.SetActive(true);
+        __go_role.SetActive(false);
         __lbl_nickname.SetActive(true);
         __txt_nickname.text = nickname;
         entity.ItemVo vo = Conf.item(itemId);

@@ -135,7 +135,7 @@ public class Role : MonoBehaviour
 	
 	/// <summary>
 	/// Job step: same search toward a fixed target with no iteration cap; _callback runs only if
-	/// the goal was reached and the path is not empty.
+	/// the goal was reached, at once when the worker already stands on it.
 	/// </summary>
 	private IEnumerator findYield(Vector2 target) {
 		yield return null;
@@ -213,6 +213,7 @@ public class Role : MonoBehaviour
 			}
 			if(path.Length <= 0){
 				Debug.Log("path.Length <= 0");
+				_callback();
 			}else{
 				// 0.4 seconds per cell, three times faster than wandering.
 				doMove(path, path.Length * 0.4f, delegate {
