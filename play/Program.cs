@@ -67,8 +67,6 @@ public static class Play
 		EngineHost.Reset();
 		Const.Session.userId = Const.Session.viewId = Const.Session.level = -1;
 		UserData.instance = null;
-		// Sound keeps the clips it loaded, which Reset has destroyed; a new start begins with sound on.
-		((System.Collections.IDictionary)typeof(Sound).GetField("audio", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		Sound.isPause = false;
 		Quit = false;
 		pressed = null;
@@ -307,14 +305,13 @@ public static class Play
 		Settle();
 	}
 	// Cell (cx,cy) as Build reads it (mx,my from Util.getMouse, the BUILD x,y): the middle of the cell from
-	// Util.GridPoint, with its arguments the other way round when getMouse reads them back swapped.
+	// Util.GridPoint.
 	static Vector3? Cell(StringBuilder o, int cx, int cy)
 	{
 		var build = Build.instance;
 		var cam = UICamera.currentCamera;
 		if (build == null || cam == null) { o.AppendLine("error: no map here (Build)"); return null; }
 		var local = Util.GridPoint(cx + 0.5f, cy + 0.5f, 1f, 1f);
-		if (Util.getMouse(local.x + 78f, local.y + 780f) != new Vector2(cx, cy)) local = Util.GridPoint(cy + 0.5f, cx + 0.5f, 1f, 1f);
 		var s = cam.WorldToScreenPoint(build.__go_map.transform.TransformPoint(new Vector3(local.x, local.y, 0)));
 		return new Vector3(s.x, s.y, 0);
 	}

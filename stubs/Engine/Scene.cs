@@ -283,8 +283,7 @@ namespace UnityEngine {
 
 		internal static void Reset() {
 			foreach (var r in roots.ToArray()) Kill(r);
-			foreach (var a in assets.Values) if (a is GameObject g) foreach (var t in g.GetComponentsInChildren<Transform>(true)) { t.go.dead = true; foreach (var c in t.go.comps) c.dead = true; } else a.dead = true;
-			roots.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); deferred.Clear(); destroys.Clear(); assets.Clear();
+			roots.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); deferred.Clear(); destroys.Clear();
 			pendingLevel = null; pendingOp = null;
 			assetDepth = deferDepth = 0;
 			Time.now = 0; Time.frameCount = 0;

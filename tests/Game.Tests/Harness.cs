@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Game.FreshServer]
 
 // Runs the jobs as the start joins the game: the server stand-in in-process on a free loopback
 // port, the scenes from play's scene table, and the start's typed commands.
@@ -29,7 +31,18 @@ public static class Game
 		return dir;
 	}
 
-	// A fresh start on its own data folder (or the given one), against the one server of the run.
+	// Each test has a server stand-in of its own: the quick login's passports (the minute and two
+	// random numbers) of the many tests run in one minute would clash on one server.
+	public sealed class FreshServer : Xunit.Sdk.BeforeAfterTestAttribute
+	{
+		public override void After(MethodInfo test)
+		{
+			server?.Stop();
+			server = null;
+		}
+	}
+
+	// A fresh start on its own data folder (or the given one), against the test's server.
 	public static string Start(string dataDir = null, string platform = null, string account = null)
 	{
 		if (server == null)
