@@ -5,12 +5,6 @@ public class CropTests
 {
 	static string Show(string path) => Game.Do("show " + path);
 	static BuildDataVo At(int x, int y) => UserData.instance.BUILD[UserData.instance.TouchBuild(x, y)];
-	static BuildDataVo Add(UserData u, string s)
-	{
-		var vo = new BuildDataVo((++u.buildCount).ToString(), s.Replace("T", Util.dt2time().ToString()));
-		u.BUILD[vo.id.ToString()] = vo;
-		return vo;
-	}
 
 	[Fact]
 	public void PlotsArePlantedGrowAndAreHarvested()
@@ -39,7 +33,7 @@ public class CropTests
 	[Fact]
 	public void SpeedUpPaysDiamondsForOneOrAll()
 	{
-		Game.Farm(u => { Add(u, "2001|3|T|22|11|1|T|0|[]|T"); Add(u, "3001|1|T|18|11|1|T|0|[]|T"); u.ITEM[1019] = 2; u.diamond = 3; });
+		Game.Farm(u => { Game.Build(u, "2001|3|T|22|11|1|T|0|[]|T"); Game.Build(u, "3001|1|T|18|11|1|T|0|[]|T"); u.ITEM[1019] = 2; u.diamond = 3; });
 		UserData.instance.buyPet(301, 0, 3);
 		UserData.instance.buyPet(301, 0, 3);
 		Game.Do("tapcell 18 6", "click Canvas/Bubble/__go_content0/Item1", "tapcell 20 6", "click Canvas/Bubble/__go_content0/Item1",
@@ -65,7 +59,7 @@ public class CropTests
 	[Fact]
 	public void TreeRipensOnTheClockAndIsCollected()
 	{
-		Game.Farm(u => Add(u, "2001|3|" + (Util.dt2time() - 117) + "|22|11|1|T|0|[]|T"));
+		Game.Farm(u => Game.Build(u, "2001|3|" + (Util.dt2time() - 117) + "|22|11|1|T|0|[]|T"));
 		Assert.DoesNotContain("Guoshi", Show("Build/pingguoshu(Clone)"));
 		Game.Do("wait 8");
 		Assert.Contains("Guoshi\n  tx", Show("Build/pingguoshu(Clone)"));
@@ -78,7 +72,7 @@ public class CropTests
 	[Fact]
 	public void PenPetsAreBoughtFedAndGiveProduce()
 	{
-		Game.Farm(u => { u.level = 3; Add(u, "3001|1|T|18|11|1|T|0|[]|T"); u.ITEM[1019] = 3; });
+		Game.Farm(u => { u.level = 3; Game.Build(u, "3001|1|T|18|11|1|T|0|[]|T"); u.ITEM[1019] = 3; });
 		Game.Do("tapcell 19 12");
 		Assert.Contains("\"需要购买\"", Show("Canvas/UIDialog"));
 		for (int i = 0; i < 2; i++)

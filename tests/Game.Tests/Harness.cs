@@ -80,6 +80,15 @@ public static class Game
 		Do("wait 3");
 	}
 
+	// A building of the player's, "staticId|status|etime|x|y|angle|ctime|args1|json|htime" as the game
+	// stores it ("T" = now), under the next building id.
+	public static BuildDataVo Build(UserData u, string s)
+	{
+		var vo = new BuildDataVo((++u.buildCount).ToString(), s.Replace("T", Util.dt2time().ToString()));
+		u.BUILD[vo.id.ToString()] = vo;
+		return vo;
+	}
+
 	// Typed commands, one a line; returns what they printed.
 	public static string Do(params string[] lines)
 	{

@@ -132,8 +132,7 @@ public class ProgressTests
 		Game.Farm(u =>
 		{
 			u.ROLE[101] = JsonMapper.ToObject("{\"status\":0,\"view\":1,\"etime\":0,\"atime\":0}");
-			u.BUILD["8"] = new BuildDataVo("8", "4001|1|0|28|10|1|0|3|{\"learn\":[],\"work\":[],\"complete\":[],\"helper\":[]}|0");
-			u.buildCount = 8;
+			Game.Build(u, "4001|1|0|28|10|1|0|3|{\"learn\":[],\"work\":[],\"complete\":[],\"helper\":[]}|0");
 		});
 		const string R = D + "__go_role/__go_content/";
 		Game.Do("click Canvas/UIMain/__btn_role");

@@ -9,7 +9,7 @@ public class TradeTests
 	static string Show(string path) => Game.Do("show " + path);
 	static string Tip => Show(D + "__go_txt_tips");
 	static void Add(UserData u, int id, int x, int y, string data = "3|{\"learn\":[],\"work\":[],\"complete\":[],\"helper\":[]}") =>
-		u.BUILD[(++u.buildCount).ToString()] = new BuildDataVo(u.buildCount.ToString(), id + "|1|0|" + x + "|" + y + "|1|0|" + data + "|0");
+		Game.Build(u, id + "|1|0|" + x + "|" + y + "|1|0|" + data + "|0");
 
 	[Fact]
 	public void FactoryQueuesProductsAWorkerMakesThem()
