@@ -31,7 +31,7 @@ namespace UnityEngine.UI {
 	}
 
 	// isOn fires onValueChanged when it changes; turning a toggle on turns the other toggles of its group off,
-	// and a toggle of a group without allowSwitchOff cannot be turned off by itself. A click flips isOn.
+	// and a toggle of a group cannot be turned off by itself. A click flips isOn.
 	public class Toggle : Selectable, IPointerClickHandler {
 		public class ToggleEvent : UnityEvent<bool> { }
 		[field: NonSerialized] public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
@@ -39,7 +39,7 @@ namespace UnityEngine.UI {
 		bool on;
 		public bool isOn { get => on; set => Set(value, false); }
 		void Set(bool value, bool byGroup) {
-			if (on == value || !value && !byGroup && group && !group.allowSwitchOff && group.isActiveAndEnabled) return;
+			if (on == value || !value && !byGroup && group && group.isActiveAndEnabled) return;
 			on = value;
 			onValueChanged.Invoke(on);
 			if (on && group) foreach (var t in group.Toggles()) if (t != this) t.Set(false, true);
@@ -48,7 +48,6 @@ namespace UnityEngine.UI {
 	}
 
 	public class ToggleGroup : MonoBehaviour {
-		public bool allowSwitchOff { get; set; }
 		internal Toggle[] Toggles() => World.FindAll(typeof(Toggle)).Cast<Toggle>().Where(t => t.group == this).ToArray();
 	}
 
