@@ -25,6 +25,7 @@ public class Recv
     // 保存数据
     public static void time_save()
     {
+        if (Const.Session.userId != Const.Session.viewId) return;
         Recv.send(1013, Recv.content("USER_DATA_MODE_INFO"), null);
         Recv.send(1013, Recv.content("USER_DATA_MODE_ORDER"), null);
         Recv.send(1013, Recv.content("USER_DATA_MODE_ITEM"), null);

@@ -45,6 +45,7 @@ public class UIFriendItem : MonoBehaviour, IPointerClickHandler
 
 	public void OnPointerClick(PointerEventData data) {
         // userId must be numeric; it is null until setData runs.
+        Recv.time_save();
         Util.Go (int.Parse (userId));
 	}
 

@@ -19,7 +19,6 @@ public partial class GameServer
     string res, data;
     World w;
     readonly Dictionary<int, Acct> users = new Dictionary<int, Acct>();
-    readonly Dictionary<int, int> viewing = new Dictionary<int, int>();   // user id -> the farm its client has loaded (op 1000)
     readonly HashSet<Acct> dirty = new HashSet<Acct>();
     bool changed;   // w needs writing
     JsonData mails, gifts;

@@ -51,7 +51,6 @@ public partial class GameServer
         {
             case "1000":
                 if ((t = User(I(p, "uid"))) == null) return Msg(op, J("code", 0, "tips", "用户不存在"));
-                viewing[uuid] = t.id;
                 JsonData info = Info(t);
                 // The client loads its farm from here or from its own files (then it asks only for friends,
                 // boats and berths): the credits in this reply are its own once it saves this lastTime back.
@@ -62,15 +61,12 @@ public partial class GameServer
                     Msg("6003", JsonMapper.ToObject(t.sec["6003"])), Msg("7001", Friends(t, false)),
                     Msg("8001", JsonMapper.ToObject(t.sec["8001"])), Msg("9001", Boats(t)), Msg("9003", Berths(t)));
             case "1003":
-                viewing.Remove(uuid);
                 return Msg(op, "succeed");
             case "1013":
             {
                 string id = S(p, "id"), js = S(p, "js");
                 string ke = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(uuid + "." + js + "." + id + "." + S(p, "ts"))));
                 if (!Modes.TryGetValue(id, out string key) || !ke.Equals(S(p, "ke"), StringComparison.OrdinalIgnoreCase)) return Msg(op, "fail");
-                // While the client shows a friend's farm, its timed saves carry the friend's data.
-                if (viewing.TryGetValue(uuid, out int v) && v != uuid) return Msg(op, "fail");
                 JsonData sec = JsonMapper.ToObject(Encoding.UTF8.GetString(Convert.FromBase64String(js)));
                 if (key == "2001")
                 {

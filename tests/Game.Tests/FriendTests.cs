@@ -77,8 +77,12 @@ public class FriendTests
 		Game.Do("wait 11", "click " + Main + "__go_right_up_friend/__btn_goback", "wait 2");   // a timed save ran on the friend's farm
 		Assert.Equal(hud, Game.Do("show " + Main + "__rect_left_up"));
 		Assert.Equal(farm, UserData.instance.save("USER_DATA_MODE_BUILD"));
+		u = UserData.instance;
+		u.gold += 500;   // earned since the last save: the strip's visit saves it first
 		Game.Do("click " + Main + "__go_friend/__go_content/" + bId, "wait 2");   // from the strip: liked already today
 		Assert.Contains("__txt_good  \"1\"\n  __img_gooded", Game.Do("show " + Main + "__go_right_down_friend"));
+		Game.Do("wait 11", "click " + Main + "__go_right_up_friend/__btn_goback", "wait 2");
+		Assert.Equal(u.gold, UserData.instance.gold);
 		Game.Login(b);   // the friend's farm, from its own files, saves and keeps the like
 		Game.Do("wait 11");
 		var saved = JsonMapper.ToObject(File.ReadAllText(Path.Combine(Game.ServerData, "user_" + bId + ".json")));
