@@ -117,6 +117,10 @@ public static class Scenes
 	static readonly Dictionary<Type, Action<Component>> hooks = new()
 	{
 		[typeof(Enter)] = c => ((Enter)c).__ske_movie.AnimationName = "movie",
+		// the menu starts collapsed (UIMain.toggle_menu false), which its toggle shows as on
+		[typeof(UIMain)] = c => ((UIMain)c).__btn_menu_toggle.isOn = true,
+		// the UI pointer belongs to the screen, not to the world arrow that Guide.setPos moves
+		[typeof(Guide)] = c => ((Guide)c).__ui_guide.transform.SetParent(GameObject.Find("Canvas").transform, false),
 		[typeof(Factory)] = c => { ((Factory)c).__go_list.transform.localPosition = new Vector3(0, 500, 0); ((Factory)c).__go_rank.transform.localPosition = new Vector3(0, -300, 0); },
 		// the shop's cards (120 wide) from the screen's left edge, all within the view (Shop.Update hides the others)
 		[typeof(Shop)] = c =>

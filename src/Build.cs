@@ -532,6 +532,8 @@ public class Build : MonoBehaviour {
             UIMain.instance.firstPurdah();
             if (UserData.instance.firstLogin == 0&&Const.Session.userId == Const.Session.viewId) {
                 UIDialog.instance.show(UIDialog.SET_NICKNAME);
+            } else {
+                overEnter = true;
             }
         });
     }

@@ -53,6 +53,11 @@ public class Guide : MonoBehaviour
 		// Pressing the helper's text box is the only way dialogue steps advance.
 		Util.o(__go_txt.GetComponent<Button>()).press(evt_next);
 
+		// A dialogue step saved by an earlier start shows its text again.
+		if(UserData.instance.step > 1000 && UserData.instance.step < 1100 && Const.Session.userId == Const.Session.viewId) {
+			showNps();
+		}
+
 		// Other scripts reach the tutorial through this static; it stays null until Start has run.
 		instance = this;
 	}
@@ -1072,6 +1077,8 @@ public class Guide : MonoBehaviour
 		}
 
 		if(UserData.instance.step == 36) {
+			exec = true;
+
 			__st_arrow.SetActive(false);
 
 			__ui_hand.SetActive(true);
