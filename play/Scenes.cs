@@ -24,8 +24,9 @@ public static class Scenes
 	// named field0, field1..); a Sprite field gets a blank sprite named after it.
 	static readonly Dictionary<Type, string> table = new()
 	{
-		// the tip stays on screen while Enter slides away for the Login panel (Login.login calls Enter.tips)
-		[typeof(Enter)] = "__txt_tips>..!=Text",
+		// the tip stays on screen while Enter slides away for the Login panel (Login.login calls Enter.tips); the movie
+		// and its skip button lie under the login panel, a mask over the screen until Login.login hides it
+		[typeof(Enter)] = "__txt_tips>..!=Text; __ske_movie; __btn_skip; __go_login{__go_mask}",
 		[typeof(UIDialog)] = "__go_mask!; __go_friend!=dialog.Friend; __go_boat!=dialog.Boat; __go_role!=dialog.Role;"
 			+ "__go_notice!=dialog.Notice; __go_setting!=Setting; __go_task!=Task; __go_pay!=dialog.Pay; __go_tips!=dialog.Tips;"
 			+ "__go_shop!=Shop; __go_market!=Market; __go_info!=Info; __go_main_store!=MasterStore; __go_reward!=Reward;"
@@ -116,7 +117,8 @@ public static class Scenes
 	// What a spec string cannot say.
 	static readonly Dictionary<Type, Action<Component>> hooks = new()
 	{
-		[typeof(Enter)] = c => ((Enter)c).__ske_movie.AnimationName = "movie",
+		// the intro movie lasts 3 s, time for a typed click on the skip button
+		[typeof(Enter)] = c => { var m = ((Enter)c).__ske_movie; m.duration = 3; m.AnimationName = "movie"; },
 		[typeof(Factory)] = c => { ((Factory)c).__go_list.transform.localPosition = new Vector3(0, 500, 0); ((Factory)c).__go_rank.transform.localPosition = new Vector3(0, -300, 0); },
 		// the shop's cards (120 wide) from the screen's left edge, all within the view (Shop.Update hides the others)
 		[typeof(Shop)] = c =>

@@ -13,7 +13,7 @@ namespace Spine
     public class SkinnedMeshAttachment { }
     public class BoundingBoxAttachment { }
 
-    // The animation playing on track 0. Every animation lasts one second of game time; Complete fires
+    // The animation playing on track 0, lasting the skeleton's `duration` of game time; Complete fires
     // at the end of each loop with the number of loops done (a non-looping animation ends after one).
     public class AnimationState
     {
@@ -26,13 +26,13 @@ namespace Spine
 
         internal void Start(bool loop) { playing = true; this.loop = loop; time = 0; loops = 0; starts++; }
 
-        internal void Update(float dt)
+        internal void Update(float dt, float duration)
         {
             if (!playing) return;
             time += dt;
-            while (playing && time >= 1 - 1e-4f)
+            while (playing && time >= duration - 1e-4f)
             {
-                time -= 1;
+                time -= duration;
                 loops++;
                 if (!loop) playing = false;
                 int s = starts;
@@ -50,11 +50,13 @@ namespace Spine.Unity
     // Setting AnimationName to another name starts it from its beginning, with `loop`; Reset starts the
     // current one again. There is no art, so the data asset and skin only keep what they are set to.
     // The state (and its Complete listeners) lives as long as the component.
+    // `duration` is not Spine's: it stands for the length the art would give, set by the start where 1 s will not do.
     public class SkeletonAnimation : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;
         public string initialSkinName;
         public bool loop;
+        public float duration = 1;
         [SerializeField] string animationName;
         [NonSerialized] readonly AnimationState st = new AnimationState();
 
@@ -72,6 +74,6 @@ namespace Spine.Unity
 
         void Awake() { if (!st.playing) Play(); }
 
-        void Update() { st.Update(Time.deltaTime); }
+        void Update() { st.Update(Time.deltaTime, duration); }
     }
 }

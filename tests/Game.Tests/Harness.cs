@@ -62,7 +62,7 @@ public static class Game
 	public static void Login(string dataDir = null)
 	{
 		Start(dataDir);
-		Do("click Canvas/Login/Enter/__btn_quick", "wait 3");
+		Do("click Canvas/Login/Enter/__btn_quick", "wait 4");
 	}
 
 	// A new account past its first entry (nickname set, tutorial done), with `change` made to the

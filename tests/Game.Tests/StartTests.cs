@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using LitJson;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class StartTests
@@ -53,7 +52,7 @@ public class StartTests
 			"type Canvas/Login/Login/__ipt_password wrong", "click Canvas/Login/Login/__btn_login");
 		Assert.Contains("__txt_tips  \"密码错误\"", Game.Do("show Canvas/Login"));
 		Game.Do("click Canvas/Login/Login/__btn_close");
-		Assert.Contains("Enter\n    __btn_quick", Game.Do("show Canvas/Login").Replace("\r", ""));
+		Assert.Contains("Enter\n    __", Game.Do("show Canvas/Login").Replace("\r", ""));
 		Game.Do("click Canvas/Login/Enter/__btn_login", "type Canvas/Login/Login/__ipt_password " + passport, "click Canvas/Login/Login/__btn_login", "wait 1");
 		Assert.Contains("__txt_gold  \"1000\"", Game.Do("show Canvas/UIMain/__rect_left_up"));
 		Assert.Equal(id, UserData.instance.userId);
@@ -70,7 +69,7 @@ public class StartTests
 		Game.Do("click Canvas/Login/Enter/__btn_login", "click Canvas/Login/Login/__btn_register",
 			"type Canvas/Login/Register/__ipt_passport " + taken, "type Canvas/Login/Register/__ipt_password pw", "click Canvas/Login/Register/__btn_submit");
 		Assert.Contains("__txt_tips  \"账号已存在\"", Game.Do("show Canvas/Login"));
-		Game.Do("type Canvas/Login/Register/__ipt_passport " + fresh, "click Canvas/Login/Register/__btn_submit", "wait 1");
+		Game.Do("type Canvas/Login/Register/__ipt_passport " + fresh, "click Canvas/Login/Register/__btn_submit", "wait 2");
 		Assert.Contains("__txt_lv  \"1\"", Game.Do("show Canvas/UIMain/__rect_left_up"));
 		Assert.Equal(new[] { fresh, "pw" }, Util.cookie());
 		Assert.Equal(Const.Session.userId, (int)JsonMapper.ToObject(File.ReadAllText(Path.Combine(Game.ServerData, "global.json")))["passports"][fresh]);
@@ -85,7 +84,7 @@ public class StartTests
 		Game.Start(null, "Android", account);
 		Watch.On();
 		Assert.DoesNotContain("__btn_login", Game.Do("show Canvas/Login/Enter"));
-		Game.Do("click Canvas/Login/Enter/__btn_quick", "wait 3");
+		Game.Do("click Canvas/Login/Enter/__btn_quick", "wait 4");
 		Assert.Equal(new[] { "正在使用小米账户登录..", "正在读取角色信息.." }, Watch.Seen.Where(s => s.StartsWith("正在")));
 		Assert.Equal(Const.Session.userId, (int)JsonMapper.ToObject(File.ReadAllText(Path.Combine(Game.ServerData, "global.json")))["passports"][account]);
 		Game.Do("type Canvas/UIDialog/__go_set_nickname/__txt_nickname 米" + account, "click Canvas/UIDialog/__go_set_nickname/__btn_submit");
@@ -99,7 +98,7 @@ public class StartTests
 	}
 
 	// J6 (and J2 with the cookie): isfrst 0 plays the movie and enters on its Complete, a later login enters
-	// at once as the same user, the skip button enters at once.
+	// at once as the same user; the skip button, covered by the login panel until then, enters at once during the movie.
 	[Fact]
 	public void FirstLoginPlaysTheMovieLaterLoginsAndSkipEnterAtOnce()
 	{
@@ -111,7 +110,7 @@ public class StartTests
 			Watch.On();
 			int done = 0;
 			Enter.instance.__ske_movie.state.Complete += (s, t, n) => done++;
-			Game.Do("click Canvas/Login/Enter/__btn_quick", "wait 1");
+			Game.Do("click Canvas/Login/Enter/__btn_quick", "wait 2");
 			Assert.Equal(isNew, Watch.Seen.Contains("movie"));
 			Assert.Equal(isNew ? 1 : 0, done);
 			Assert.Contains("__txt_lv", Game.Do("show Canvas/UIMain/__rect_left_up"));
@@ -119,13 +118,14 @@ public class StartTests
 			Game.NoErrors();
 		}
 		Game.Start();
-		Watch.On(skip: true);
+		Assert.Contains("__btn_skip is covered by Canvas/Login/Enter/__go_login/__go_mask", Game.Do("click Canvas/Login/Enter/__btn_skip"));
 		int ended = 0;
 		Enter.instance.__ske_movie.state.Complete += (s, t, n) => ended++;
-		Game.Do("click Canvas/Login/Enter/__btn_quick", "wait 1");
-		Assert.Contains("movie", Watch.Seen);
-		Assert.Equal(0, ended);
-		Assert.Contains("__txt_lv", Game.Do("show Canvas/UIMain/__rect_left_up"));
+		Assert.Equal("", Game.Do("click Canvas/Login/Enter/__btn_quick", "click Canvas/Login/Enter/__btn_skip"));
+		Assert.Contains("__txt_lv  \"1\"", Game.Do("show Canvas/UIMain/__rect_left_up"));
+		var hud = Scenes.Find("Canvas/UIMain");
+		Game.Do("wait 3");
+		Assert.Equal((0, hud), (ended, Scenes.Find("Canvas/UIMain")));
 		Game.NoErrors();
 	}
 
@@ -150,7 +150,7 @@ public class StartTests
 		Game.NoErrors();
 		Game.Start(device);   // another account on this device: its own farm from the server
 		Game.Do("click Canvas/Login/Enter/__btn_login", "click Canvas/Login/Login/__btn_register", "type Canvas/Login/Register/__ipt_passport r" + passport,
-			"type Canvas/Login/Register/__ipt_password pw", "click Canvas/Login/Register/__btn_submit", "wait 1");
+			"type Canvas/Login/Register/__ipt_password pw", "click Canvas/Login/Register/__btn_submit", "wait 2");
 		Assert.Contains("__txt_gold  \"1000\"", Game.Do("show Canvas/UIMain/__rect_left_up"));
 		Game.NoErrors();
 	}
@@ -211,16 +211,14 @@ public class StartTests
 	}
 
 	// Sees twice a frame what the commands pass over: Enter's result line, the movie starting (Enter.__go_login
-	// hidden), Loading's progress; with skip, presses the skip button as soon as the movie starts.
+	// hidden), Loading's progress.
 	class Watch : MonoBehaviour
 	{
 		public static List<string> Seen = new();
-		static bool skip;
 
-		public static void On(bool skip = false)
+		public static void On()
 		{
 			Seen.Clear();
-			Watch.skip = skip;
 			var g = new GameObject("Watch");
 			DontDestroyOnLoad(g);
 			g.AddComponent<Watch>();
@@ -232,7 +230,7 @@ public class StartTests
 			var e = FindObjectOfType<Enter>();
 			var l = FindObjectOfType<Loading>();
 			if (e != null) Note(e.__txt_result.text);
-			if (e != null && !e.__go_login.activeSelf && Note("movie") && skip) e.__btn_skip.OnPointerClick(new PointerEventData());
+			if (e != null && !e.__go_login.activeSelf) Note("movie");
 			if (l != null) Note(l.__txt_status.text);
 		}
 
