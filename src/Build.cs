@@ -371,7 +371,7 @@ public class Build : MonoBehaviour {
                 if(Const.Session.userId == Const.Session.viewId) {
                     string ids = UserData.instance.TouchBuild(mx, my);
                     if (ids != null) {
-                        if (harvest && UserData.instance.BUILD[ids].collect()) {
+                        if (harvest && UserData.instance.BUILD[ids].typeId == 1 && UserData.instance.BUILD[ids].collect()) {
                             Sound.Play("FarmHarvest");
                             Guide.instance.PlantCollect();
                             Destroy(UserData.instance.BUILD[ids].go.transform.FindChild("plant").gameObject);

@@ -59,13 +59,15 @@ public class CropTests
 	[Fact]
 	public void TreeRipensOnTheClockAndIsCollected()
 	{
-		Game.Farm(u => Game.Build(u, "2001|3|" + (Util.dt2time() - 117) + "|22|11|1|T|0|[]|T"));
+		Game.Farm(u => { Game.Build(u, "2001|3|" + (Util.dt2time() - 117) + "|22|11|1|T|0|[]|T"); u.BUILD["6"].status = 3; u.BUILD["6"].args1 = 1001; u.BUILD["6"].etime -= 100; });
 		Assert.DoesNotContain("Guoshi", Show("Build/pingguoshu(Clone)"));
 		Game.Do("wait 8");
 		Assert.Contains("Guoshi\n  tx", Show("Build/pingguoshu(Clone)"));
+		Game.Do("swipecell 22 8 22 11 0.1");   // a harvest swipe from the ripe plot over the tree takes the plot only
+		Assert.Contains("Guoshi\n  tx", Show("Build/pingguoshu(Clone)"));
 		Game.Do("tapcell 22 11");
 		Assert.Equal("pingguoshu(Clone)  cell 22,11\n", Show("Build/pingguoshu(Clone)"));
-		Assert.Equal((1, 3, 3), (UserData.instance.itemNum(1014), UserData.instance.exp, At(22, 11).status));
+		Assert.Equal((8, 1, 4, 3), (UserData.instance.itemNum(1001), UserData.instance.itemNum(1014), UserData.instance.exp, At(22, 11).status));
 		Game.NoErrors();
 	}
 
