@@ -25,7 +25,7 @@ public partial class MasterStore : UIDialogBase
 	#endregion
 
 	/// <summary>
-	/// Per order, how many of each item id have been handed in; reset by refresh().
+	/// Per order, how many of each item id have been handed in; reset when refresh() shows another order.
 	/// </summary>
 	private Dictionary<int, int> memory = new Dictionary<int, int>();
 	public GameObject __go_money;
@@ -64,9 +64,12 @@ public partial class MasterStore : UIDialogBase
 
 		index = _index;
 		OrderRole order = UserData.instance.ORDER[index];
+		if (orderId != order.orderId)
+		{
+			memory.Clear();
+		}
 		orderId = order.orderId;
 		JsonData ques = order.item;
-		memory.Clear();
 		// Only as many slots as the order has lines are shown; the rest are hidden.
 		for(int i = 0 ; i < __sell_item.Length ; i ++)
 		{

@@ -131,7 +131,7 @@ public class TradeTests
 	public void CustomersOrderItemsForGoldAndExp()
 	{
 		const string M = D + "__go_main_store/", L = M + "__ms_order_list/__go_content/__go_item(Clone)";
-		Game.Farm(u => { u.level = 3; u.ITEM[1001] = 2; u.ITEM[1002] = 0; u.orderCount = 2; u.ORDER.Add(Order(1, 1001, 2)); u.ORDER.Add(Order(2, 1002, 1)); });
+		Game.Farm(u => { u.level = 3; u.ITEM[1001] = 2; u.ITEM[1002] = 0; u.orderCount = 2; u.ORDER.Add(Order(1, 1001, 2)); u.ORDER.Add(Order(2, 1002, 3)); });
 		Assert.Equal(2, Show("Build/Order").Split("anim:zhanli").Length - 1);
 		Game.Do("tapcell 26 7");
 		var order = Show(M + "__go_main");
@@ -147,7 +147,10 @@ public class TradeTests
 		Assert.Contains("__txt_cdtime  \"00:0", list);
 		Game.Do("click " + L + "/__go_detial/__btn_submit", "click " + M + "__go_main/__have_item0");
 		Assert.Contains("ItemName  \"玉米<color=#990000>x1</color>\"", Show(D + "__go_unenough/__go_mode2"));
-		Game.Do("click " + D + "__go_unenough/__btn_close", "click " + M + "__go_main/__btn_openList", "click " + L + "/__go_detial/__btn_cancel", "wait 10");
+		string buy = "click " + D + "__go_unenough/__go_mode2/__btn_submit", hand = "click " + M + "__go_main/__have_item0";
+		Game.Do(buy, hand, hand, buy, hand);   // each bought unit handed in stays in the basket when the order is drawn again
+		Assert.Contains("basketVal  \"2\"", Show(M + "__go_main/__sell_item0"));
+		Game.Do("click " + M + "__go_main/__btn_openList", "click " + L + "/__go_detial/__btn_cancel", "wait 10");
 		Assert.Equal(new[] { 3, 4, 5 }, UserData.instance.ORDER.ConvertAll(o => o.orderId));
 		Assert.True(UserData.instance.ORDER[0].show && UserData.instance.ORDER[0].init);
 		Assert.Contains("anim:run  skin:xfz_" + UserData.instance.ORDER[0].style + "\n", Show("Build/Order"));
