@@ -145,7 +145,7 @@ public class BuyConfirm : UIDialogBase
         {
             // Market purchases are always paid in gold, matching priceType 3 set in the market
             // setData.
-            if (UserData.instance.gold < price)
+            if (UserData.instance.gold < price * itemNum)
             {
                 UIDialog.instance.tips("您的金币不足");
                 return;

@@ -173,13 +173,15 @@ public class TradeTests
 		Assert.Equal(2, UserData.instance.itemNum(1006));
 		Assert.Contains("您不能发布更多的货物了", Game.Do("type " + S + "__txt_num 1", "click " + S + "__btn_submit", "show " + D + "__go_txt_tips"));
 
-		Game.Farm();
+		Game.Farm(u => u.gold = 50);
 		var row = Game.Do("click Build/UIBoat/__go_market", "click " + M + "__go_list/2", "show " + M + "__go_list/__go_list_content");
 		Assert.Contains("__txt_name  \"面包\"\n    __txt_num  \"3\"\n    __txt_cdtime  \"12:00:00\"\n    __txt_price  \"20\"\n    __txt_nickname  \"" + seller, row);
-		Game.Do("click " + M + "__go_list/__go_list_content/__go_list_item(Clone)", "click " + D + "__go_buy_confirm/__go_item/__btn_add");
+		Game.Do("click " + M + "__go_list/__go_list_content/__go_list_item(Clone)", "click " + D + "__go_buy_confirm/__go_item/__btn_add", "click " + D + "__go_buy_confirm/__go_item/__btn_add");
+		Assert.Contains("您的金币不足", Game.Do("click " + D + "__go_buy_confirm/__btn_submit", "show " + D + "__go_txt_tips"));   // 3 × 20 > 50
+		Game.Do("click " + D + "__go_buy_confirm/__go_item/__btn_reduce");
 		Assert.Contains("__txt_price  \"40\"", Show(D + "__go_buy_confirm/__go_item"));
 		Game.Do("click " + D + "__go_buy_confirm/__btn_submit");
-		Assert.Equal((960, 2), (UserData.instance.gold, UserData.instance.itemNum(1006)));
+		Assert.Equal((10, 2), (UserData.instance.gold, UserData.instance.itemNum(1006)));
 		Assert.Contains("__txt_num  \"1\"", Show(M + "__go_list/__go_list_content"));
 		Game.Do(open);
 		Game.Do("type " + S + "__txt_price 10", "click " + S + "__btn_submit");
