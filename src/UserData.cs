@@ -913,8 +913,20 @@ public class UserData
             jw.WriteObjectStart();
             foreach (string key in BUILD.Keys)
             {
+                // Only confirmed buildings and cells are saved: not one still being placed ("-1"),
+                // and one being moved at the cell it was confirmed at.
+                if (key.Equals("-1"))
+                {
+                    continue;
+                }
+                string[] vo = BUILD[key].json().Split('|');
+                if (key.Equals(Build.instance.oBuildId))
+                {
+                    vo[3] = Build.instance.__ui_move_bar.ox.ToString();
+                    vo[4] = Build.instance.__ui_move_bar.oy.ToString();
+                }
                 jw.WritePropertyName(key);
-                jw.Write(BUILD[key].json());
+                jw.Write(string.Join("|", vo));
             }
             jw.WriteObjectEnd();
             Debug.Log("SAVE BUILD: " + jw.ToString());

@@ -51,6 +51,7 @@ public class FarmTests
 		Game.Do("click Canvas/UIMain/__btn_shop", "click " + Dialog + "__go_shop/__tr_toggle_group/Menu04", "click " + Dialog + "__go_shop/__go_content/4001");
 		// it comes out on the camera's cell, over a plot
 		Assert.Contains("该位置无法放置物体", Game.Do("click " + bar + "__btn_submit", "show " + Dialog + "__go_txt_tips"));
+		Assert.DoesNotContain("\"-1\"", UserData.instance.save(UserData.M_BUILD));   // the save holds no unpaid building
 		Game.Do("swipecell 23 9 29 13 0.1", "click " + bar + "__btn_rotate", "click " + bar + "__btn_submit");
 		var b = UserData.instance.BUILD["8"];
 		Assert.Equal((4001, 28, 12, 2), (b.staticId, b.x, b.y, b.angle));
@@ -75,6 +76,7 @@ public class FarmTests
 		Assert.Contains("plant_nongtian-x18y6  cell 28,12", Game.Do("show Build"));
 		Game.Do("swipecell 20 6 22 6 1");
 		Assert.Contains("该位置无法放置物体", Game.Do("click " + bar + "__btn_submit", "show " + Dialog + "__go_txt_tips"));
+		Assert.Contains("|20|6|", UserData.instance.save(UserData.M_BUILD));   // the save holds the confirmed cell
 		Game.Do("click " + bar + "__btn_cancel");
 		Assert.Contains("plant_nongtian-x20y6  cell 20,6", Game.Do("show Build"));
 		Assert.Contains("error: Build/__ui_move_bar is not active", Game.Do("show " + bar.TrimEnd('/')));
