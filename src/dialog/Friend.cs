@@ -175,15 +175,16 @@ namespace dialog
             {
                 Destroy(__go_content.transform.GetChild(i).gameObject);
             }
-            // A non-object list keeps the old FRIEND_TOTAL, FRIEND_EXTEND and FRIEND entries.
+            UserData.instance.FRIEND_TOTAL = int.Parse(msg["total"].ToString());
+            UserData.instance.FRIEND_EXTEND = int.Parse(msg["extend"].ToString());
+            // A non-object list keeps the old FRIEND entries.
             if(!msg["list"].IsObject){
                 __lbl_empty.SetActive(true);
+                update();
                 return;
             }
             __lbl_empty.SetActive(false);
             IDictionary<string, JsonData> data = msg["list"].Inst_Object;
-            UserData.instance.FRIEND_TOTAL = int.Parse(msg["total"].ToString());
-            UserData.instance.FRIEND_EXTEND = int.Parse(msg["extend"].ToString());
             Debug.Log("data.Count: " + data.Count);
 
             float height = __go_item.GetComponent<RectTransform>().rect.height;

@@ -32,9 +32,12 @@ public class FriendTests
 	{
 		var b = Account();
 		int bId = Const.Session.userId;
-		Account();
+		var a = Account();
 		int aId = Const.Session.userId;
 		Assert.Contains("__txt_num  \"0/20\"", Game.Do("click " + Main + "__btn_friend", "show " + F));
+		Game.Do("click " + F + "__btn_add", "click " + D + "__go_tips/__btn_submit", "wait 11");
+		Game.Login(a);   // with no friends yet the list still brings the raised limit and its price
+		Assert.Contains("__txt_num  \"0/25\"", Game.Do("click " + Main + "__btn_friend", "show " + F));
 		Assert.Contains("\"请输入好友的ID\"", Search(""));
 		Assert.Contains("\"不能查找自己\"", Search(aId.ToString()));
 		Assert.Contains("\"没有查找到该用户\"", Search("99"));
@@ -42,13 +45,13 @@ public class FriendTests
 		Assert.Contains("__txt_nickname  \"农夫" + bId + "\"", card);
 		var list = Game.Do("click " + D + "__go_user_detail/__btn_invite", "show " + F);
 		Assert.Contains("__go_content\n    " + bId, list);
-		Assert.Contains("__txt_num  \"1/20\"", list);
+		Assert.Contains("__txt_num  \"1/25\"", list);
 		Search(bId.ToString());
 		Assert.Contains("\"你们已经是好友了啊\"", Game.Do("click " + D + "__go_user_detail/__btn_invite", "show " + D + "__go_txt_tips"));
 		Game.Do("click " + D + "__go_user_detail/__btn_close", "click " + F + "__btn_add");
-		Assert.Contains("5钻石</color>增加好友数量的上限（+5）", Game.Do("show " + D + "__go_tips"));
-		Assert.Contains("__txt_num  \"1/25\"", Game.Do("click " + D + "__go_tips/__btn_submit", "show " + F));
-		Assert.Equal(45, UserData.instance.diamond);
+		Assert.Contains("10钻石</color>增加好友数量的上限（+5）", Game.Do("show " + D + "__go_tips"));
+		Assert.Contains("__txt_num  \"1/30\"", Game.Do("click " + D + "__go_tips/__btn_submit", "show " + F));
+		Assert.Equal(35, UserData.instance.diamond);
 		Game.Login(b);   // the friend's list and strip show the inviter
 		Assert.Contains("__txt_nickname  \"农夫" + aId + "\"", Game.Do("show " + Main + "__go_friend/__go_content/" + aId));
 		Game.NoErrors();
