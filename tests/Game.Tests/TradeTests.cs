@@ -131,7 +131,7 @@ public class TradeTests
 	public void CustomersOrderItemsForGoldAndExp()
 	{
 		const string M = D + "__go_main_store/", L = M + "__ms_order_list/__go_content/__go_item(Clone)";
-		Game.Farm(u => { u.level = 3; u.ITEM[1001] = 2; u.ITEM[1002] = 0; u.orderCount = 2; u.ORDER.Add(Order(1, 1001, 2)); u.ORDER.Add(Order(2, 1002, 1)); });
+		Game.Farm(u => { u.level = 3; u.ITEM[1001] = 2; u.ITEM[1002] = 0; u.orderCount = 2; u.ORDER.Add(Order(1, 1001, 2)); u.ORDER.Add(Order(2, 1002, 3)); });
 		Assert.Equal(2, Show("Build/Order").Split("anim:zhanli").Length - 1);
 		Game.Do("tapcell 26 7");
 		var order = Show(M + "__go_main");
@@ -147,7 +147,10 @@ public class TradeTests
 		Assert.Contains("__txt_cdtime  \"00:0", list);
 		Game.Do("click " + L + "/__go_detial/__btn_submit", "click " + M + "__go_main/__have_item0");
 		Assert.Contains("ItemName  \"玉米<color=#990000>x1</color>\"", Show(D + "__go_unenough/__go_mode2"));
-		Game.Do("click " + D + "__go_unenough/__btn_close", "click " + M + "__go_main/__btn_openList", "click " + L + "/__go_detial/__btn_cancel", "wait 10");
+		string buy = "click " + D + "__go_unenough/__go_mode2/__btn_submit", hand = "click " + M + "__go_main/__have_item0";
+		Game.Do(buy, hand, hand, buy, hand);   // each bought unit handed in stays in the basket when the order is drawn again
+		Assert.Contains("basketVal  \"2\"", Show(M + "__go_main/__sell_item0"));
+		Game.Do("click " + M + "__go_main/__btn_openList", "click " + L + "/__go_detial/__btn_cancel", "wait 10");
 		Assert.Equal(new[] { 3, 4, 5 }, UserData.instance.ORDER.ConvertAll(o => o.orderId));
 		Assert.True(UserData.instance.ORDER[0].show && UserData.instance.ORDER[0].init);
 		Assert.Contains("anim:run  skin:xfz_" + UserData.instance.ORDER[0].style + "\n", Show("Build/Order"));
@@ -170,13 +173,15 @@ public class TradeTests
 		Assert.Equal(2, UserData.instance.itemNum(1006));
 		Assert.Contains("您不能发布更多的货物了", Game.Do("type " + S + "__txt_num 1", "click " + S + "__btn_submit", "show " + D + "__go_txt_tips"));
 
-		Game.Farm();
+		Game.Farm(u => u.gold = 50);
 		var row = Game.Do("click Build/UIBoat/__go_market", "click " + M + "__go_list/2", "show " + M + "__go_list/__go_list_content");
 		Assert.Contains("__txt_name  \"面包\"\n    __txt_num  \"3\"\n    __txt_cdtime  \"12:00:00\"\n    __txt_price  \"20\"\n    __txt_nickname  \"" + seller, row);
-		Game.Do("click " + M + "__go_list/__go_list_content/__go_list_item(Clone)", "click " + D + "__go_buy_confirm/__go_item/__btn_add");
+		Game.Do("click " + M + "__go_list/__go_list_content/__go_list_item(Clone)", "click " + D + "__go_buy_confirm/__go_item/__btn_add", "click " + D + "__go_buy_confirm/__go_item/__btn_add");
+		Assert.Contains("您的金币不足", Game.Do("click " + D + "__go_buy_confirm/__btn_submit", "show " + D + "__go_txt_tips"));   // 3 × 20 > 50
+		Game.Do("click " + D + "__go_buy_confirm/__go_item/__btn_reduce");
 		Assert.Contains("__txt_price  \"40\"", Show(D + "__go_buy_confirm/__go_item"));
 		Game.Do("click " + D + "__go_buy_confirm/__btn_submit");
-		Assert.Equal((960, 2), (UserData.instance.gold, UserData.instance.itemNum(1006)));
+		Assert.Equal((10, 2), (UserData.instance.gold, UserData.instance.itemNum(1006)));
 		Assert.Contains("__txt_num  \"1\"", Show(M + "__go_list/__go_list_content"));
 		Game.Do(open);
 		Game.Do("type " + S + "__txt_price 10", "click " + S + "__btn_submit");
