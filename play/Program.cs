@@ -56,18 +56,10 @@ public static class Play
 		Const.NET.UPLOAD_FILE = uri.AbsoluteUri;
 		Directory.CreateDirectory(dataDir);
 		EngineHost.PersistentDataPath = Path.GetFullPath(dataDir);
-		// The game keeps its paths from the first start; a second Setup in the same process moves them.
-		Util.RES_PATH = Util.assetsPath + "/json/";
-		Util.LOG_PATH = Util.assetsPath + "/logs/";
-		Util.COOKIE_PATH = Util.assetsPath + "/cookie.dy";
-		Util.DATA_PATH = Util.assetsPath + "/data/";
 		EngineHost.Platform = platform == "Android" ? RuntimePlatform.Android : RuntimePlatform.WindowsEditor;
 		EngineHost.Account = account;
 		EngineHost.Log = log;
 		EngineHost.Reset();
-		Const.Session.userId = Const.Session.viewId = Const.Session.level = -1;
-		UserData.instance = null;
-		Sound.isPause = false;
 		Quit = false;
 		pressed = null;
 		pressData = null;
@@ -162,15 +154,17 @@ public static class Play
 		else if (touch && (mask = Cover(g.transform)) != null) { o.AppendLine("error: " + path + " is covered by " + mask); g = null; }
 		return g;
 	}
-	// An active mask drawn over the object: the world first, then the Canvas, then the Guide, each in hierarchy
-	// order, later over earlier.
+	// The masks drawn over the whole screen.
+	static readonly string[] screenMasks = { "Canvas/UIDialog/__go_mask", "Canvas/UIDialog/__go_lottery/__go_mask", "Guide/__go_mask", "Canvas/Login/Enter/__go_login/__go_mask" };
+	// An active screen mask drawn over the object: the world first, then the Canvas, then the Guide, each in
+	// hierarchy order, later over earlier.
 	static string Cover(Transform t)
 	{
 		var roots = EngineHost.Roots();
 		var order = roots.Where(r => !Scenes.UiRoots.Contains(r.name) && r.name != "Guide").Concat(roots.Where(r => Scenes.UiRoots.Contains(r.name))).Concat(roots.Where(r => r.name == "Guide"))
 			.SelectMany(r => r.GetComponentsInChildren<Transform>()).ToList();
 		int at = order.IndexOf(t);
-		var mask = order.Skip(at + 1).FirstOrDefault(m => m.name == "__go_mask" && !Within(t, m));
+		var mask = order.Skip(at + 1).FirstOrDefault(m => screenMasks.Contains(PathOf(m)) && !Within(t, m));
 		return mask == null ? null : PathOf(mask);
 	}
 	static bool Within(Transform t, Transform m) => t == m || t.parent != null && Within(t.parent, m);

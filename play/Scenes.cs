@@ -132,8 +132,6 @@ public static class Scenes
 			((RectTransform)s.__go_item.transform).sizeDelta = new Vector2(120, 300);
 			s.__go_content.transform.localPosition = new Vector3(-580, 0, 0);
 		},
-		// a locked listing slot's mask covers that slot only (the start takes a __go_mask for one over the screen)
-		[typeof(MarketMyItem)] = c => ((MarketMyItem)c).__go_mask.name = "__go_lock",
 		// the storage's three columns on screen when it is open (at x 480)
 		[typeof(Storage)] = c => ((Storage)c).__go_content.transform.localPosition = new Vector3(-250, 0, 0),
 		[typeof(Worker)] = c => Spine(((Worker)c).__go_spine),

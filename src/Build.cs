@@ -274,7 +274,7 @@ public class Build : MonoBehaviour {
             // Date string without zero padding. For example, 2024-3-5 gives "2024-3-5".
             Util.TADAY = Util.RealTime.Year + "-" + Util.RealTime.Month + "-" + Util.RealTime.Day;
 
-            if (UserData.instance.obstruct != null) {
+            if (UserData.instance != null) {
                 bool bstatus = false;
                 for (int i = 0; i < UserData.instance.obstruct.Count; i++) {
                     // Each obstruct entry has the form "a|level|state|time". State 3 means timing,

@@ -394,7 +394,7 @@ public partial class Factory : MonoBehaviour {
 
 		update(true);
 	}
-
+	
 	public void hide() {
 		isShow = false;
 		__go_detail.SetActive(false);

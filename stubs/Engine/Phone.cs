@@ -55,7 +55,7 @@ namespace UnityEngine
                 mb.GetType().GetMethod("Callback", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string) }, null)?.Invoke(mb, new object[] { msg });
         }
 
-        // Run by DOTween.Step each frame: the answers asked for before this frame.
+        // Run by the engine's frame loop each frame: the answers asked for before this frame.
         internal static void Step()
         {
             var due = answers.FindAll(a => a.frame < Time.frameCount);

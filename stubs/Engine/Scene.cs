@@ -24,7 +24,6 @@ namespace UnityEngine {
 		public static void RegisterPrefab(string path, Action<GameObject> fill) => prefabs[path] = fill;
 		public static void LoadScene(string name) { if (World.inFrame) World.LoadLevel(name, null); else World.Load(name); }
 		public static void Frame() => World.Frame();
-		public static void Run(float seconds) { for (int n = (int)Math.Ceiling(seconds * 30 - 1e-4); n > 0; n--) World.Frame(); }
 		public static void Reset() => World.Reset();
 		public static GameObject[] Roots() => World.roots.Where(g => !g.dead).ToArray();
 		public static void SetPointer(Vector3 screenPos, bool down) => Input.Set(screenPos, down);
@@ -243,6 +242,7 @@ namespace UnityEngine {
 				invokes.Remove(t);
 				if (!t.owner.dead) Call(t.owner, t.method);
 			}
+			AndroidJavaObject.Step();
 			try { DG.Tweening.DOTween.Step(Time.step); } catch (Exception e) { Report(e); }
 			foreach (var m in list) if (!m.dead && m.onEn && m.started) Call(m, "LateUpdate");
 			while (destroys.Count > 0) {
@@ -314,7 +314,6 @@ namespace UnityEngine {
 		internal const float step = 1f / 30;
 		internal static double now;
 		internal static int frameCount;
-		public static float time => (float)now;
 		public static float deltaTime => step;
 		public static float realtimeSinceStartup => (float)now;
 	}

@@ -101,10 +101,8 @@ namespace DG.Tweening
 
         // The host's hook (not game API): EngineHost's frame loop advances every tween by dt once a frame,
         // after coroutines and before LateUpdate. Tweens made during the step start in the next one.
-        // The phone's pending answers are run here too.
         public static void Step(float dt)
         {
-            AndroidJavaObject.Step();
             foreach (var t in tweens.ToArray())
                 if (!t.killed)
                     try { t.Advance(dt); } catch (Exception e) { t.killed = true; World.Report(e); }

@@ -19,15 +19,13 @@ namespace UnityEngine.UI {
 		public float fillAmount { get; set; } = 1;
 	}
 
-	public class Selectable : MonoBehaviour {
-		public bool interactable { get; set; } = true;
-	}
+	public class Selectable : MonoBehaviour { }
 
-	// A click (IPointerClickHandler) on an interactable, enabled button invokes onClick.
+	// A click (IPointerClickHandler) on an enabled button invokes onClick.
 	public class Button : Selectable, IPointerClickHandler {
 		public class ButtonClickedEvent : UnityEvent { }
 		[field: NonSerialized] public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-		public void OnPointerClick(PointerEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
+		public void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled) onClick.Invoke(); }
 	}
 
 	// isOn fires onValueChanged when it changes; turning a toggle on turns the other toggles of its group off,
@@ -44,7 +42,7 @@ namespace UnityEngine.UI {
 			onValueChanged.Invoke(on);
 			if (on && group) foreach (var t in group.Toggles()) if (t != this) t.Set(false, true);
 		}
-		public void OnPointerClick(PointerEventData eventData) { if (interactable && isActiveAndEnabled) isOn = !isOn; }
+		public void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled) isOn = !isOn; }
 	}
 
 	public class ToggleGroup : MonoBehaviour {

@@ -117,26 +117,12 @@ public partial class GameServer
 
     static Dictionary<string, string> Form(HttpListenerRequest q)
     {
-        string s = new StreamReader(q.InputStream, Encoding.UTF8).ReadToEnd(), ct = q.ContentType ?? "";
+        string s = new StreamReader(q.InputStream, Encoding.UTF8).ReadToEnd();
         Dictionary<string, string> f = new Dictionary<string, string>();
-        int b = ct.IndexOf("boundary=");
-        if (ct.StartsWith("multipart/form-data") && b > 0)
+        foreach (string kv in s.Split('&'))
         {
-            foreach (string part in s.Split("--" + ct.Substring(b + 9).Split(';')[0].Trim('"')))
-            {
-                int h = part.IndexOf("\r\n\r\n"), n = part.IndexOf("name=\"");
-                if (h < 0 || n < 0 || n > h) continue;
-                n += 6;
-                f[part.Substring(n, part.IndexOf('"', n) - n)] = part.Substring(h + 4, Math.Max(0, part.Length - h - 6));
-            }
-        }
-        else
-        {
-            foreach (string kv in s.Split('&'))
-            {
-                int i = kv.IndexOf('=');
-                if (i > 0) f[WebUtility.UrlDecode(kv.Substring(0, i))] = WebUtility.UrlDecode(kv.Substring(i + 1));
-            }
+            int i = kv.IndexOf('=');
+            if (i > 0) f[WebUtility.UrlDecode(kv.Substring(0, i))] = WebUtility.UrlDecode(kv.Substring(i + 1));
         }
         return f;
     }

@@ -53,7 +53,17 @@ public static class Game
 		}
 		errors = new StringWriter();
 		Console.SetError(errors);
-		var r = Play.Setup(server.Url, dataDir ?? NewDir("client"), platform, account);
+		// The game keeps its statics from the first start in this process: its paths, the session, the player's data.
+		dataDir ??= NewDir("client");
+		UnityEngine.EngineHost.PersistentDataPath = Path.GetFullPath(dataDir);
+		Util.RES_PATH = Util.assetsPath + "/json/";
+		Util.LOG_PATH = Util.assetsPath + "/logs/";
+		Util.COOKIE_PATH = Util.assetsPath + "/cookie.dy";
+		Util.DATA_PATH = Util.assetsPath + "/data/";
+		Const.Session.userId = Const.Session.viewId = Const.Session.level = -1;
+		UserData.instance = null;
+		Sound.isPause = false;
+		var r = Play.Setup(server.Url, dataDir, platform, account);
 		Assert.Equal("", r);
 		return dataDir;
 	}

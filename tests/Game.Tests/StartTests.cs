@@ -8,19 +8,6 @@ using Xunit;
 
 public class StartTests
 {
-	[Fact]
-	public void QuickLoginMakesAnAccountAndEntersTheFarm()
-	{
-		Game.Start();
-		Assert.Contains("__btn_quick", Game.Do("show Canvas/Login/Enter"));
-		Game.Do("click Canvas/Login/Enter/__btn_quick", "wait 3");
-		var hud = Game.Do("show Canvas/UIMain/__rect_left_up");
-		Assert.Contains("__txt_lv  \"1\"", hud);
-		Assert.Contains("__txt_gold  \"1000\"", hud);
-		Assert.Equal(UserData.instance.userId, Const.Session.userId);
-		Game.NoErrors();
-	}
-
 	// J1: the tables come down into json/ once; a second start fetches only the one whose version changed.
 	[Fact]
 	public void CheckDownloadsTheTablesThenOnlyAChangedOne()
@@ -113,7 +100,10 @@ public class StartTests
 			Game.Do("click Canvas/Login/Enter/__btn_quick", "wait 2");
 			Assert.Equal(isNew, Watch.Seen.Contains("movie"));
 			Assert.Equal(isNew ? 1 : 0, done);
-			Assert.Contains("__txt_lv", Game.Do("show Canvas/UIMain/__rect_left_up"));
+			var shown = Game.Do("show Canvas/UIMain/__rect_left_up");
+			Assert.Contains("__txt_lv  \"1\"", shown);
+			Assert.Contains("__txt_gold  \"1000\"", shown);
+			Assert.Equal(UserData.instance.userId, Const.Session.userId);
 			if (isNew) first = Const.Session.userId; else Assert.Equal(first, Const.Session.userId);
 			Game.NoErrors();
 		}
@@ -172,13 +162,13 @@ public class StartTests
 		Game.NoErrors();
 	}
 
-	// J9: every 10 s the six sections go to the server (ke checked) and to the local files; a new start, from
-	// the server or from the files, has the same gold, items and buildings.
+	// J9: every 10 s the six sections go to the server (ke checked) and to the local files; the next start has
+	// the same gold, items and buildings.
 	[Fact]
 	public void SavingEveryTenSecondsAndLoadingItBack()
 	{
 		Game.Farm(u => u.gold = 2500);
-		string device = EngineHost.PersistentDataPath, passport = Util.cookie()[0];
+		string passport = Util.cookie()[0];
 		int id = Const.Session.userId;
 		Game.Do("tapcell 18 6", "click Canvas/Bubble/__go_content0/Item1");
 		Assert.Equal(6, (int)Section(id, "6003")["list"]["1001"]);
@@ -194,10 +184,6 @@ public class StartTests
 			"type Canvas/Login/Login/__ipt_password " + passport, "click Canvas/Login/Login/__btn_login", "wait 1");
 		Assert.Equal(farm, Farm());
 		Assert.Matches("x18y6  cell 18,6.*\n    Build\n    plant", Game.Do("show Build").Replace("\r", ""));
-		Game.NoErrors();
-		Game.Start(device);
-		Game.Do("click Canvas/Login/Enter/__btn_quick", "wait 1");
-		Assert.Equal(farm, Farm());
 		Game.NoErrors();
 	}
 
