@@ -1,4 +1,5 @@
 // Stands in for Unity's WWW and WWWForm: real HTTP with HttpClient, done synchronously when the WWW is made.
+// Each request names in its header Engine-Clock this engine and its simulated seconds so far (the server stand-in's clock).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +37,7 @@ namespace UnityEngine {
 	// The request is over when the constructor returns: isDone is true; error is null on a 2xx answer.
 	public sealed class WWW : YieldInstruction {
 		static readonly HttpClient client = new() { Timeout = TimeSpan.FromSeconds(30) };
+		static readonly string engine = Guid.NewGuid().ToString("N");
 		readonly string url;
 		readonly byte[] bytes = new byte[0];
 		public string error { get; }
@@ -49,6 +51,7 @@ namespace UnityEngine {
 			this.url = url;
 			try {
 				var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+				req.Headers.Add("Engine-Clock", engine + " " + Time.now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				if (postData != null) {
 					req.Content = new ByteArrayContent(postData);
 					req.Content.Headers.ContentType = MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");

@@ -1,6 +1,10 @@
 // Stand-in for the game's server: answers the client's ops over HTTP on 127.0.0.1, keeps the state in --data and serves --res.
+// Its one clock (unixtime, the day) starts at the real time and moves on at a game's request by the larger of the real
+// time and that engine's simulated time (header Engine-Clock) since its previous request, so the game's clock follows its frames.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -24,6 +28,9 @@ public partial class GameServer
     bool changed;   // w needs writing
     JsonData mails, gifts;
     Dictionary<int, int> labels;
+    double clock = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    readonly Stopwatch real = Stopwatch.StartNew();
+    readonly Dictionary<string, (double sim, double real, double at)> engines = new Dictionary<string, (double, double, double)>();   // engine -> its seconds, the real time and the clock at its previous request
 
     public void Start(int port, string resDir, string dataDir)
     {
@@ -84,6 +91,7 @@ public partial class GameServer
     {
         HttpListenerRequest q = c.Request;
         byte[] body = null;
+        Tick(q.Headers["Engine-Clock"]);
         string path = q.Url.AbsolutePath;
         if (q.HttpMethod == "GET" && path.StartsWith("/res/"))
         {
@@ -142,6 +150,17 @@ public partial class GameServer
         return f;
     }
 
+    // An engine's first request finds the clock where it is; so does one whose seconds went back (it started again:
+    // the tests restart the game in one process).
+    void Tick(string engineClock)
+    {
+        string[] e = (engineClock ?? "").Split(' ');
+        if (e.Length != 2 || !double.TryParse(e[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double sim)) return;
+        double now = real.Elapsed.TotalSeconds;
+        if (engines.TryGetValue(e[0], out var was) && sim >= was.sim) clock = Math.Max(clock, was.at + Math.Max(now - was.real, sim - was.sim));
+        engines[e[0]] = (sim, now, clock);
+    }
+
     void Flush()
     {
         foreach (Acct a in dirty) File.WriteAllText(Path.Combine(data, "user_" + a.id + ".json"), JsonMapper.ToJson(a));
@@ -151,8 +170,8 @@ public partial class GameServer
     }
 
     // ---- helpers ----
-    static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-    static string Today => DateTime.Now.ToString("yyyy-MM-dd");
+    long Now => (long)clock;
+    string Today => DateTimeOffset.FromUnixTimeSeconds(Now).LocalDateTime.ToString("yyyy-MM-dd");
     static JsonData Obj() { JsonData j = new JsonData(); j.SetJsonType(JsonType.Object); return j; }
     static JsonData Arr() { JsonData j = new JsonData(); j.SetJsonType(JsonType.Array); return j; }
     static JsonData J(params object[] kv)
@@ -162,7 +181,7 @@ public partial class GameServer
             j[(string)kv[i]] = kv[i + 1] switch { JsonData d => d, int n => new JsonData(n), long n => new JsonData(n), _ => new JsonData(kv[i + 1].ToString()) };
         return j;
     }
-    static string Msg(string op, JsonData msg) => J("ret", 0, "op", op, "version", "1", "unixtime", Now, "msg", msg).ToJson();
+    string Msg(string op, JsonData msg) => J("ret", 0, "op", op, "version", "1", "unixtime", Now, "msg", msg).ToJson();
     static string S(JsonData p, string k) => p.IsObject && p.ContainsKey(k) && p[k] != null ? p[k].ToString() : "";
     static int I(JsonData p, string k) => int.TryParse(S(p, k), out int n) ? n : 0;
     static int Int(JsonData d) => int.Parse(d.ToString());

@@ -13,7 +13,7 @@ public partial class GameServer
         ["USER_DATA_MODE_ORDER"] = "6001", ["USER_DATA_MODE_ITEM"] = "6003", ["USER_DATA_MODE_TASK"] = "8001" };
 
     // Login.login reads isfrst before code, so a refusal carries it too.
-    static string Refuse(string op, string tips) => Msg(op, J("code", 0, "isfrst", 0, "tips", tips));
+    string Refuse(string op, string tips) => Msg(op, J("code", 0, "isfrst", 0, "tips", tips));
 
     string Welcome(string op, Acct a)
     {

@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 // Plots, speed-up, trees and pens (J12-J15), played on the map of a new account: plots at (18..22,6..8).
@@ -88,6 +90,40 @@ public class CropTests
 		Assert.Contains("Item2", Show("Build/jishe(Clone)/PutItemEff"));
 		Game.Do("tapcell 19 12", "tapcell 19 12");
 		Assert.Equal((2, 6), (UserData.instance.itemNum(1009), UserData.instance.exp));
+		Game.NoErrors();
+	}
+
+	// One clock (the stand-ins'): the time left on a growing plot goes on with the game's time since planting through
+	// a server reply (gift code, op 2016) and a restart. Within 3 s: the commands run 1.5 s or more each, the game
+	// counts whole seconds and refreshes the panel once a second.
+	[Fact]
+	public void GrowingTimeGoesOnThroughRepliesAndARestart()
+	{
+		Game.Farm();
+		const string G = "Canvas/UIDialog/__go_giftcode/", S = "Canvas/UIDialog/__go_speed_up";
+		string[] redeem = { "click Canvas/UIMain/__btn_giftcode", "type " + G + "__ipt_code NEWFARM", "click " + G + "__btn_submit" };
+		Game.Do("tapcell 18 6");
+		float since = -Time.realtimeSinceStartup;
+		Game.Do("click Canvas/Bubble/__go_content0/Item1", "wait 3");
+		Game.Do(redeem);
+		Game.Do("click Canvas/UIDialog/__go_reward/__btn_submit");
+		void Left()
+		{
+			string shown = Game.Do("tapcell 18 6", "show " + S);
+			var m = Regex.Match(shown, "\"00:(\\d+)\"\\s+__img_slider  fill (0\\.\\d\\d|1\\.00)\\b");
+			Assert.True(m.Success, shown);   // a fill within 0..1
+			float left = 30 - since - Time.realtimeSinceStartup;
+			Assert.InRange(int.Parse(m.Groups[1].Value), left - 3, left + 3);
+			Game.Do("click " + S + "/__btn_close");
+		}
+		Left();
+		Game.Do(redeem);
+		Assert.Contains("\"您输入的电子券使用\"", Game.Do("show Canvas/UIDialog/__go_txt_tips"));
+		since += Time.realtimeSinceStartup;
+		Game.Login(EngineHost.PersistentDataPath);
+		Left();
+		Game.Do("wait 12");
+		Assert.Contains("shape xiaomai_4", Show("Build/plant_nongtian-x18y6"));
 		Game.NoErrors();
 	}
 }
