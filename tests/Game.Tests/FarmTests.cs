@@ -52,7 +52,9 @@ public class FarmTests
 		// it comes out on the camera's cell, over a plot
 		Assert.Contains("该位置无法放置物体", Game.Do("click " + bar + "__btn_submit", "show " + Dialog + "__go_txt_tips"));
 		Assert.DoesNotContain("\"-1\"", UserData.instance.save(UserData.M_BUILD));   // the save holds no unpaid building
-		Game.Do("swipecell 23 9 29 13 0.1", "click " + bar + "__btn_rotate", "click " + bar + "__btn_submit");
+		Assert.Contains("该位置无法放置物体", Game.Do("swipecell 23 9 29 16 0.1", "click " + bar + "__btn_submit", "show " + Dialog + "__go_txt_tips"));   // over the river
+		Assert.Equal(1000, UserData.instance.gold);
+		Game.Do("swipecell 29 16 29 13 0.1", "click " + bar + "__btn_rotate", "click " + bar + "__btn_submit");
 		var b = UserData.instance.BUILD["8"];
 		Assert.Equal((4001, 28, 12, 2), (b.staticId, b.x, b.y, b.angle));
 		Assert.Contains("__txt_gold  \"800\"", Game.Do("show " + Hud));
