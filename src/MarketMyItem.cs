@@ -56,8 +56,12 @@ public class MarketMyItem : MonoBehaviour, IPointerClickHandler, IPointerDownHan
 
 	public void OnPointerClick(PointerEventData data)
 	{
-		// Fires for empty and locked slots too, using the last id set on this slot.
-		Market.instance.evt_itemDown(id);
+		// Empty and locked slots keep the last id set on this slot but hide __go_item, so only a
+		// listing shown in the slot is withdrawn.
+		if (__go_item.activeSelf)
+		{
+			Market.instance.evt_itemDown(id);
+		}
 	}
 
 	public void OnPointerDown(PointerEventData data)
