@@ -72,9 +72,8 @@ public class Storage : MonoBehaviour
 		}
 		float height = __go_item.GetComponent<RectTransform> ().rect.height - 2;
 		float width = __go_item.GetComponent<RectTransform> ().rect.width - 2;
-		// Integer division: a total that is not a multiple of 3 leaves its last partial row
-		// outside the content height.
-		__go_content.GetComponent<RectTransform> ().sizeDelta= new Vector2 (0, height*(total/3));
+		// Rows = ceil(total / 3), so the last partial row is inside the content height.
+		__go_content.GetComponent<RectTransform> ().sizeDelta= new Vector2 (0, height*Mathf.CeilToInt(total/3.0f));
 		int mod = 0;
 		int row = 0;
 		int col = 0;
@@ -179,6 +178,10 @@ public class Storage : MonoBehaviour
 			if (count >= elemList.Count) {
 				break;
 			}
+		}
+		// Slots past the listed items are emptied, so none keeps an item that is no longer held.
+		for (int i = count; i < elemList.Count; i++) {
+			elemList[i].clear();
 		}
 		// Blinking slots whose count is zero are excluded from the used capacity.
 		__txt_capacity.text = (data.Count-test) + "/" + total;

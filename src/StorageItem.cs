@@ -39,6 +39,7 @@ public class StorageItem : MonoBehaviour, IPointerClickHandler, IPointerDownHand
 	}
 	
 	public void clear(){
+		this.itemId = -1;
 		__go_num.SetActive(false);
 		__img_icon.gameObject.SetActive(false);
 	}
@@ -48,7 +49,7 @@ public class StorageItem : MonoBehaviour, IPointerClickHandler, IPointerDownHand
 	}
 
 	public void OnPointerClick(PointerEventData data){
-		// Only item ids above zero react; a cleared slot keeps its last id.
+		// Only item ids above zero react; clear() resets the id to -1.
 		if(itemId > 0){
 			// Type 1 sells through the confirm dialog; every other type lists the item on the
 			// market.
