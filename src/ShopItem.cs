@@ -39,6 +39,7 @@ public class ShopItem : MonoBehaviour,IPointerClickHandler,IPointerDownHandler,I
         StoreVo vo = Conf.store(id);
         
         storeId = id;
+        unlock = 0;
         __txt_title.text = vo.name;
         string xicon = string.Empty;
         
