@@ -163,7 +163,11 @@ public partial class UIDialog : MonoBehaviour {
 
 	public void show(string tags, DIALOG_CLOSE_EVENT callback){
 		this.show(tags);
-		this.callbackDict.Add(tags, callback);
+		// Registered only when the dialog opened: the pay dialog, another player's info and a
+		// missing window never open, so no hide would fire or remove their callback.
+		if(this.dict.ContainsKey(tags) && this.dict[tags] != null && this.dict[tags].activeSelf){
+			this.callbackDict.Add(tags, callback);
+		}
 	}
 
 	public void hide(string tags){
@@ -195,8 +199,8 @@ public partial class UIDialog : MonoBehaviour {
 			}
 		}
 		this.__go_mask.SetActive(flag);
-		// The flag is cleared even when other dialogs remain open.
-		DIALOG_IS_OPEN = false;
+		// The flag stays set while other dialogs remain open.
+		DIALOG_IS_OPEN = flag;
 	}
 
 	public delegate void DIALOG_CLOSE_EVENT();
