@@ -258,7 +258,7 @@ public class Market : UIDialogBase
 							// Rows stack downward from the top: row n sits at y = -n x row height.
 							itm.transform.localPosition = new Vector3(0, __i * unit_h * (-1), 0);
 							// Transform clone bug
-							itm.transform.localScale = __go_item_item.transform.localScale;
+							itm.transform.localScale = __go_list_item.transform.localScale;
 							__i ++;
 						}
 					}
@@ -467,11 +467,10 @@ public class Market : UIDialogBase
 				Parse ret = libs.util.Json.parse(_res);
 				if (ret.op.Equals("4001") && ret.msg.ToString().Equals("succeed"))
 				{
-					// Stock is deducted only after the server confirms, using the count text as it
-					// reads when the reply arrives.
-					UserData.instance.addItem(itemId, (int.Parse(__txt_num.text) * -1));
+					// Stock is deducted only after the server confirms, by the item and count that were sent.
+					UserData.instance.addItem(int.Parse(dic["itemId"]), (int.Parse(dic["num"]) * -1));
 					refreshMyList();
-					Storage.instance.refresh(itemId);
+					Storage.instance.refresh(int.Parse(dic["itemId"]));
 					break;
 				}
 			}
