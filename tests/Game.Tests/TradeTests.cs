@@ -121,6 +121,10 @@ public class TradeTests
 		Assert.Contains("__txt_capacity  \"2/53\"", Show(S + "__txt_capacity"));
 		Assert.Contains("__txt_now  \"当前容量：53\"", Game.Do("click " + S + "__btn_extend", "show " + E + "__txt_now"));
 		Assert.Contains("您的钻石不足哟", Game.Do("click " + E + "__go_items0", "show " + D + "__go_txt_tips"));
+		Game.Do("click " + E + "__btn_close", "click " + S + "__btn_storage", "click " + S + "__go_content/__go_item(Clone)#2", "click " + C + "__btn_add",
+			"click " + C + "__btn_add", "click " + C + "__btn_add", "click " + C + "__btn_submit", "click " + S + "__btn_storage", "wait 1", "click " + S + "__btn_storage");
+		Assert.Equal("__go_item(Clone)\n  __img_bg\n", Show(S + "__go_content/__go_item(Clone)#2"));   // the slot of the sold-out item is empty
+		Assert.Contains("is not active", Game.Do("click " + S + "__go_content/__go_item(Clone)#2", "show " + C));
 		Game.NoErrors();
 	}
 
@@ -173,7 +177,7 @@ public class TradeTests
 		Assert.Equal(2, UserData.instance.itemNum(1006));
 		Assert.Contains("您不能发布更多的货物了", Game.Do("type " + S + "__txt_num 1", "click " + S + "__btn_submit", "show " + D + "__go_txt_tips"));
 
-		Game.Farm(u => u.gold = 50);
+		Game.Farm(u => { u.gold = 50; u.level = 10; });
 		var row = Game.Do("click Build/UIBoat/__go_market", "click " + M + "__go_list/2", "show " + M + "__go_list/__go_list_content");
 		Assert.Contains("__txt_name  \"面包\"\n    __txt_num  \"3\"\n    __txt_cdtime  \"12:00:00\"\n    __txt_price  \"20\"\n    __txt_nickname  \"" + seller, row);
 		Game.Do("click " + M + "__go_list/__go_list_content/__go_list_item(Clone)", "click " + D + "__go_buy_confirm/__go_item/__btn_add", "click " + D + "__go_buy_confirm/__go_item/__btn_add");
@@ -189,6 +193,9 @@ public class TradeTests
 		Game.Do("click " + S + "__go_items0");
 		Assert.Equal(2, UserData.instance.itemNum(1006));
 		Assert.Equal("__go_items0\n", Show(S + "__go_items0"));
+		Game.Do("click " + S + "__btn_submit", "click " + S + "__btn_submit", "click " + S + "__go_items0", "click " + S + "__go_items1");   // the last on the slot the withdrawal emptied
+		Assert.Equal(1, UserData.instance.itemNum(1006));
+		Assert.Contains("__txt_num  \"x1\"", Show(S + "__go_items0"));
 		Game.NoErrors();
 	}
 }
