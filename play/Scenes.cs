@@ -119,6 +119,8 @@ public static class Scenes
 	{
 		// the intro movie lasts 3 s, time for a typed click on the skip button
 		[typeof(Enter)] = c => { var m = ((Enter)c).__ske_movie; m.duration = 3; m.AnimationName = "movie"; },
+		// remember me starts on, as a new toggle does: a login is kept on the device unless the player turns it off
+		[typeof(Login)] = c => ((Login)c).__btn_rememberme.isOn = true,
 		// the menu starts collapsed (UIMain.toggle_menu false), which its toggle shows as on
 		[typeof(UIMain)] = c => ((UIMain)c).__btn_menu_toggle.isOn = true,
 		// the UI pointer belongs to the screen, not to the world arrow that Guide.setPos moves

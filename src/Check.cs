@@ -9,6 +9,8 @@ public class Check : MonoBehaviour
 	private Queue<string> sFile = new Queue<string>();
     
 	private List<string> update = new List<string>();
+
+	private string version;
 	
 	void Start()
 	{
@@ -34,11 +36,11 @@ public class Check : MonoBehaviour
             Debug.Log(ver);
 			if (File.Exists(ver)) 
 			{
-				FileStream fs = new FileStream(ver, FileMode.Open);
-				StreamReader sr = new StreamReader(fs);
+				using FileStream fs = new FileStream(ver, FileMode.Open);
+				using StreamReader sr = new StreamReader(fs);
 				string ids = sr.ReadLine();
 				string[] node = ids.Split(';');
-				while (node.Length >= 3)
+				while (node.Length > 3)
 				{
 					update.Add(node[3]);
 					ids = sr.ReadLine();
@@ -60,7 +62,8 @@ public class Check : MonoBehaviour
 					}
 				}
 			}
-			Util.writeAssets(ver, www.text);
+			// saved once every table has come down (loadAssets)
+			version = www.text;
 
 			StartCoroutine(loadAssets());
 		}
@@ -84,7 +87,7 @@ public class Check : MonoBehaviour
 			}
 			WWW www = new WWW(Const.NET.APP_RES + file);
 			yield return www;
-			if(www.isDone)
+			if(string.IsNullOrEmpty(www.error))
 			{
 				Debug.Log("path: " + path);
 				Util.writeAssets(path, www.text);
@@ -97,6 +100,7 @@ public class Check : MonoBehaviour
 		}
 		else
 		{
+			Util.writeAssets(Util.RES_PATH + "version.dy", version);
 			Application.LoadLevel("Login");
 		}
 	}

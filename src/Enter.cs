@@ -131,6 +131,12 @@ public class Enter : MonoBehaviour {
 					Login.instance.login (ret [1], ret [1], res);
 				});
 			}
+			else {
+				loging = false;
+			}
+		}
+		else {
+			loging = false;
 		}
 	}
 

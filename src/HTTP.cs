@@ -11,7 +11,7 @@ using libs.util;
 public class HTTP : BaseMonoBehaviour<HTTP>
 {
     /// <summary>
-    /// Set true when a ping connect completes, and false when a connect times out.
+    /// Set true when a ping connect succeeds, and false when a connect fails or times out.
     /// </summary>
     public static bool connect = false;
 
@@ -101,31 +101,42 @@ public class HTTP : BaseMonoBehaviour<HTTP>
     }
 
     /// <summary>
-    /// Every 30 s, tries a TCP connect and waits up to 5 s. WaitOne blocks the calling thread for
-    /// that time. Each run starts the next one.
+    /// Every 30 s, tries a TCP connect and waits up to 5 s, a frame at a time, without blocking
+    /// the main thread. A connect that times out is dropped with its socket. Each run starts the next one.
     /// </summary>
     public IEnumerator ping()
     {
         yield return new WaitForSeconds(30);
-        result = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket
+        IAsyncResult pending = result = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket
         );
-        bool success = result.AsyncWaitHandle.WaitOne(5000, true);
+        for (float waited = 0; !pending.IsCompleted && waited < 5; waited += Time.deltaTime) yield return null;
+        bool success = pending.IsCompleted;
 
         if (!success)
         {
             connect = false;
             Debug.LogError("connect Time Out");
+            socket.Close();
+            socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         }
         StartCoroutine(ping());
     }
 
     private void connectCallback(IAsyncResult asyncConnect)
     {
-        connect = true;
-        // Runs on a thread-pool thread, not Unity's main thread. Disconnect(true) keeps the socket
-        // reusable for the next BeginConnect.
-        socket.EndConnect(result);
-        socket.Disconnect(true);
+        // Runs on a thread-pool thread, not Unity's main thread: it uses only its own result and
+        // socket. Disconnect(true) keeps the socket reusable for the next BeginConnect.
+        Socket s = (Socket)asyncConnect.AsyncState;
+        try
+        {
+            s.EndConnect(asyncConnect);
+            connect = true;
+            s.Disconnect(true);
+        }
+        catch (Exception)
+        {
+            connect = false;
+        }
         result = null;
     }
 }

@@ -56,7 +56,9 @@ public class Login : MonoBehaviour {
 				if(code>=1) {
 					Const.Session.userId = int.Parse(parse.msg["userId"].ToString());
 					Const.Session.viewId = int.Parse(parse.msg["userId"].ToString());
-					Util.setCookie(new string[]{passport, password});
+					if(__btn_rememberme.isOn) {
+						Util.setCookie(new string[]{passport, password});
+					}
 					if(isNew>0) {
 						Util.Go("NMain");
 					}

@@ -11,7 +11,7 @@ public class UploadFile : MonoBehaviour
     /// </summary>
     private static UploadFile Instance;
     private string url = "http://203.0.113.20:8988/upload.php";
-    private string path = Application.persistentDataPath + "/ceshi.png";
+    private string path { get { return Application.persistentDataPath + "/ceshi.png"; } }
 
     void Awake()
     {
@@ -49,8 +49,9 @@ public class UploadFile : MonoBehaviour
     IEnumerator PostData(WWW www)
     {
         yield return www;
-        // Logged once the request finishes, whether or not the upload succeeded.
-        Debug.Log("上传成功");
+        // Logged once the request finishes: success, or the error of a failed upload.
+        if (string.IsNullOrEmpty(www.error)) Debug.Log("上传成功");
+        else Debug.LogError(www.error);
     }
 
     public void GetTexture(int tag, UITexture Tex)
@@ -63,14 +64,14 @@ public class UploadFile : MonoBehaviour
         string path = Const.NET.UPLOAD_FILE + name;
         WWW www = new WWW(path);
         yield return www;
-        // Assigned once the download finishes, including when it failed.
-        Tex.mainTexture = www.texture;
+        // Assigned once the download finishes, unless it failed.
+        if (string.IsNullOrEmpty(www.error)) Tex.mainTexture = www.texture;
     }
 
     public void StorePhoto(string name, byte[] byt)
     {
-        // The name is ignored. Every call overwrites the same file.
-        File.WriteAllBytes(path, byt);
+        // Each name has its own file.
+        File.WriteAllBytes(Application.persistentDataPath + "/" + name, byt);
     }
 
 

@@ -8,7 +8,8 @@ using Xunit;
 
 public class StartTests
 {
-	// J1: the tables come down into json/ once; a second start fetches only the one whose version changed.
+	// J1: the tables come down into json/ once; a second start fetches only the one whose version changed; a table
+	// that fails to come down keeps its copy and stays due.
 	[Fact]
 	public void CheckDownloadsTheTablesThenOnlyAChangedOne()
 	{
@@ -19,6 +20,14 @@ public class StartTests
 		Assert.Contains("item.json", names);
 		foreach (var n in names) File.SetLastWriteTime(Path.Combine(json, n), new DateTime(2000, 1, 1));
 		File.WriteAllLines(ver, File.ReadAllLines(ver).Select(l => l.Contains("item.json;") ? l.Substring(0, l.LastIndexOf(';')) + ";old" : l));
+		var res = Game.NewDir("res-noitem");
+		foreach (var f in Directory.GetFiles(Path.Combine(Game.Repo, "res")).Where(f => !f.EndsWith("item.json"))) File.Copy(f, Path.Combine(res, Path.GetFileName(f)));
+		var other = new GameServer();
+		other.Start(0, res, Game.NewDir("server"));
+		Play.Setup(other.Url, dir);
+		other.Stop();
+		Assert.Equal(File.ReadAllText(Path.Combine(Game.Repo, "res", "item.json")).Trim(), File.ReadAllText(Path.Combine(json, "item.json")).Trim());
+		Assert.Contains(";old", File.ReadAllText(ver));
 		Game.NoErrors();
 		Game.Start(dir);
 		foreach (var n in names) Assert.Equal(n == "item.json", File.GetLastWriteTime(Path.Combine(json, n)).Year > 2000);
@@ -27,7 +36,8 @@ public class StartTests
 		Game.NoErrors();
 	}
 
-	// J3: the Login panel signs in with passport and password; a wrong password shows the server's tip.
+	// J3: the Login panel signs in with passport and password; a wrong password shows the server's tip; with
+	// remember me turned off the device keeps no passport and password.
 	[Fact]
 	public void AccountLoginWithPasswordAndTheWrongPasswordTip()
 	{
@@ -40,9 +50,11 @@ public class StartTests
 		Assert.Contains("__txt_tips  \"密码错误\"", Game.Do("show Canvas/Login"));
 		Game.Do("click Canvas/Login/Login/__btn_close");
 		Assert.Contains("Enter\n    __", Game.Do("show Canvas/Login").Replace("\r", ""));
-		Game.Do("click Canvas/Login/Enter/__btn_login", "type Canvas/Login/Login/__ipt_password " + passport, "click Canvas/Login/Login/__btn_login", "wait 1");
+		Game.Do("click Canvas/Login/Enter/__btn_login", "click Canvas/Login/Login/__btn_rememberme", "type Canvas/Login/Login/__ipt_password " + passport,
+			"click Canvas/Login/Login/__btn_login", "wait 1");
 		Assert.Contains("__txt_gold  \"1000\"", Game.Do("show Canvas/UIMain/__rect_left_up"));
 		Assert.Equal(id, UserData.instance.userId);
+		Assert.False(File.Exists(Util.COOKIE_PATH));
 		Game.NoErrors();
 	}
 

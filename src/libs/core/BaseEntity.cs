@@ -66,8 +66,8 @@ namespace libs.core
                     return _list;
                 }
                 // Built once. Blank ids are skipped, a non-numeric id throws in int.Parse, and a
-                // duplicate id throws on Add.
-                _list = new Dictionary<int, T>();
+                // duplicate id throws on Add; then nothing is cached and the next call builds again.
+                Dictionary<int, T> built = new Dictionary<int, T>();
 
                 string[] ids = StaticData.LoadIds(typeof(T).Name.Substring(0, typeof(T).Name.Length - 2));
                 for (int i = 0; i < ids.Length; i++)
@@ -75,12 +75,12 @@ namespace libs.core
                     if(!ids[i].Equals(string.Empty))
                     {
                         int id = int.Parse(ids[i]);
-                        _list.Add(id, GetNew(id));
+                        built.Add(id, GetNew(id));
                     }
                     
                 }
 
-                return _list;
+                return _list = built;
             }
         }
 
