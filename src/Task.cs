@@ -93,6 +93,8 @@ public class Task : UIDialogBase
 				Util.Call("_DATA_EYE_LEVELS_FAIL_", clearTask[i].ToString());
 
 			}
+			// A daily task claimed on an earlier day starts again.
+			UserData.instance.TASK_COMPLETE.RemoveAll(__id => Conf.task(__id).type == 2);
 
 		}
 

@@ -90,7 +90,7 @@ public class TaskItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		Reward.instance.setData (JsonMapper.ToObject (jw.ToString ()));
 
 		// Removed now so the task cannot be claimed twice; the completion event fires once per
-		// task id.
+		// task id (a daily task's once a day).
 		UserData.instance.TASK.Remove (taskId);
 		if (!UserData.instance.TASK_COMPLETE.Contains(taskId)) {
 			Util.Call("_DATA_EYE_TASK_COMPLETE_",taskId.ToString());

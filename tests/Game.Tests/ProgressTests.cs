@@ -41,6 +41,13 @@ public class ProgressTests
 		Assert.DoesNotContain("收获小麦", list);
 		Assert.Contains("建造面包房（0/1）", list);
 		Assert.Contains(101, u.TASK_COMPLETE);
+		u.SetEvent(Task.TAG_COLLECT, 1001, 8);   // the daily task done and claimed: gone for today, back the next day
+		string[] reopen = { "click " + D + "__go_task/__btn_close", "click Canvas/UIMain/__btn_task" };
+		Game.Do("click " + D + "__go_levelup/__btn_close");
+		Game.Do(reopen);
+		Assert.DoesNotContain("每日收获", Game.Do("click " + D + "__go_task/__go_content/每日收获/__btn_give", "click " + D + "__go_reward/__btn_submit", "show " + D + "__go_task/__go_content"));
+		u.TASK_TADAY = "2000-1-1";   // the list was last made on an earlier day
+		Assert.Contains("每日收获（0/10）", Game.Do(reopen.Append("show " + D + "__go_task/__go_content").ToArray()));
 		Game.NoErrors();
 	}
 
