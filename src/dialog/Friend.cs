@@ -177,8 +177,9 @@ namespace dialog
             }
             UserData.instance.FRIEND_TOTAL = int.Parse(msg["total"].ToString());
             UserData.instance.FRIEND_EXTEND = int.Parse(msg["extend"].ToString());
-            // A non-object list keeps the old FRIEND entries.
+            // A non-object list is an empty one.
             if(!msg["list"].IsObject){
+                UserData.instance.FRIEND.Clear();
                 __lbl_empty.SetActive(true);
                 update();
                 return;

@@ -54,6 +54,10 @@ public class FriendTests
 		Assert.Equal(35, UserData.instance.diamond);
 		Game.Login(b);   // the friend's list and strip show the inviter
 		Assert.Contains("__txt_nickname  \"农夫" + aId + "\"", Game.Do("show " + Main + "__go_friend/__go_content/" + aId));
+		Account();   // no friends, on a farm that has one: the dialog's empty list counts none
+		Game.Do("click " + Main + "__btn_friend");
+		Search(aId.ToString());
+		Assert.Contains("__txt_num  \"0/20\"", Game.Do("click " + D + "__go_user_detail/__btn_visit", "wait 2", "click " + Main + "__btn_friend", "show " + F));
 		Game.NoErrors();
 	}
 
