@@ -134,15 +134,15 @@ public class EMail : UIDialogBase
                 if (parse.op.Equals("1004"))
                 {
                     LitJson.JsonData data = parse.msg;
+                    //先清理之前的记录
+                    for (int j = 0; j < __go_content.transform.childCount; j++)
+                    {
+                        Destroy(__go_content.transform.GetChild(j).gameObject);
+                    }
+                    elemList.Clear();
                     // A non-object msg is taken as an empty mailbox.
                     if(data.IsObject){
                         __txt_empty.gameObject.SetActive(false);
-                        //先清理之前的记录
-                        for (int j = 0; j < __go_content.transform.childCount; j++)
-                        {
-                            Destroy(__go_content.transform.GetChild(j).gameObject);
-                        }
-                        elemList.Clear();
                         float height = __go_item.GetComponent<RectTransform>().rect.height;
                         // Content height is one item height per mail so the scroll range fits the
                         // list.
