@@ -1430,7 +1430,7 @@ public class Guide : MonoBehaviour
 
 		if(UserData.instance.step == 18) {
 			__ui_hand.SetActive(false);
-			UserData.instance.step = 1701;
+			UserData.instance.step = 17;
 		}
 
 		if(UserData.instance.step == 20) {
