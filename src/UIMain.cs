@@ -257,8 +257,8 @@ public class UIMain : MonoBehaviour {
 		common.Atlas.setName(img, "Icon_exp", 80f);
 		trans.anchoredPosition = begin;
 		trans.DOMoveX (UIMain.instance.__rect_left_up.transform.position.x + 270f, 2f).SetEase (Ease.Unset);
-		// The first vertical target is built from the panel's x position.
-		trans.DOMoveY(UIMain.instance.__rect_left_up.transform.position.x + 270f, 0.8f).SetEase (Ease.Unset).OnComplete (() => {
+		// The first vertical target is built from the panel's y position.
+		trans.DOMoveY(UIMain.instance.__rect_left_up.transform.position.y + 270f, 0.8f).SetEase (Ease.Unset).OnComplete (() => {
 			trans.DOMoveY(UIMain.instance.__rect_left_up.transform.position.y - 70f, 1.2f).SetEase (Ease.Unset);
 		});
 		trans.DOLocalRotate (new Vector3 (0, 0, 359f), 0.5f, RotateMode.FastBeyond360).SetEase (Ease.Linear).SetLoops (99);
