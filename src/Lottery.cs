@@ -136,11 +136,11 @@ public class Lottery : UIDialogBase
 
     private void evt_close_res(GameObject go, string args)
     {      
-        // Destroy does not clear the list, so references to destroyed cards stay in dust.
         for (int i = 0; i < dust.Count; i++)
         {
             Destroy(dust[i]);
         }
+        dust.Clear();
         __go_mask.SetActive(false);
         __btn_submit.gameObject.SetActive(false);
                
