@@ -90,16 +90,10 @@ public class GuestBook : UIDialogBase
     }
 
     /// <summary>
-    /// Old rows are cleared before the request is sent, so the list stays empty until the reply
-    /// comes.
+    /// Old rows are cleared when the reply comes, so a second load before it does not add them twice.
     /// </summary>
     public void display()
     {
-        elemList.Clear();
-        for (int j = 0; j < __go_content.transform.childCount; j++)
-        {
-            Destroy(__go_content.transform.GetChild(j).gameObject);
-        }
         Recv.send(1004, "{\"typeId\":\"" + typeId + "\", \"uid\":\"" + Const.Session.viewId + "\"}", (string[] res) =>
         {
             for (int i = 0; i < res.Length; i++)
@@ -107,6 +101,11 @@ public class GuestBook : UIDialogBase
                 Parse parse = libs.util.Json.parse(res[i]);
                 if (parse.op.Equals("1004"))
                 {
+                    elemList.Clear();
+                    for (int j = 0; j < __go_content.transform.childCount; j++)
+                    {
+                        Destroy(__go_content.transform.GetChild(j).gameObject);
+                    }
                     LitJson.JsonData data = parse.msg;
                     // A non-object msg means there are no messages.
                     if(data.IsObject){
