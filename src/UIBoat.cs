@@ -124,8 +124,8 @@ public class UIBoat : MonoBehaviour {
 						renders[j].localPosition -= new Vector3(0, 0, j);
 					}
 				}else{
-					if(trans_boat.FindChild(this.__go_gangkou[i].name) != null){
-						Destroy(trans_boat.FindChild(this.__go_gangkou[i].name).gameObject);
+					if(trans_boat.FindChild("boat") != null){
+						Destroy(trans_boat.FindChild("boat").gameObject);
 					}
 				}
 			}
@@ -325,10 +325,10 @@ public class UIBoat : MonoBehaviour {
 		for(int i = 0; i < res.Length; i++){
 			Parse parse = Json.parse(res[i]);
 			if(parse.op.Equals(Proto.S9003)){
-				// The boat slides off and is destroyed when the tween completes; pos is read again
-				// at that time, so another port selected meanwhile changes which port is searched.
-				this.__go_gangkou[int.Parse(this.pos) - 1].transform.FindChild("Boat/boat").DOLocalMove(new Vector3(-180.0f, -80.0f, 0), 2.0f, false).OnComplete(delegate() {
-					Destroy(this.__go_gangkou[int.Parse(this.pos) - 1].transform.FindChild("Boat/boat").gameObject);
+				// The boat slides off and is destroyed when the tween completes.
+				Transform boat = this.__go_gangkou[int.Parse(this.pos) - 1].transform.FindChild("Boat/boat");
+				boat.DOLocalMove(new Vector3(-180.0f, -80.0f, 0), 2.0f, false).OnComplete(delegate() {
+					Destroy(boat.gameObject);
 				});
 				// Local berth data is reset to zero at once, before the animation ends.
 				UserData.instance.BERTH[this.pos]["userId"] = 0;
@@ -344,8 +344,9 @@ public class UIBoat : MonoBehaviour {
 		for(int i = 0; i < res.Length; i++){
 			Parse parse = Json.parse(res[i]);
 			if(parse.op.Equals(Proto.S9003)){
-				this.__go_gangkou[int.Parse(this.pos) - 1].transform.FindChild("Boat/boat").DOLocalMove(new Vector3(-180.0f, -80.0f, 0), 2.0f, false).OnComplete(delegate() {
-					Destroy(this.__go_gangkou[int.Parse(this.pos) - 1].transform.FindChild("Boat/boat").gameObject);
+				Transform boat = this.__go_gangkou[int.Parse(this.pos) - 1].transform.FindChild("Boat/boat");
+				boat.DOLocalMove(new Vector3(-180.0f, -80.0f, 0), 2.0f, false).OnComplete(delegate() {
+					Destroy(boat.gameObject);
 				});
 				UserData.instance.BERTH[this.pos]["userId"] = 0;
 				UserData.instance.BERTH[this.pos]["boatId"] = 0;
