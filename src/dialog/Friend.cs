@@ -100,13 +100,14 @@ namespace dialog
          */
         private void evt_search(GameObject go, string args)
         {
-            // The keyword must be a number; int.Parse throws on any other text.
+            // Only a number can be the player's own id; other text goes to the server as typed.
             if (__txt_keyword.text.Trim().Equals(string.Empty))
             {
                 UIDialog.instance.tips("请输入好友的ID");
                 return;
             }
-            if(int.Parse(__txt_keyword.text) == Const.Session.userId) {
+            int uid;
+            if(int.TryParse(__txt_keyword.text, out uid) && uid == Const.Session.userId) {
                 UIDialog.instance.tips("不能查找自己");
                 return;
             }
