@@ -100,13 +100,14 @@ namespace dialog
          */
         private void evt_search(GameObject go, string args)
         {
-            // The keyword must be a number; int.Parse throws on any other text.
+            // Only a number can be the player's own id; other text goes to the server as typed.
             if (__txt_keyword.text.Trim().Equals(string.Empty))
             {
                 UIDialog.instance.tips("请输入好友的ID");
                 return;
             }
-            if(int.Parse(__txt_keyword.text) == Const.Session.userId) {
+            int uid;
+            if(int.TryParse(__txt_keyword.text, out uid) && uid == Const.Session.userId) {
                 UIDialog.instance.tips("不能查找自己");
                 return;
             }
@@ -177,8 +178,9 @@ namespace dialog
             }
             UserData.instance.FRIEND_TOTAL = int.Parse(msg["total"].ToString());
             UserData.instance.FRIEND_EXTEND = int.Parse(msg["extend"].ToString());
-            // A non-object list keeps the old FRIEND entries.
+            // A non-object list is an empty one.
             if(!msg["list"].IsObject){
+                UserData.instance.FRIEND.Clear();
                 __lbl_empty.SetActive(true);
                 update();
                 return;
