@@ -35,7 +35,7 @@ public class Build : MonoBehaviour {
     private int moveToX=-1;
     private int moveToY=-1;
 	private string sBuildId;
-    private int teX=0;
+    private int teX=-1;
     private int teY = 0;
 
     private int oBuildX;
@@ -74,7 +74,7 @@ public class Build : MonoBehaviour {
     /// </summary>
     public void touchDown () {
 		delay = 0f;
-        teX = 0;
+        teX = -1;
 		isDown = true;
 		sx = __go_camera.transform.localPosition.x;
 		sy = __go_camera.transform.localPosition.y;
@@ -90,9 +90,8 @@ public class Build : MonoBehaviour {
     }
 
 	public void touchUp(){
-		// The test uses OR, so a tap still counts if the camera moved less than 3 units on either
-		// axis.
-		if(Mathf.Abs(__go_camera.transform.localPosition.x - sx)< 3 || Mathf.Abs(__go_camera.transform.localPosition.y - sy)< 3){
+		// A tap only if the camera moved less than 3 units on both axes.
+		if(Mathf.Abs(__go_camera.transform.localPosition.x - sx)< 3 && Mathf.Abs(__go_camera.transform.localPosition.y - sy)< 3){
 			// Lawn and bridge keys have the form "x{mx}y{my}". For example, cell (4,7) gives
 			// "x4y7".
 			if(Adorn.instance.lawn.ContainsKey("x"+mx+"y"+my)){
@@ -129,7 +128,7 @@ public class Build : MonoBehaviour {
         // A released tap on a selected building runs that building type's action, but only when no
         // move is in progress.
         if ((sBuildId != null) && (!sBuildId.Equals(string.Empty)) && (!isMove)){
-            if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3 || Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3){
+            if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3 && Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3){
                 Sound.Play("ButtonOn");
                 // Building type ids: 6 is the shop, 4 is the factory, 3 is the farm, 2 is the tree
                 // and 1 is the plant plot.
@@ -222,7 +221,7 @@ public class Build : MonoBehaviour {
         moveToX = -1;
         moveToY = -1;
         delay = 0;
-		teX = 0;
+		teX = -1;
         Guide.instance.reset();
 	}
 
@@ -423,7 +422,7 @@ public class Build : MonoBehaviour {
                 // A long press is a hold of more than 0.5 s without panning. It enters move mode
                 // for any building except the shop.
                 if (Const.Session.userId == Const.Session.viewId&& sBuildId != null && (!sBuildId.Equals(string.Empty)) && delay > 0.5f && !isMove && UserData.instance.BUILD[sBuildId].typeId != 6) {
-                    if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3 || Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3){
+                    if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3 && Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3){
                             Debug.Log("name: " + UserData.instance.BUILD[sBuildId].name + " - " + sBuildId);
                             UserData.instance.BUILD[sBuildId].unflip();
                             oBuildId = sBuildId;
@@ -442,13 +441,13 @@ public class Build : MonoBehaviour {
         }
 	}
     /// <summary>
-    /// The drag offset is measured from the first grid cell touched. teX == 0 marks that no anchor
-    /// is set yet, so an anchor at column 0 is re-taken on every frame.
+    /// The drag offset is measured from the first grid cell touched. teX == -1 marks that no anchor
+    /// is set yet.
     /// </summary>
     void beginMove(){
         UITouchArea.instance.stopDrag();
 
-        if(teX == 0){
+        if(teX == -1){
             teX = mx;
             teY = my;
         }
