@@ -51,6 +51,8 @@ public class UIMoveBar : MonoBehaviour {
 		this.typeId = vo.typeId;
 		this.ox = vo.x;
 		this.oy = vo.y;
+		this.lastX = -1;
+		this.lastY = -1;
 
 		this.gameObject.SetActive(true);
 
@@ -104,8 +106,8 @@ public class UIMoveBar : MonoBehaviour {
 
 	/// <summary>
 	/// Called as the building is dragged. Neighbour backgrounds and the collision tint are
-	/// recomputed only when the grid cell changes. lastX and lastY start at -1, so the first call
-	/// always recomputes.
+	/// recomputed only when the grid cell changes. show() sets lastX and lastY to -1, so the first
+	/// call of each session always recomputes.
 	/// </summary>
 	public void setPosition( int moveToX , int moveToY , Vector3 pos ){
 		
@@ -330,29 +332,34 @@ public class UIMoveBar : MonoBehaviour {
 			UIDialog.instance.show( "UI_DIALOG_SHOP" );
 		}
 
-		// Re-shows this building's joining backgrounds at its restored cell.
+		// Re-shows this building's joining backgrounds at its restored cell and, after a move, the
+		// ones of its neighbours there that the drag hid.
 		if( buildData.continuous == 2 ){			
 			//修改建筑背景图片
 			if( Build.instance.getNeighbour( this.ox + 1 , this.oy , buildData.staticId ) != null){
 				buildData.go.transform.FindChild("Build/Background1").gameObject.SetActive(true);
+				if( mode.Equals( UIMoveBar.MOVE ) ){UserData.instance.BUILD[Build.instance.getNeighbour( this.ox + 1 , this.oy , buildData.staticId )].go.transform.FindChild("Build/Background4").gameObject.SetActive(true);}
 			}else{
 				buildData.go.transform.FindChild("Build/Background1").gameObject.SetActive(false);
 			}
 			
 			if( Build.instance.getNeighbour( this.ox , this.oy + 1 , buildData.staticId ) != null){
 				buildData.go.transform.FindChild("Build/Background2").gameObject.SetActive(true);
+				if( mode.Equals( UIMoveBar.MOVE ) ){UserData.instance.BUILD[Build.instance.getNeighbour( this.ox , this.oy + 1 , buildData.staticId )].go.transform.FindChild("Build/Background3").gameObject.SetActive(true);}
 			}else{
 				buildData.go.transform.FindChild("Build/Background2").gameObject.SetActive(false);
 			}
 			
 			if( Build.instance.getNeighbour( this.ox , this.oy - 1 , buildData.staticId ) != null){
 				buildData.go.transform.FindChild("Build/Background3").gameObject.SetActive(true);
+				if( mode.Equals( UIMoveBar.MOVE ) ){UserData.instance.BUILD[Build.instance.getNeighbour( this.ox , this.oy - 1 , buildData.staticId )].go.transform.FindChild("Build/Background2").gameObject.SetActive(true);}
 			}else{
 				buildData.go.transform.FindChild("Build/Background3").gameObject.SetActive(false);
 			}
 			
 			if( Build.instance.getNeighbour( this.ox - 1 , this.oy , buildData.staticId ) != null){
 				buildData.go.transform.FindChild("Build/Background4").gameObject.SetActive(true);
+				if( mode.Equals( UIMoveBar.MOVE ) ){UserData.instance.BUILD[Build.instance.getNeighbour( this.ox - 1 , this.oy , buildData.staticId )].go.transform.FindChild("Build/Background1").gameObject.SetActive(true);}
 			}else{
 				buildData.go.transform.FindChild("Build/Background4").gameObject.SetActive(false);
 			}
