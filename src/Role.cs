@@ -52,9 +52,8 @@ public class Role : MonoBehaviour
 				nodes[x, y].reset();
 			}
 		}
-		// The int upper bound is exclusive, so the last entry of normalList is never chosen; a
-		// list of one entry always yields index 0.
-		int rd = UnityEngine.Random.Range(0,Worker.normalList.Count-1);
+		// The int upper bound is exclusive, so every entry of normalList can be chosen.
+		int rd = UnityEngine.Random.Range(0,Worker.normalList.Count);
 		Vector2 target = Worker.normalList[rd].pos;
 		PriorityQueue openList = new PriorityQueue();
 		// Negative grid coordinates from the mouse conversion are clamped to 0 before indexing.
@@ -95,8 +94,10 @@ public class Role : MonoBehaviour
 					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
 					float totalCost = node.nodeTotalCost + cost;
 					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
-					// Costs and parent are overwritten on every visit, even when the new route is
-					// longer, so the path found is not guaranteed to be the shortest.
+					// A node already open keeps its costs and parent unless this route is shorter.
+					if (openList.Contains(neighbourNode) && neighbourNode.nodeTotalCost <= totalCost) {
+						continue;
+					}
 					neighbourNode.nodeTotalCost = totalCost;
 					neighbourNode.parent = node;
 					neighbourNode.estimatedCost = totalCost + neighbourNodeEstCost;
@@ -135,7 +136,8 @@ public class Role : MonoBehaviour
 	
 	/// <summary>
 	/// Job step: same search toward a fixed target with no iteration cap; _callback runs only if
-	/// the goal was reached, at once when the worker already stands on it.
+	/// the goal was reached, at once when the worker already stands on it; an unreachable goal
+	/// sends the worker back to wandering.
 	/// </summary>
 	private IEnumerator findYield(Vector2 target) {
 		yield return null;
@@ -184,6 +186,9 @@ public class Role : MonoBehaviour
 					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
 					float totalCost = node.nodeTotalCost + cost;
 					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
+					if (openList.Contains(neighbourNode) && neighbourNode.nodeTotalCost <= totalCost) {
+						continue;
+					}
 					neighbourNode.nodeTotalCost = totalCost;
 					neighbourNode.parent = node;
 					neighbourNode.estimatedCost = totalCost + neighbourNodeEstCost;
@@ -198,6 +203,7 @@ public class Role : MonoBehaviour
 		// node is the last node dequeued, so reaching the target is checked by position.
 		if (node.pos != target) {
 			Debug.Log ("没有找到");
+			StartCoroutine (findPath());
 		}else {
 			ArrayList al = new ArrayList();
 			while (node != null){

@@ -132,9 +132,9 @@ public class Worker : MonoBehaviour {
 		role.transform.SetParent( this.transform );
 
 		if( Vector2.zero.Equals( target ) ){
-			// The int overload of Random.Range excludes the upper bound, so the last node is never
-			// chosen. An empty list makes the index invalid.
-			int r = UnityEngine.Random.Range(0 , normalList.Count-1);
+			// The int overload of Random.Range excludes the upper bound, so any node can be chosen.
+			// An empty list makes the index invalid.
+			int r = UnityEngine.Random.Range(0 , normalList.Count);
 			target = normalList[r].pos;
 		}
 
