@@ -628,13 +628,12 @@ public class BuildDataVo
 	{
 		if(angle == 1)
 		{
-			// With angle 1 this is a zero quaternion, and any other angle gives one that is not
-			// normalised.
-			go.transform.localRotation = new Quaternion(0f, 0F, 0F, 0f);
+			go.transform.localRotation = Quaternion.identity;
 		}
 		else
 		{
-			go.transform.localRotation = new Quaternion(0F, 180F, 0F, 0f);
+			// Half a turn about y.
+			go.transform.localRotation = new Quaternion(0F, 1F, 0F, 0f);
 		}
 
 		Transform[] list = go.transform.GetComponentsInChildren<Transform>();
@@ -827,7 +826,18 @@ public class BuildDataVo
 							UserData.instance.worker--;
 							changeState(1);
 
-							Worker.instance.createRole(new Vector2(x, y));
+							// As in speedup(): a bound worker still on its way is sent back to
+							// wandering, else a new role comes out of the building.
+							if (Work != null)
+							{
+								Work._cancelWork = true;
+								Work.doWork = false;
+								Work = null;
+							}
+							else
+							{
+								Worker.instance.createRole(new Vector2(x, y));
+							}
 							UIStatus.instance.update();
 						}
 					}
@@ -1019,7 +1029,7 @@ public class BuildDataVo
 
 		foreach(int key in pet.Keys)
 		{
-			if (x == pet[key].px && y == pet[key].py && pet[key].status == 0)
+			if (x == pet[key].px && y == pet[key].py && pet[key].status == 0 && UserData.instance.itemNum(itemId) > 0)
 			{
 				pet[key].etime = Util.dt2time();
 				UserData.instance.addItem(itemId, -1);

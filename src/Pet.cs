@@ -35,10 +35,12 @@ public class Pet : MonoBehaviour
 	/// path ends.
 	/// </summary>
 	private void move(Vector3[] path){
+		// Stops the walk still running, so only one path tween moves the pet.
+		transform.DOKill(false);
 		if (path[0].x < transform.localPosition.x) {
 			transform.localRotation = new Quaternion (0, -180, 0, 0);
 		} else {
-			transform.localRotation = new Quaternion (0, 0, 0, 0);
+			transform.localRotation = Quaternion.identity;
 		}
 		transform.DOLocalPath (path, 30).OnWaypointChange ((int index) => {
 			// OnWaypointChange also fires with index == path.Length on arrival; that case
@@ -47,7 +49,7 @@ public class Pet : MonoBehaviour
 				if (path[index].x < transform.localPosition.x) {
 					transform.localRotation = new Quaternion (0, -180, 0, 0);
 				} else {
-					transform.localRotation = new Quaternion (0, 0, 0, 0);
+					transform.localRotation = Quaternion.identity;
 				}
 			}else{
 				StartCoroutine(delayMove());
