@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using DG.Tweening;
 using Xunit;
 
 public class FarmTests
@@ -82,6 +83,8 @@ public class FarmTests
 		Game.Do("click " + bar + "__btn_cancel");
 		Assert.Contains("plant_nongtian-x20y6  cell 20,6", Game.Do("show Build"));
 		Assert.Contains("error: Build/__ui_move_bar is not active", Game.Do("show " + bar.TrimEnd('/')));
+		Game.Do("swipecell 22 6 22 6 1", "click " + bar + "__btn_submit");   // a new move on the cell where the last one ended
+		Assert.Contains("error: Build/__ui_move_bar is not active", Game.Do("show " + bar.TrimEnd('/')));
 		Game.NoErrors();
 	}
 
@@ -90,6 +93,9 @@ public class FarmTests
 	{
 		Game.Farm(u => { u.level = 4; u.gold = 1200; });
 		string tips = "show " + Dialog + "__go_txt_tips", extend = Dialog + "__go_tips_extend/";
+		// a finger that pans the map sideways (the camera moves along x only) over the land is no tap
+		Build.instance.__go_camera.transform.DOLocalMove(Build.instance.__go_camera.transform.localPosition + new Vector3(20, 0, 0), 0.1f);
+		Assert.DoesNotContain("需要达到5级解锁", Game.Do("tapcell 0 0", tips));
 		Assert.Contains("需要达到5级解锁", Game.Do("tapcell 0 0", tips));
 		UserData.instance.level = 5;
 		Assert.Contains("500金币", Game.Do("tapcell 0 0", "show " + extend + "__txt_tips"));

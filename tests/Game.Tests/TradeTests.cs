@@ -38,6 +38,15 @@ public class TradeTests
 		Assert.Equal((2, 8), (UserData.instance.itemNum(1006), UserData.instance.exp));
 		Assert.Contains("__txt_role_num  \"2\"", Show("Canvas/UIMain/__rect_left_up"));
 		Assert.Contains("Donghua  anim:z_mianbaofang2", Show("Build/mianbaofang(Clone)"));
+		// a pen in front of the open bridge cuts the far bank off: the worker, bought on this bank, cannot reach the
+		// bakery there and wanders on; the queue, emptied by its timer, frees it and brings no second one
+		Game.Farm(u => { u.level = 2; u.bridge["status"] = "2"; u.workerCount = 0; Add(u, 3001, 17, 14, "0|[]"); Add(u, 4001, 20, 22); });
+		Game.Do("click Canvas/UIMain/__btn_shop", "click " + D + "__go_shop/__tr_toggle_group/Menu05", "click " + D + "__go_shop/__go_content/5001",
+			"click " + D + "__go_buy_confirm/__btn_submit", "wait 5", "tapcell 21 23", "click " + F + "__go_list/1006", "click " + F + "__go_detail/__btn_dowork",
+			"click " + F + "__btn_close", "wait 62");
+		Assert.Empty(UserData.instance.BUILD["9"].work);
+		Assert.Equal("Worker\n  ROLE  anim:yidong  skin:01\n", Show("Build/Worker"));
+		Assert.False(Assert.Single(Worker.instance.roleDict).doWork);
 		Game.NoErrors();
 	}
 
