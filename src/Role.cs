@@ -293,6 +293,7 @@ public class Role : MonoBehaviour
 	public void gotoPos(Vector2 target,RoleDelegate callback)
 	{
 		_gotoLabour = true;
+		_cancelWork = false;
 		_callback = callback;
 		_target = target;
 	}
@@ -300,10 +301,11 @@ public class Role : MonoBehaviour
 	private void doMove(Vector3[] path,float speed,Const.PathDelegate callback){
 		setRotation (path [0]);
 		// At each waypoint a cancel or job request stops the tween and replans from the previous
-		// waypoint (index-1); cancel takes priority over a job.
+		// waypoint (index-1); a cancel also drops the job it ends, and a later job drops the cancel.
 		transform.DOLocalPath (path, speed).OnWaypointChange ((int index) => {
 			if(_cancelWork){
 				_cancelWork = false;
+				_gotoLabour = false;
 				transform.DOKill(false);
 				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
 				StartCoroutine (findPath());
