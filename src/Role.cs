@@ -52,9 +52,8 @@ public class Role : MonoBehaviour
 				nodes[x, y].reset();
 			}
 		}
-		// The int upper bound is exclusive, so the last entry of normalList is never chosen; a
-		// list of one entry always yields index 0.
-		int rd = UnityEngine.Random.Range(0,Worker.normalList.Count-1);
+		// The int upper bound is exclusive, so every entry of normalList can be chosen.
+		int rd = UnityEngine.Random.Range(0,Worker.normalList.Count);
 		Vector2 target = Worker.normalList[rd].pos;
 		PriorityQueue openList = new PriorityQueue();
 		// Negative grid coordinates from the mouse conversion are clamped to 0 before indexing.
@@ -95,8 +94,10 @@ public class Role : MonoBehaviour
 					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
 					float totalCost = node.nodeTotalCost + cost;
 					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
-					// Costs and parent are overwritten on every visit, even when the new route is
-					// longer, so the path found is not guaranteed to be the shortest.
+					// A node already open keeps its costs and parent unless this route is shorter.
+					if (openList.Contains(neighbourNode) && neighbourNode.nodeTotalCost <= totalCost) {
+						continue;
+					}
 					neighbourNode.nodeTotalCost = totalCost;
 					neighbourNode.parent = node;
 					neighbourNode.estimatedCost = totalCost + neighbourNodeEstCost;
@@ -135,7 +136,8 @@ public class Role : MonoBehaviour
 	
 	/// <summary>
 	/// Job step: same search toward a fixed target with no iteration cap; _callback runs only if
-	/// the goal was reached, at once when the worker already stands on it.
+	/// the goal was reached, at once when the worker already stands on it; an unreachable goal
+	/// sends the worker back to wandering.
 	/// </summary>
 	private IEnumerator findYield(Vector2 target) {
 		yield return null;
@@ -184,6 +186,9 @@ public class Role : MonoBehaviour
 					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
 					float totalCost = node.nodeTotalCost + cost;
 					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
+					if (openList.Contains(neighbourNode) && neighbourNode.nodeTotalCost <= totalCost) {
+						continue;
+					}
 					neighbourNode.nodeTotalCost = totalCost;
 					neighbourNode.parent = node;
 					neighbourNode.estimatedCost = totalCost + neighbourNodeEstCost;
@@ -198,6 +203,7 @@ public class Role : MonoBehaviour
 		// node is the last node dequeued, so reaching the target is checked by position.
 		if (node.pos != target) {
 			Debug.Log ("没有找到");
+			StartCoroutine (findPath());
 		}else {
 			ArrayList al = new ArrayList();
 			while (node != null){
@@ -287,6 +293,7 @@ public class Role : MonoBehaviour
 	public void gotoPos(Vector2 target,RoleDelegate callback)
 	{
 		_gotoLabour = true;
+		_cancelWork = false;
 		_callback = callback;
 		_target = target;
 	}
@@ -294,10 +301,11 @@ public class Role : MonoBehaviour
 	private void doMove(Vector3[] path,float speed,Const.PathDelegate callback){
 		setRotation (path [0]);
 		// At each waypoint a cancel or job request stops the tween and replans from the previous
-		// waypoint (index-1); cancel takes priority over a job.
+		// waypoint (index-1); a cancel also drops the job it ends, and a later job drops the cancel.
 		transform.DOLocalPath (path, speed).OnWaypointChange ((int index) => {
 			if(_cancelWork){
 				_cancelWork = false;
+				_gotoLabour = false;
 				transform.DOKill(false);
 				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
 				StartCoroutine (findPath());
