@@ -326,7 +326,8 @@ namespace UnityEngine {
 
 	public static class Random {
 		static readonly System.Random rng = new();
-		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
+		// reversed bounds give a value in (max, min], as the engine's does
+		public static int Range(int min, int max) => max < min ? min - rng.Next(min - max) : max == min ? min : rng.Next(min, max);
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 	}
 
