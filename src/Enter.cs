@@ -128,6 +128,7 @@ public class Enter : MonoBehaviour {
 				body["b"] = ret [1];
 				body["c"] = ret [0];
 				Recv.send (1014, body.ToJson(), (string[] res) => {
+					loging = false;
 					Login.instance.login (ret [1], ret [1], res);
 				});
 			}

@@ -59,6 +59,9 @@ public class Login : MonoBehaviour {
 					if(__btn_rememberme.isOn) {
 						Util.setCookie(new string[]{passport, password});
 					}
+					else {
+						Util.delCookie();
+					}
 					if(isNew>0) {
 						Util.Go("NMain");
 					}

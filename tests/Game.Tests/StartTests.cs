@@ -37,14 +37,14 @@ public class StartTests
 	}
 
 	// J3: the Login panel signs in with passport and password; a wrong password shows the server's tip; with
-	// remember me turned off the device keeps no passport and password.
+	// remember me turned off the device keeps no passport and password, nor the ones it kept before.
 	[Fact]
 	public void AccountLoginWithPasswordAndTheWrongPasswordTip()
 	{
 		Game.Login();
 		int id = Const.Session.userId;
 		string passport = Util.cookie()[0];
-		Game.Start();
+		Game.Start(UnityEngine.EngineHost.PersistentDataPath);   // the device that kept this login
 		Game.Do("click Canvas/Login/Enter/__btn_login", "type Canvas/Login/Login/__ipt_passport " + passport,
 			"type Canvas/Login/Login/__ipt_password wrong", "click Canvas/Login/Login/__btn_login");
 		Assert.Contains("__txt_tips  \"密码错误\"", Game.Do("show Canvas/Login"));
