@@ -201,7 +201,7 @@ public class OrderRole
         init = true;
         atIndex = target;
         skeleton.transform.localPosition = new Vector3(415, -1280, -85);
-        skeleton.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        skeleton.transform.localRotation = Quaternion.identity;
         skeleton.skeletonDataAsset = Worker.instance.longmao_bei_SkeletonData;
 
         string skin = "xfz_" + style; ;

@@ -115,7 +115,7 @@ public class UIBoat : MonoBehaviour {
 					boatObj.name = "boat";
 					boatObj.transform.SetParent(trans_boat);
 					boatObj.transform.localPosition = Vector3.zero;
-					boatObj.transform.localRotation = new Quaternion(0, 0, 0, 0);
+					boatObj.transform.localRotation = Quaternion.identity;
 					boatObj.transform.localScale = new Vector3(1, 1, 1);
 					Transform[] renders = boatObj.GetComponentsInChildren<Transform>();
 					for (int j = 0; j < renders.Length; j ++){
@@ -138,7 +138,7 @@ public class UIBoat : MonoBehaviour {
 		boatObj.name = "boat";
 		boatObj.transform.SetParent(this.__go_boat.transform);
 		boatObj.transform.localPosition = Vector3.zero;
-		boatObj.transform.localRotation = new Quaternion(0, 0, 0, 0);
+		boatObj.transform.localRotation = Quaternion.identity;
 		boatObj.transform.localScale = new Vector3(1, 1, 1);
 		Transform[] renders = boatObj.GetComponentsInChildren<Transform>();
 		for (int j = 0; j < renders.Length; j ++){
@@ -267,7 +267,7 @@ public class UIBoat : MonoBehaviour {
 					boatObj.transform.SetParent(trans_boat);
 					// The boat spawns off-berth and then slides to the origin over 2 seconds.
 					boatObj.transform.localPosition = new Vector3(-180.0f, -80.0f, 0);
-					boatObj.transform.localRotation = new Quaternion(0, 0, 0, 0);
+					boatObj.transform.localRotation = Quaternion.identity;
 					boatObj.transform.localScale = new Vector3(1, 1, 1);
 					Transform[] renders = boatObj.GetComponentsInChildren<Transform>();
 					for (int j = 0; j < renders.Length; j ++){
