@@ -110,6 +110,10 @@ public class UIBoat : MonoBehaviour {
 				// Every port name "1".."5" must exist as a BERTH key, or the indexer throws.
 				JsonData row = UserData.instance.BERTH[this.__go_gangkou[i].name];
 				if(int.Parse(row["userId"].ToString()) > 0){
+					// The boat drawn before is replaced, so a berth holds one boat.
+					if(trans_boat.FindChild("boat") != null){
+						Destroy(trans_boat.FindChild("boat").gameObject);
+					}
 					BoatVo bvo = Conf.boat(int.Parse(row["boatSid"].ToString()));
 					GameObject boatObj = GameObject.Instantiate(Resources.Load<GameObject>("Builds/Boat/" + bvo.photo));
 					boatObj.name = "boat";

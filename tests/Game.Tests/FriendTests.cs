@@ -181,6 +181,8 @@ public class FriendTests
 		Game.Do(Dock, Boat1);
 		Game.Login(b);   // the friend sees the boat at home and sends it away
 		Assert.Contains("boat", Game.Do("show Build/UIBoat/2/Boat"));
+		UIBoat.instance.addBoat(101);   // showing a boat of the friend's own draws the berths again
+		Game.Do("wait 1", "click " + Main + "__btn_boat", Boat1 + "/__btn_display", "click " + D + "__go_boat/__btn_close");
 		var berth = Game.Do("click Build/UIBoat/2", "show " + D + "__go_boatberth");
 		Assert.Contains("__txt_name  \"小木船\"", berth);
 		Assert.Contains("__btn_expel", berth);
