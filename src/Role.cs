@@ -301,9 +301,10 @@ public class Role : MonoBehaviour
 	private void doMove(Vector3[] path,float speed,Const.PathDelegate callback){
 		setRotation (path [0]);
 		// At each waypoint a cancel or job request stops the tween and replans from the previous
-		// waypoint (index-1); a cancel also drops the job it ends, and a later job drops the cancel.
+		// waypoint (index-1), so not at the start (index 0); a cancel also drops the job it ends, and a
+		// later job drops the cancel.
 		transform.DOLocalPath (path, speed).OnWaypointChange ((int index) => {
-			if(_cancelWork){
+			if(_cancelWork && index > 0){
 				_cancelWork = false;
 				_gotoLabour = false;
 				transform.DOKill(false);
@@ -311,7 +312,7 @@ public class Role : MonoBehaviour
 				StartCoroutine (findPath());
 				return;
 			}
-			if(_gotoLabour){
+			if(_gotoLabour && index > 0){
 				_gotoLabour = false;
 				transform.DOKill(false);
 				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
