@@ -24,10 +24,15 @@ namespace DG.Tweening
     public delegate void TweenCallback();
     public delegate void TweenCallback<in T>(T value);
 
-    // DOTween.Init's settings: capacity and logging mean nothing here.
-    public sealed class DOTweenSettings
+    // What DOTween.Init returns, to set the capacity: capacity and logging mean nothing here.
+    public interface IDOTweenInit
     {
-        public DOTweenSettings SetCapacity(int tweenersCapacity, int sequencesCapacity) => this;
+        IDOTweenInit SetCapacity(int tweenersCapacity, int sequencesCapacity);
+    }
+
+    sealed class DOTweenInit : IDOTweenInit
+    {
+        public IDOTweenInit SetCapacity(int tweenersCapacity, int sequencesCapacity) => this;
     }
 
     // One tween: after its delay it reads its start value, then plays `loops` times over `duration`
@@ -89,7 +94,7 @@ namespace DG.Tweening
     {
         internal static readonly List<Tweener> tweens = new List<Tweener>();
 
-        public static DOTweenSettings Init(bool recycleAllByDefault, bool useSafeMode, LogBehaviour logBehaviour) => new DOTweenSettings();
+        public static IDOTweenInit Init(bool recycleAllByDefault, bool useSafeMode, LogBehaviour logBehaviour) => new DOTweenInit();
 
         public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
         {
