@@ -21,10 +21,10 @@ public partial class GameServer
     HttpListener http;
     Thread loop;
     string res, data;
-    World w;
+    World world;
     readonly Dictionary<int, Acct> users = new Dictionary<int, Acct>();
     readonly HashSet<Acct> dirty = new HashSet<Acct>();
-    bool changed;   // w needs writing
+    bool changed;   // world needs writing
     JsonData mails, gifts;
     Dictionary<int, int> labels;
     double clock = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -37,7 +37,7 @@ public partial class GameServer
         data = Path.GetFullPath(dataDir);
         Directory.CreateDirectory(data);
         string g = Path.Combine(data, "global.json");
-        w = File.Exists(g) ? JsonMapper.ToObject<World>(File.ReadAllText(g)) : new World();
+        world = File.Exists(g) ? JsonMapper.ToObject<World>(File.ReadAllText(g)) : new World();
         foreach (string f in Directory.GetFiles(data, "user_*.json"))
         {
             Acct a = JsonMapper.ToObject<Acct>(File.ReadAllText(f));
@@ -150,7 +150,7 @@ public partial class GameServer
     {
         foreach (Acct a in dirty) File.WriteAllText(Path.Combine(data, "user_" + a.id + ".json"), JsonMapper.ToJson(a));
         dirty.Clear();
-        if (changed) File.WriteAllText(Path.Combine(data, "global.json"), JsonMapper.ToJson(w));
+        if (changed) File.WriteAllText(Path.Combine(data, "global.json"), JsonMapper.ToJson(world));
         changed = false;
     }
 
@@ -178,11 +178,11 @@ public partial class GameServer
 
     Acct NewAcct(string passport, string password)
     {
-        Acct a = new Acct { id = w.nextUser++, passport = passport, password = password };
+        Acct a = new Acct { id = world.nextUser++, passport = passport, password = password };
         JsonData start = JsonMapper.ToObject(Own("newuser.json").Replace("{uid}", a.id.ToString()).Replace("{now}", Now.ToString()));
         foreach (string k in start.Keys) a.sec[k] = start[k].ToJson();
         users[a.id] = a;
-        w.passports[passport] = a.id;
+        world.passports[passport] = a.id;
         changed = true;
         Dirty(a);
         return a;

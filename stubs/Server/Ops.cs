@@ -31,12 +31,12 @@ public partial class GameServer
         {
             string passport = S(p, "passport"), password = S(p, "password");
             if (passport.Trim() == "" || password == "") return Refuse(op, "账号和密码不能为空");
-            if (w.passports.ContainsKey(passport)) return Refuse(op, "账号已存在");
+            if (world.passports.ContainsKey(passport)) return Refuse(op, "账号已存在");
             return Welcome(op, NewAcct(passport, password));
         }
         if (op == "1002")
         {
-            if (!w.passports.TryGetValue(S(p, "passport"), out int id)) return Refuse(op, "账号不存在");
+            if (!world.passports.TryGetValue(S(p, "passport"), out int id)) return Refuse(op, "账号不存在");
             if (users[id].password != S(p, "password")) return Refuse(op, "密码错误");
             return Welcome(op, users[id]);
         }
@@ -44,7 +44,7 @@ public partial class GameServer
         {
             string account = S(p, "b");
             if (account == "") return Refuse(op, "登录失败，请重试");
-            return Welcome(op, w.passports.TryGetValue(account, out int id) ? users[id] : NewAcct(account, account));
+            return Welcome(op, world.passports.TryGetValue(account, out int id) ? users[id] : NewAcct(account, account));
         }
         if (me == null) return Msg(op, J("code", 0, "tips", "请先登录"));
         switch (op)
@@ -99,7 +99,7 @@ public partial class GameServer
             {
                 if ((t = User(I(p, "toId"))) == null || S(p, "text").Trim() == "") return Msg(op, "fail");
                 JsonData i = Info(me);
-                t.book[(w.nextId++).ToString()] = new Note { fromId = uuid, gender = Int(i["gender"]), nickname = i["nickname"].ToString(), text = S(p, "text"), atime = now };
+                t.book[(world.nextId++).ToString()] = new Note { fromId = uuid, gender = Int(i["gender"]), nickname = i["nickname"].ToString(), text = S(p, "text"), atime = now };
                 changed = true;
                 Dirty(t);
                 return Msg(op, "succeed");
@@ -117,10 +117,10 @@ public partial class GameServer
             {
                 string nick = S(p, "nickname");
                 if (nick.Trim() == "") return Msg(op, J("code", 0));
-                if (w.nicks.TryGetValue(nick, out int owner) && owner != uuid) return Msg(op, J("code", 2));
+                if (world.nicks.TryGetValue(nick, out int owner) && owner != uuid) return Msg(op, J("code", 2));
                 JsonData i = Info(me);
-                w.nicks.Remove(i["nickname"].ToString());
-                w.nicks[nick] = uuid;
+                world.nicks.Remove(i["nickname"].ToString());
+                world.nicks[nick] = uuid;
                 changed = true;
                 i["nickname"] = nick;
                 i["gender"] = I(p, "gender");
@@ -141,15 +141,15 @@ public partial class GameServer
             {
                 int num = I(p, "num"), price = I(p, "price"), hours = I(p, "expire");
                 if (num <= 0 || price <= 0 || hours <= 0) return Msg(op, "fail");
-                w.market[(w.nextId++).ToString()] = new Listing { uid = uuid, itemId = I(p, "itemId"), num = num, price = price, etime = now + hours * 3600L };
+                world.market[(world.nextId++).ToString()] = new Listing { uid = uuid, itemId = I(p, "itemId"), num = num, price = price, etime = now + hours * 3600L };
                 changed = true;
                 return Msg(op, "succeed");
             }
             case "4002":   // withdraw: the client puts the goods back in its storage
             {
                 string id = S(p, "id");
-                if (!w.market.TryGetValue(id, out Listing l) || l.uid != uuid) return Msg(op, "fail");
-                w.market.Remove(id);
+                if (!world.market.TryGetValue(id, out Listing l) || l.uid != uuid) return Msg(op, "fail");
+                world.market.Remove(id);
                 changed = true;
                 return Msg(op, "succeed");
             }
@@ -157,8 +157,8 @@ public partial class GameServer
             {
                 string id = S(p, "id");
                 int num = I(p, "num");
-                if (!w.market.TryGetValue(id, out Listing l) || l.uid == uuid || l.etime <= now || num <= 0 || num > l.num) return Msg(op, J("code", 0));
-                if ((l.num -= num) == 0) w.market.Remove(id);
+                if (!world.market.TryGetValue(id, out Listing l) || l.uid == uuid || l.etime <= now || num <= 0 || num > l.num) return Msg(op, J("code", 0));
+                if ((l.num -= num) == 0) world.market.Remove(id);
                 changed = true;
                 if (User(l.uid) != null) Credit(User(l.uid), "gold", l.price * num);
                 return Msg(op, J("itemId", l.itemId, "num", num, "price", l.price * num));
@@ -168,7 +168,7 @@ public partial class GameServer
                 string type = S(p, "type"), uid = S(p, "uid");
                 int per = Math.Max(1, I(p, "perpage")), page = Math.Max(1, I(p, "page"));
                 JsonData list = Obj();
-                foreach (KeyValuePair<string, Listing> kv in w.market.Where(kv => uid == "-1"
+                foreach (KeyValuePair<string, Listing> kv in world.market.Where(kv => uid == "-1"
                     ? kv.Value.uid != uuid && kv.Value.etime > now && (type == "-1" || type == "" || Label(kv.Value.itemId).ToString() == type)
                     : kv.Value.uid.ToString() == uid).Skip((page - 1) * per).Take(per))
                 {
