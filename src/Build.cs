@@ -551,7 +551,7 @@ public class Build : MonoBehaviour {
             }
             string RESOURCE_PATH = "Builds/Production/" + typ + "/" + vo.icon;
            
-            GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>(RESOURCE_PATH));
+            GameObject go = Instantiate(Resources.Load<GameObject>(RESOURCE_PATH));
             vo.go = go;
             go.transform.SetParent(this.transform);
             go.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -571,7 +571,7 @@ public class Build : MonoBehaviour {
             Util.o(container).scale(1, 1, 1);
 
             string RESOURCE_PATH = "Builds/Decoration/" + vo.icon;
-            GameObject widget = (GameObject)Instantiate(Resources.Load<GameObject>(RESOURCE_PATH));
+            GameObject widget = Instantiate(Resources.Load<GameObject>(RESOURCE_PATH));
             widget.name = "Build";
             widget.SetActive(true);
             widget.transform.SetParent(container.transform);
@@ -601,7 +601,7 @@ public class Build : MonoBehaviour {
             Util.o(container).pos(pos.x, pos.y, pos.z + 5f);
             Util.o(container).scale(1, 1, 1);
 
-            GameObject plant = (GameObject)Instantiate(__go_adorn);
+            GameObject plant = Instantiate(__go_adorn);
             plant.SetActive(true);
 
             common.Atlas.setName(plant.GetComponent<SpriteRenderer>(), vo.icon);
