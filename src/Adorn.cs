@@ -82,7 +82,7 @@ public class Adorn : MonoBehaviour {
 			if (vo.type != 1 || Random.Range(0, 100) >= vo.refresh || UserData.instance.TouchBuild(vo.x, vo.y) != null || obstacle.Contains(cell) || coalGhost.Exists(g => g.position.Equals(cell))) {
 				continue;
 			}
-			GameObject go = (GameObject)Instantiate(__go_ghost);
+			GameObject go = Instantiate(__go_ghost);
 			go.SetActive(true);
 			go.transform.SetParent(this.transform);
 			go.transform.localPosition = Util.GridPoint(vo.x, vo.y, 1f, 1f);
