@@ -213,7 +213,7 @@ public class UIMoveBar : MonoBehaviour {
 		for( int w=0;w<vo.w;w++ ){
 			for( int h=0;h<vo.h;h++ ){
 				
-				GameObject go = GameObject.Instantiate(__go_adorn) as GameObject;
+				GameObject go = GameObject.Instantiate(__go_adorn);
 				common.Atlas.setName( go.GetComponent<SpriteRenderer>() , "Dibiaogezi" );
 
 				go.name = "x" + w + "y" + h;
