@@ -353,9 +353,9 @@ public class Build : MonoBehaviour {
             // The map offset (-78, -780) must match the offset used in create.
             px = temp.x-(-78f);
             py = temp.y-(-780f);
-            Vector2 l = Util.getMouse(px,py);
-			mx = (int)l.x;
-			my = (int)l.y;
+            Vector2 cell = Util.getMouse(px,py);
+			mx = (int)cell.x;
+			my = (int)cell.y;
 			// A touch outside the grid returns -1 and is ignored.
 			if(mx == -1 || my == -1){
 				return; 
@@ -471,14 +471,14 @@ public class Build : MonoBehaviour {
 		BuildVo bvo = Conf.build(store.itemId);
         float x = __go_camera.transform.localPosition.x - (-78f);
         float y = __go_camera.transform.localPosition.y - (-780f);
-        Vector2 l = Util.getMouse(x,y);
+        Vector2 cell = Util.getMouse(x,y);
         // An earlier unconfirmed "-1" entry is overwritten, so only one pending purchase exists at
         // a time.
         oBuildId = "-1";
-        oBuildX = (int)l.x;
-		oBuildY = (int)l.y;
-        moveToX = (int)l.x;
-        moveToY = (int)l.y;
+        oBuildX = (int)cell.x;
+		oBuildY = (int)cell.y;
+        moveToX = (int)cell.x;
+        moveToY = (int)cell.y;
         string str = "";
         if (bvo.typeId == 4) {
             // Factories (type 4) get an empty learn/work/complete/helper state in field 8. Other
