@@ -368,15 +368,15 @@ public class Build : MonoBehaviour {
                 }
             } else if (crop_plant_id > 0 || harvest) {
                 if(Const.Session.userId == Const.Session.viewId) {
-                    string ids = UserData.instance.TouchBuild(mx, my);
-                    if (ids != null) {
-                        if (harvest && UserData.instance.BUILD[ids].typeId == 1 && UserData.instance.BUILD[ids].collect()) {
+                    string buildId = UserData.instance.TouchBuild(mx, my);
+                    if (buildId != null) {
+                        if (harvest && UserData.instance.BUILD[buildId].typeId == 1 && UserData.instance.BUILD[buildId].collect()) {
                             Sound.Play("FarmHarvest");
                             Guide.instance.PlantCollect();
-                            Destroy(UserData.instance.BUILD[ids].go.transform.FindChild("plant").gameObject);
-                            Destroy(UserData.instance.BUILD[ids].go.transform.FindChild("tx").gameObject);
+                            Destroy(UserData.instance.BUILD[buildId].go.transform.FindChild("plant").gameObject);
+                            Destroy(UserData.instance.BUILD[buildId].go.transform.FindChild("tx").gameObject);
                         } else {
-                            UserData.instance.BUILD[ids].plant(crop_plant_id);
+                            UserData.instance.BUILD[buildId].plant(crop_plant_id);
                         }
                     }
                 }
