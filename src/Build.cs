@@ -274,7 +274,7 @@ public class Build : MonoBehaviour {
             Util.TADAY = Util.RealTime.Year + "-" + Util.RealTime.Month + "-" + Util.RealTime.Day;
 
             if (UserData.instance != null) {
-                bool bstatus = false;
+                bool landCleared = false;
                 for (int i = 0; i < UserData.instance.obstruct.Count; i++) {
                     // Each obstruct entry has the form "a|level|state|time". State 3 means timing,
                     // and it completes after 18000 seconds (5 hours).
@@ -290,13 +290,13 @@ public class Build : MonoBehaviour {
                                 // whenever the level is below 5.
                                 UserData.instance.obstruct[i + 1] = param[0] + "|" + (int.Parse(param[1]) + 1) + "|1|0";
                             }
-                            bstatus = true;
+                            landCleared = true;
                             // Only one obstruct entry advances per pass.
                             break;
                         }
                     }
                 }
-                if (bstatus) {
+                if (landCleared) {
                     Adorn.instance.refresh();
                 }
             }
