@@ -479,16 +479,16 @@ public class Build : MonoBehaviour {
 		oBuildY = (int)cell.y;
         moveToX = (int)cell.x;
         moveToY = (int)cell.y;
-        string str = "";
+        string data = "";
         if (bvo.typeId == 4) {
             // Factories (type 4) get an empty learn/work/complete/helper state in field 8. Other
             // types get 0 and an empty list.
-            str = store.itemId + "|1|" + Util.dt2time() + "|" + oBuildX + "|" + oBuildY + "|1|" + Util.dt2time() + "|3|{\"learn\":[],\"work\":[],\"complete\":[],\"helper\":[]}|"+Util.dt2time();
+            data = store.itemId + "|1|" + Util.dt2time() + "|" + oBuildX + "|" + oBuildY + "|1|" + Util.dt2time() + "|3|{\"learn\":[],\"work\":[],\"complete\":[],\"helper\":[]}|"+Util.dt2time();
         } else {
-            str = store.itemId + "|1|" + Util.dt2time() + "|" + oBuildX + "|" + oBuildY + "|1|" + Util.dt2time() + "|0|[]|" + Util.dt2time();
+            data = store.itemId + "|1|" + Util.dt2time() + "|" + oBuildX + "|" + oBuildY + "|1|" + Util.dt2time() + "|0|[]|" + Util.dt2time();
         }
         
-        BuildDataVo vo = new BuildDataVo(this.oBuildId, str);
+        BuildDataVo vo = new BuildDataVo(this.oBuildId, data);
         if (UserData.instance.BUILD.ContainsKey(this.oBuildId)) {
             UserData.instance.BUILD[this.oBuildId] = vo;
         } else {
