@@ -549,9 +549,9 @@ public class Build : MonoBehaviour {
             } else if (vo.typeId == 3) {
                 typ = "farm";
             }
-            string RESOURCE_PATH = "Builds/Production/" + typ + "/" + vo.icon;
+            string prefabPath = "Builds/Production/" + typ + "/" + vo.icon;
            
-            GameObject go = Instantiate(Resources.Load<GameObject>(RESOURCE_PATH));
+            GameObject go = Instantiate(Resources.Load<GameObject>(prefabPath));
             vo.go = go;
             go.transform.SetParent(this.transform);
             go.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -570,8 +570,8 @@ public class Build : MonoBehaviour {
             Util.o(container).pos(pos.x, pos.y, pos.z);
             Util.o(container).scale(1, 1, 1);
 
-            string RESOURCE_PATH = "Builds/Decoration/" + vo.icon;
-            GameObject widget = Instantiate(Resources.Load<GameObject>(RESOURCE_PATH));
+            string prefabPath = "Builds/Decoration/" + vo.icon;
+            GameObject widget = Instantiate(Resources.Load<GameObject>(prefabPath));
             widget.name = "Build";
             widget.SetActive(true);
             widget.transform.SetParent(container.transform);
