@@ -303,8 +303,7 @@ public class Build : MonoBehaviour {
 
             // Range(1,5) returns an integer from 1 to 4, so ghosts refresh on about a quarter of
             // the passes.
-            int r = UnityEngine.Random.Range(1, 5);
-            if (r == 1 && Adorn.instance!=null) {
+            if (UnityEngine.Random.Range(1, 5) == 1 && Adorn.instance!=null) {
                 Adorn.instance.RefreshCoalGhost();
             }
 
