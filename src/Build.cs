@@ -35,8 +35,8 @@ public class Build : MonoBehaviour {
     private int moveToX=-1;
     private int moveToY=-1;
 	private string sBuildId;
-    private int teX=-1;
-    private int teY = 0;
+    private int anchorX=-1;
+    private int anchorY = 0;
 
     private int oBuildX;
     private int oBuildY;
@@ -74,7 +74,7 @@ public class Build : MonoBehaviour {
     /// </summary>
     public void touchDown () {
 		delay = 0f;
-        teX = -1;
+        anchorX = -1;
 		isDown = true;
 		sx = __go_camera.transform.localPosition.x;
 		sy = __go_camera.transform.localPosition.y;
@@ -221,7 +221,7 @@ public class Build : MonoBehaviour {
         moveToX = -1;
         moveToY = -1;
         delay = 0;
-		teX = -1;
+		anchorX = -1;
         Guide.instance.reset();
 	}
 
@@ -440,18 +440,18 @@ public class Build : MonoBehaviour {
         }
 	}
     /// <summary>
-    /// The drag offset is measured from the first grid cell touched. teX == -1 marks that no anchor
+    /// The drag offset is measured from the first grid cell touched. anchorX == -1 marks that no anchor
     /// is set yet.
     /// </summary>
     void beginMove(){
         UITouchArea.instance.stopDrag();
 
-        if(teX == -1){
-            teX = mx;
-            teY = my;
+        if(anchorX == -1){
+            anchorX = mx;
+            anchorY = my;
         }
-        int dx = mx-teX;
-        int dy = my-teY;
+        int dx = mx-anchorX;
+        int dy = my-anchorY;
         // The target is the stored position plus the offset. For example, stored x 10 with the
         // finger 3 cells right gives moveToX 13.
         moveToX=UserData.instance.BUILD[oBuildId].x+dx;
