@@ -12,7 +12,7 @@ public class CoalGhost : MonoBehaviour {
 	public SkeletonAnimation skeleton;
 	public Vector2 position;
 
-	private string tags;
+	private string kind;
 
 	private bool dead;
 	private bool vanish;
@@ -20,17 +20,17 @@ public class CoalGhost : MonoBehaviour {
 	void Start () {
 		int r=Random.Range(1,5);
 		if(r == 1){
-			tags = "da";
+			kind = "da";
 		}else{
-			tags = "xiao";
+			kind = "xiao";
 		}
-		skeleton.AnimationName = tags+"chuxian";
+		skeleton.AnimationName = kind+"chuxian";
 		skeleton.Reset();
         skeleton.state.Complete += beginComplete;
 	}
 	void beginComplete(Spine.AnimationState state, int trackIndex, int loopCount) {
         skeleton.state.Complete -= beginComplete;
-		skeleton.AnimationName = tags+"piao";
+		skeleton.AnimationName = kind+"piao";
 		skeleton.Reset();	
 	}
 	/// <summary>
@@ -40,8 +40,8 @@ public class CoalGhost : MonoBehaviour {
 	public void click(){
         Sound.Play("ButtonOn");
 		if(dead){
-			if(tags.Equals("da") && !vanish){
-				skeleton.AnimationName = tags+"dianji";
+			if(kind.Equals("da") && !vanish){
+				skeleton.AnimationName = kind+"dianji";
 				skeleton.Reset();
 				UserData.instance.addExp(1);
 				// The offset from the camera to the ghost gives the screen-relative start point
@@ -53,10 +53,10 @@ public class CoalGhost : MonoBehaviour {
 			return;
 		}
 		dead = true;
-		skeleton.AnimationName = tags+"dianji";
+		skeleton.AnimationName = kind+"dianji";
 		skeleton.Reset();
 
-		if(tags.Equals("da")){
+		if(kind.Equals("da")){
 			Invoke("timeoutDead",3f);		
 		}else{		
             timeoutDead();
@@ -69,8 +69,8 @@ public class CoalGhost : MonoBehaviour {
 	/// </summary>
 	void timeoutDead(){
 		vanish = true;	
-		if(tags.Equals("da")){
-			skeleton.AnimationName = tags+"xiaoshi";
+		if(kind.Equals("da")){
+			skeleton.AnimationName = kind+"xiaoshi";
 		}else{
 			skeleton.AnimationName = "xiaoshi";	
 		}
