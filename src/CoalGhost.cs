@@ -18,8 +18,7 @@ public class CoalGhost : MonoBehaviour {
 	private bool vanish;
 
 	void Start () {
-		int r=Random.Range(1,5);
-		if(r == 1){
+		if(Random.Range(1,5) == 1){
 			kind = "da";
 		}else{
 			kind = "xiao";
