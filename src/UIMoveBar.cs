@@ -208,7 +208,7 @@ public class UIMoveBar : MonoBehaviour {
 	/// </summary>
 	private void drawGrid( BuildDataVo vo ){
 		
-		clearGird();
+		clearGrid();
 		
 		for( int w=0;w<vo.w;w++ ){
 			for( int h=0;h<vo.h;h++ ){
@@ -233,7 +233,7 @@ public class UIMoveBar : MonoBehaviour {
 	/// Destroy is deferred until the end of the frame, so childCount stays the same during the loop
 	/// and every child is destroyed.
 	/// </summary>
-	private void clearGird(){
+	private void clearGrid(){
 		for( int i = 0 ; i < __go_focus.transform.childCount ; i++){
 			Destroy( __go_focus.transform.GetChild(i).gameObject );
 		}
@@ -306,7 +306,7 @@ public class UIMoveBar : MonoBehaviour {
 		// oBuildId. Pathfinding is rebuilt afterwards so workers route around the new footprint.
 		reset();
 		
-		clearGird();
+		clearGrid();
 
 		Worker.instance.refreshAStar();
 	}
@@ -322,7 +322,7 @@ public class UIMoveBar : MonoBehaviour {
 		buildData.x = this.ox;
 		buildData.y = this.oy;
 
-		clearGird();
+		clearGrid();
 
 		reset();
 
