@@ -657,13 +657,13 @@ public class Guide : MonoBehaviour
 		Util.Call("_DATA_EYE_TASK_COMPLETE_", "G" + UserData.instance.step + "|4");
 
 		if(UserData.instance.step == 1001) {
-			var sex = "先生";
+			var title = "先生";
 			// Only gender 2 gets the second form of address; any other value, including unset,
 			// gets the first.
 			if(UserData.instance.gender == 2) {
-				sex = "女士";
+				title = "女士";
 			}
-			__txt_txt.text = "嗨，亲爱的" + UserData.instance.nickname + sex + "，欢迎来到龙猫岛！";
+			__txt_txt.text = "嗨，亲爱的" + UserData.instance.nickname + title + "，欢迎来到龙猫岛！";
 		}
 		else if(UserData.instance.step == 1002) {
 			__txt_txt.text = "我们先从最基础的事情做起，种植小麦，首先点击田地，然后将小麦拖动到田地中，来试试吧。";
