@@ -35,7 +35,7 @@ public class Guide : MonoBehaviour
 	/// Set by a hook that opens a dialog on purpose. The next reset() call consumes it and skips
 	/// the rollback, so one close caused by that same flow does not undo the step just taken.
 	/// </summary>
-	private bool exec = false;
+	private bool skipReset = false;
 
 	/// <summary>
 	/// Everything starts hidden; showNps and Update reveal parts as the step requires.
@@ -797,7 +797,7 @@ public class Guide : MonoBehaviour
 		if(UserData.instance.step == 4) {
 			// Opening the speed-up dialog triggers a reset() call, which this flag lets through
 			// without rolling back.
-			exec = true;
+			skipReset = true;
 
 			__st_arrow.SetActive(false);
 			__ui_arrow.SetActive(true);
@@ -805,7 +805,7 @@ public class Guide : MonoBehaviour
 			UserData.instance.step = 5;
 		}
 		if(UserData.instance.step == 19) {
-			exec = true;
+			skipReset = true;
 
 			__st_arrow.SetActive(false);
 			__ui_arrow.SetActive(true);
@@ -813,7 +813,7 @@ public class Guide : MonoBehaviour
 			UserData.instance.step = 20;
 		}
 		if(UserData.instance.step == 38) {
-			exec = true;
+			skipReset = true;
 
 			__st_arrow.SetActive(false);
 			__ui_arrow.SetActive(true);
@@ -835,7 +835,7 @@ public class Guide : MonoBehaviour
 		// Steps 5 and 20 point at __btn_submit2, steps 13 and 28 at __btn_submit1, with mirrored x
 		// offsets of +40 and -40.
 		if(UserData.instance.step == 5) {
-			exec = true;
+			skipReset = true;
 
 			__ui_guide.transform.position = SpeedUpConfirm.instance.__btn_submit2.transform.position + new Vector3(40, 0, 0);
 			UserData.instance.step = 6;
@@ -1077,7 +1077,7 @@ public class Guide : MonoBehaviour
 		}
 
 		if(UserData.instance.step == 36) {
-			exec = true;
+			skipReset = true;
 
 			__st_arrow.SetActive(false);
 
@@ -1291,7 +1291,7 @@ public class Guide : MonoBehaviour
 		Debug.Log("isPlant: " + UserData.instance.step);
 
 		// Only raises the flag so the reset() that follows planting does not roll the step back.
-		exec = true;
+		skipReset = true;
 	}
 
 	public void BuyItemConfirm()
@@ -1303,7 +1303,7 @@ public class Guide : MonoBehaviour
 		var before = UserData.instance.step;
 
 		if(UserData.instance.step == 34) {
-			exec = true;
+			skipReset = true;
 
 			__ui_arrow.SetActive(true);
 			__ui_guide.transform.position = BuyConfirm.instance.__btn_submit.transform.position + new Vector3(0, 60, 0);
@@ -1407,9 +1407,9 @@ public class Guide : MonoBehaviour
 			return;
 		}
 
-		if(exec) {
+		if(skipReset) {
 			Debug.Log("reset ret");
-			exec = false;
+			skipReset = false;
 			return;
 		}
 
