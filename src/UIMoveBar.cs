@@ -58,7 +58,7 @@ public class UIMoveBar : MonoBehaviour {
 
 		drawGrid( vo );
 
-		Transform t_move = __btn_submit.transform;
+		Transform t_submit = __btn_submit.transform;
 		Transform t_cancel = __btn_cancel.transform;
 		Transform t_rotate = __btn_rotate.transform;
 		Transform t_tkback = __btn_tkback.transform;
@@ -66,14 +66,14 @@ public class UIMoveBar : MonoBehaviour {
 		t_rotate.gameObject.SetActive(true);
 		t_tkback.gameObject.SetActive(true);
 
-		t_move.localPosition = new Vector3( -90 , 0 , 0 );
+		t_submit.localPosition = new Vector3( -90 , 0 , 0 );
 		t_cancel.localPosition = new Vector3( 0 , 0 , 0 );
 		t_rotate.localPosition = new Vector3( 90 , 0 , 0 );
 
 		if( typeId != 5 ){
 			t_tkback.gameObject.SetActive(false);
 		}else{
-			t_move.localPosition = new Vector3( -150 , 0 , 0 );
+			t_submit.localPosition = new Vector3( -150 , 0 , 0 );
 			t_cancel.localPosition = new Vector3( -50 , 0 , 0 );
 			t_rotate.localPosition = new Vector3( 50 , 0 , 0 );
 			t_tkback.localPosition = new Vector3( 150 , 0 , 0 );
@@ -81,7 +81,7 @@ public class UIMoveBar : MonoBehaviour {
 
 		if( typeId == 2 || typeId == 1 ){
 			t_rotate.gameObject.SetActive(false);
-			t_move.localPosition = new Vector3( -60 , 0 , 0 );
+			t_submit.localPosition = new Vector3( -60 , 0 , 0 );
 			t_cancel.localPosition = new Vector3( 60 , 0 , 0 );
 		}
 
