@@ -35,8 +35,8 @@ public class Build : MonoBehaviour {
     private int moveToX=-1;
     private int moveToY=-1;
 	private string sBuildId;
-    private int teX=-1;
-    private int teY = 0;
+    private int anchorX=-1;
+    private int anchorY = 0;
 
     private int oBuildX;
     private int oBuildY;
@@ -74,7 +74,7 @@ public class Build : MonoBehaviour {
     /// </summary>
     public void touchDown () {
 		delay = 0f;
-        teX = -1;
+        anchorX = -1;
 		isDown = true;
 		sx = __go_camera.transform.localPosition.x;
 		sy = __go_camera.transform.localPosition.y;
@@ -221,7 +221,7 @@ public class Build : MonoBehaviour {
         moveToX = -1;
         moveToY = -1;
         delay = 0;
-		teX = -1;
+		anchorX = -1;
         Guide.instance.reset();
 	}
 
@@ -274,7 +274,7 @@ public class Build : MonoBehaviour {
             Util.TADAY = Util.RealTime.Year + "-" + Util.RealTime.Month + "-" + Util.RealTime.Day;
 
             if (UserData.instance != null) {
-                bool bstatus = false;
+                bool landCleared = false;
                 for (int i = 0; i < UserData.instance.obstruct.Count; i++) {
                     // Each obstruct entry has the form "a|level|state|time". State 3 means timing,
                     // and it completes after 18000 seconds (5 hours).
@@ -290,21 +290,20 @@ public class Build : MonoBehaviour {
                                 // whenever the level is below 5.
                                 UserData.instance.obstruct[i + 1] = param[0] + "|" + (int.Parse(param[1]) + 1) + "|1|0";
                             }
-                            bstatus = true;
+                            landCleared = true;
                             // Only one obstruct entry advances per pass.
                             break;
                         }
                     }
                 }
-                if (bstatus) {
+                if (landCleared) {
                     Adorn.instance.refresh();
                 }
             }
 
             // Range(1,5) returns an integer from 1 to 4, so ghosts refresh on about a quarter of
             // the passes.
-            int r = UnityEngine.Random.Range(1, 5);
-            if (r == 1 && Adorn.instance!=null) {
+            if (UnityEngine.Random.Range(1, 5) == 1 && Adorn.instance!=null) {
                 Adorn.instance.RefreshCoalGhost();
             }
 
@@ -353,9 +352,9 @@ public class Build : MonoBehaviour {
             // The map offset (-78, -780) must match the offset used in create.
             px = temp.x-(-78f);
             py = temp.y-(-780f);
-            Vector2 l = Util.getMouse(px,py);
-			mx = (int)l.x;
-			my = (int)l.y;
+            Vector2 cell = Util.getMouse(px,py);
+			mx = (int)cell.x;
+			my = (int)cell.y;
 			// A touch outside the grid returns -1 and is ignored.
 			if(mx == -1 || my == -1){
 				return; 
@@ -368,15 +367,15 @@ public class Build : MonoBehaviour {
                 }
             } else if (crop_plant_id > 0 || harvest) {
                 if(Const.Session.userId == Const.Session.viewId) {
-                    string ids = UserData.instance.TouchBuild(mx, my);
-                    if (ids != null) {
-                        if (harvest && UserData.instance.BUILD[ids].typeId == 1 && UserData.instance.BUILD[ids].collect()) {
+                    string buildId = UserData.instance.TouchBuild(mx, my);
+                    if (buildId != null) {
+                        if (harvest && UserData.instance.BUILD[buildId].typeId == 1 && UserData.instance.BUILD[buildId].collect()) {
                             Sound.Play("FarmHarvest");
                             Guide.instance.PlantCollect();
-                            Destroy(UserData.instance.BUILD[ids].go.transform.FindChild("plant").gameObject);
-                            Destroy(UserData.instance.BUILD[ids].go.transform.FindChild("tx").gameObject);
+                            Destroy(UserData.instance.BUILD[buildId].go.transform.FindChild("plant").gameObject);
+                            Destroy(UserData.instance.BUILD[buildId].go.transform.FindChild("tx").gameObject);
                         } else {
-                            UserData.instance.BUILD[ids].plant(crop_plant_id);
+                            UserData.instance.BUILD[buildId].plant(crop_plant_id);
                         }
                     }
                 }
@@ -441,18 +440,18 @@ public class Build : MonoBehaviour {
         }
 	}
     /// <summary>
-    /// The drag offset is measured from the first grid cell touched. teX == -1 marks that no anchor
+    /// The drag offset is measured from the first grid cell touched. anchorX == -1 marks that no anchor
     /// is set yet.
     /// </summary>
     void beginMove(){
         UITouchArea.instance.stopDrag();
 
-        if(teX == -1){
-            teX = mx;
-            teY = my;
+        if(anchorX == -1){
+            anchorX = mx;
+            anchorY = my;
         }
-        int dx = mx-teX;
-        int dy = my-teY;
+        int dx = mx-anchorX;
+        int dy = my-anchorY;
         // The target is the stored position plus the offset. For example, stored x 10 with the
         // finger 3 cells right gives moveToX 13.
         moveToX=UserData.instance.BUILD[oBuildId].x+dx;
@@ -471,24 +470,24 @@ public class Build : MonoBehaviour {
 		BuildVo bvo = Conf.build(store.itemId);
         float x = __go_camera.transform.localPosition.x - (-78f);
         float y = __go_camera.transform.localPosition.y - (-780f);
-        Vector2 l = Util.getMouse(x,y);
+        Vector2 cell = Util.getMouse(x,y);
         // An earlier unconfirmed "-1" entry is overwritten, so only one pending purchase exists at
         // a time.
         oBuildId = "-1";
-        oBuildX = (int)l.x;
-		oBuildY = (int)l.y;
-        moveToX = (int)l.x;
-        moveToY = (int)l.y;
-        string str = "";
+        oBuildX = (int)cell.x;
+		oBuildY = (int)cell.y;
+        moveToX = (int)cell.x;
+        moveToY = (int)cell.y;
+        string data = "";
         if (bvo.typeId == 4) {
             // Factories (type 4) get an empty learn/work/complete/helper state in field 8. Other
             // types get 0 and an empty list.
-            str = store.itemId + "|1|" + Util.dt2time() + "|" + oBuildX + "|" + oBuildY + "|1|" + Util.dt2time() + "|3|{\"learn\":[],\"work\":[],\"complete\":[],\"helper\":[]}|"+Util.dt2time();
+            data = store.itemId + "|1|" + Util.dt2time() + "|" + oBuildX + "|" + oBuildY + "|1|" + Util.dt2time() + "|3|{\"learn\":[],\"work\":[],\"complete\":[],\"helper\":[]}|"+Util.dt2time();
         } else {
-            str = store.itemId + "|1|" + Util.dt2time() + "|" + oBuildX + "|" + oBuildY + "|1|" + Util.dt2time() + "|0|[]|" + Util.dt2time();
+            data = store.itemId + "|1|" + Util.dt2time() + "|" + oBuildX + "|" + oBuildY + "|1|" + Util.dt2time() + "|0|[]|" + Util.dt2time();
         }
         
-        BuildDataVo vo = new BuildDataVo(this.oBuildId, str);
+        BuildDataVo vo = new BuildDataVo(this.oBuildId, data);
         if (UserData.instance.BUILD.ContainsKey(this.oBuildId)) {
             UserData.instance.BUILD[this.oBuildId] = vo;
         } else {
@@ -549,9 +548,9 @@ public class Build : MonoBehaviour {
             } else if (vo.typeId == 3) {
                 typ = "farm";
             }
-            string RESOURCE_PATH = "Builds/Production/" + typ + "/" + vo.icon;
+            string prefabPath = "Builds/Production/" + typ + "/" + vo.icon;
            
-            GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>(RESOURCE_PATH));
+            GameObject go = Instantiate(Resources.Load<GameObject>(prefabPath));
             vo.go = go;
             go.transform.SetParent(this.transform);
             go.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -570,8 +569,8 @@ public class Build : MonoBehaviour {
             Util.o(container).pos(pos.x, pos.y, pos.z);
             Util.o(container).scale(1, 1, 1);
 
-            string RESOURCE_PATH = "Builds/Decoration/" + vo.icon;
-            GameObject widget = (GameObject)Instantiate(Resources.Load<GameObject>(RESOURCE_PATH));
+            string prefabPath = "Builds/Decoration/" + vo.icon;
+            GameObject widget = Instantiate(Resources.Load<GameObject>(prefabPath));
             widget.name = "Build";
             widget.SetActive(true);
             widget.transform.SetParent(container.transform);
@@ -601,7 +600,7 @@ public class Build : MonoBehaviour {
             Util.o(container).pos(pos.x, pos.y, pos.z + 5f);
             Util.o(container).scale(1, 1, 1);
 
-            GameObject plant = (GameObject)Instantiate(__go_adorn);
+            GameObject plant = Instantiate(__go_adorn);
             plant.SetActive(true);
 
             common.Atlas.setName(plant.GetComponent<SpriteRenderer>(), vo.icon);

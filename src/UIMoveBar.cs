@@ -58,7 +58,7 @@ public class UIMoveBar : MonoBehaviour {
 
 		drawGrid( vo );
 
-		Transform t_move = __btn_submit.transform;
+		Transform t_submit = __btn_submit.transform;
 		Transform t_cancel = __btn_cancel.transform;
 		Transform t_rotate = __btn_rotate.transform;
 		Transform t_tkback = __btn_tkback.transform;
@@ -66,14 +66,14 @@ public class UIMoveBar : MonoBehaviour {
 		t_rotate.gameObject.SetActive(true);
 		t_tkback.gameObject.SetActive(true);
 
-		t_move.localPosition = new Vector3( -90 , 0 , 0 );
+		t_submit.localPosition = new Vector3( -90 , 0 , 0 );
 		t_cancel.localPosition = new Vector3( 0 , 0 , 0 );
 		t_rotate.localPosition = new Vector3( 90 , 0 , 0 );
 
 		if( typeId != 5 ){
 			t_tkback.gameObject.SetActive(false);
 		}else{
-			t_move.localPosition = new Vector3( -150 , 0 , 0 );
+			t_submit.localPosition = new Vector3( -150 , 0 , 0 );
 			t_cancel.localPosition = new Vector3( -50 , 0 , 0 );
 			t_rotate.localPosition = new Vector3( 50 , 0 , 0 );
 			t_tkback.localPosition = new Vector3( 150 , 0 , 0 );
@@ -81,7 +81,7 @@ public class UIMoveBar : MonoBehaviour {
 
 		if( typeId == 2 || typeId == 1 ){
 			t_rotate.gameObject.SetActive(false);
-			t_move.localPosition = new Vector3( -60 , 0 , 0 );
+			t_submit.localPosition = new Vector3( -60 , 0 , 0 );
 			t_cancel.localPosition = new Vector3( 60 , 0 , 0 );
 		}
 
@@ -208,12 +208,12 @@ public class UIMoveBar : MonoBehaviour {
 	/// </summary>
 	private void drawGrid( BuildDataVo vo ){
 		
-		clearGird();
+		clearGrid();
 		
 		for( int w=0;w<vo.w;w++ ){
 			for( int h=0;h<vo.h;h++ ){
 				
-				GameObject go = GameObject.Instantiate(__go_adorn) as GameObject;
+				GameObject go = GameObject.Instantiate(__go_adorn);
 				common.Atlas.setName( go.GetComponent<SpriteRenderer>() , "Dibiaogezi" );
 
 				go.name = "x" + w + "y" + h;
@@ -233,7 +233,7 @@ public class UIMoveBar : MonoBehaviour {
 	/// Destroy is deferred until the end of the frame, so childCount stays the same during the loop
 	/// and every child is destroyed.
 	/// </summary>
-	private void clearGird(){
+	private void clearGrid(){
 		for( int i = 0 ; i < __go_focus.transform.childCount ; i++){
 			Destroy( __go_focus.transform.GetChild(i).gameObject );
 		}
@@ -306,7 +306,7 @@ public class UIMoveBar : MonoBehaviour {
 		// oBuildId. Pathfinding is rebuilt afterwards so workers route around the new footprint.
 		reset();
 		
-		clearGird();
+		clearGrid();
 
 		Worker.instance.refreshAStar();
 	}
@@ -322,7 +322,7 @@ public class UIMoveBar : MonoBehaviour {
 		buildData.x = this.ox;
 		buildData.y = this.oy;
 
-		clearGird();
+		clearGrid();
 
 		reset();
 
