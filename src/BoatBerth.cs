@@ -5,10 +5,10 @@ using UnityEngine.UI;
 
 public class BoatBerth : UIDialogBase
 {
-	public static BoatBerth intsance = null;
+	public static BoatBerth instance = null;
 	void Awake()
 	{
-		intsance = this;
+		instance = this;
 		Util.o(__btn_close).press(evt_hide_dialog, "UI_DIALOG_BOAT_BERTH");
 		Util.o(__btn_expel).press(evt_expel);
 		Util.o(__btn_takeback).press(evt_takeback);

@@ -261,8 +261,8 @@ public class Build : MonoBehaviour {
                 UIBoat.instance.update();
             }
 
-            if (BoatBerth.intsance != null) {
-				BoatBerth.intsance.update();
+            if (BoatBerth.instance != null) {
+				BoatBerth.instance.update();
             }
 
             if (MasterStoreList.instance != null) {

@@ -207,7 +207,7 @@ public class UIBoat : MonoBehaviour {
 		if(Const.Session.userId != Const.Session.viewId){
 			if(int.Parse(UserData.instance.BERTH[go.name]["userId"].ToString()) > 0){
 				UIDialog.instance.show(UIDialog.BOATBERTH);
-				BoatBerth.intsance.setData(go.name);
+				BoatBerth.instance.setData(go.name);
 			}else{
 				Recv.send(Proto.N9001, "{}", delegate(string[] res) {
 					for(int i = 0; i < res.Length; i++){
@@ -234,7 +234,7 @@ public class UIBoat : MonoBehaviour {
 			if(UserData.instance.BERTH.Count > 0){
 				if(int.Parse(UserData.instance.BERTH[go.name]["userId"].ToString()) > 0){
 					UIDialog.instance.show(UIDialog.BOATBERTH);
-					BoatBerth.intsance.setData(go.name);
+					BoatBerth.instance.setData(go.name);
 				}else{
 					UIDialog.instance.tips("还没有好友来停船呀！");
 				}
