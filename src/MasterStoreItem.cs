@@ -34,7 +34,7 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 	public void update (){
 		OrderRole temp = UserData.instance.ORDER[index];
 		
-		int cd = temp.delay - ((int)Util.dt2time () - temp.stime);
+		int cd = temp.delay - (Util.dt2time () - temp.stime);
 		if (cd > 0) {
 			__txt_cdtime.text = Util.sec2cd (cd);
 		} else {
@@ -54,7 +54,7 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 		
 		orderId = temp.orderId;
 		
-		int cd = temp.delay - ((int)Util.dt2time () - temp.stime);
+		int cd = temp.delay - (Util.dt2time () - temp.stime);
 		if (cd > 0 || temp.init || temp.show == false) {
 			isread = false;
 			__go_wait.SetActive(true);
