@@ -250,7 +250,7 @@ public class Market : UIDialogBase
 						int __i = 0;
 						foreach (string key in ret.msg["list"].Inst_Object.Keys)
 						{
-							GameObject itm = UnityEngine.Object.Instantiate(__go_list_item) as GameObject;
+							GameObject itm = UnityEngine.Object.Instantiate(__go_list_item);
 							itm.SetActive(true);
 							MarketListItem com = itm.GetComponent<MarketListItem>();
 							com.setData(key, ret.msg["list"][key]);
@@ -348,7 +348,7 @@ public class Market : UIDialogBase
 		myitem.Clear();
 		foreach (int key in UserData.instance.ITEM.Keys)
 		{
-			GameObject itm = UnityEngine.Object.Instantiate(__go_item_item) as GameObject;
+			GameObject itm = UnityEngine.Object.Instantiate(__go_item_item);
 			itm.SetActive(true);
 			StorageItem com = itm.GetComponent<StorageItem>();
 			com.setData(key, UserData.instance.ITEM[key], 70, 2);
