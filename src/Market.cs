@@ -247,7 +247,7 @@ public class Market : UIDialogBase
 						// Content height = row height x rows, e.g. 10 listings at 80 gives 800 so
 						// the scroll view covers them all.
 						__go_list_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, unit_h * ret.msg["list"].Count);
-						int __i = 0;
+						int row = 0;
 						foreach (string key in ret.msg["list"].Inst_Object.Keys)
 						{
 							GameObject itm = UnityEngine.Object.Instantiate(__go_list_item);
@@ -256,10 +256,10 @@ public class Market : UIDialogBase
 							com.setData(key, ret.msg["list"][key]);
 							itm.transform.SetParent(__go_list_content.transform);
 							// Rows stack downward from the top: row n sits at y = -n x row height.
-							itm.transform.localPosition = new Vector3(0, __i * unit_h * (-1), 0);
+							itm.transform.localPosition = new Vector3(0, row * unit_h * (-1), 0);
 							// Transform clone bug
 							itm.transform.localScale = __go_list_item.transform.localScale;
-							__i ++;
+							row ++;
 						}
 					}
 					__go_loading.SetActive(false);
@@ -344,7 +344,7 @@ public class Market : UIDialogBase
 		float unit_w = __go_item_item.GetComponent<RectTransform>().rect.width - 2;
 		// Grid of 3 columns: rows = ceil(count / 3), e.g. 7 items give 3 rows.
 		__go_item_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, unit_h * (Mathf.CeilToInt(UserData.instance.ITEM.Count / 3.0f)));
-		int __i = 0, __j = 0, __k = 0;
+		int row = 0, cellsInRow = 0, column = 0;
 		myitem.Clear();
 		foreach (int key in UserData.instance.ITEM.Keys)
 		{
@@ -354,17 +354,17 @@ public class Market : UIDialogBase
 			com.setData(key, UserData.instance.ITEM[key], 70, 2);
 			myitem.Add(key, com);
 			itm.transform.SetParent(__go_item_content.transform);
-			itm.transform.localPosition = new Vector3(unit_w * __k, __i * unit_h * (-1), 0);
+			itm.transform.localPosition = new Vector3(unit_w * column, row * unit_h * (-1), 0);
 			// Transform clone bug
 			itm.transform.localScale = __go_item_item.transform.localScale;
-			__k ++;
-			__j ++;
+			column ++;
+			cellsInRow ++;
 			// After the third cell in a row, move to the next row and back to column 0.
-			if (__j == 3)
+			if (cellsInRow == 3)
 			{
-				__i ++;
-				__j = 0;
-				__k = 0;
+				row ++;
+				cellsInRow = 0;
+				column = 0;
 			}
 		}
 	}
