@@ -147,7 +147,7 @@ public class EMail : UIDialogBase
                         // Content height is one item height per mail so the scroll range fits the
                         // list.
                         __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, height * data.Count);
-                        int i2 = 0;
+                        int row = 0;
                         foreach (string key in data.Inst_Object.Keys)
                         {
                             GameObject o = GameObject.Instantiate(__go_item);
@@ -157,9 +157,9 @@ public class EMail : UIDialogBase
                             item.setData(key, data[key]);
                             o.transform.SetParent(__go_content.transform);
                             // Rows are stacked downward in the order the server's keys come.
-                            o.transform.localPosition = new Vector3(0, i2 * height * -1, 0);
+                            o.transform.localPosition = new Vector3(0, row * height * -1, 0);
                             o.transform.localScale = __go_item.transform.localScale;
-                            i2++;
+                            row++;
 
                             elemList.Add(key, item);
                         }
