@@ -113,7 +113,7 @@ public class GuestBook : UIDialogBase
 
                         float height = __go_item.GetComponent<RectTransform>().rect.height;
                         __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, height * data.Count);
-                        int i2 = 0;
+                        int row = 0;
                         foreach (string key in data.Inst_Object.Keys)
                         {
                             GameObject o = GameObject.Instantiate(__go_item);
@@ -122,9 +122,9 @@ public class GuestBook : UIDialogBase
                             GuestBookItem item = o.GetComponent<GuestBookItem>();
                             item.setData(key, data[key]);
                             o.transform.SetParent(__go_content.transform);
-                            o.transform.localPosition = new Vector3(0, i2 * height * -1, 0);
+                            o.transform.localPosition = new Vector3(0, row * height * -1, 0);
                             o.transform.localScale = __go_item.transform.localScale;
-                            i2++;
+                            row++;
 
                             elemList.Add(key, item);
                         }
