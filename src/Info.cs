@@ -41,14 +41,14 @@ public class Info : UIDialogBase
         __txt_happy.text = Mathf.FloorToInt(happy * 100).ToString() + "%";
         __txt_sign.text = UserData.instance.sign;
         __txt_lv.text = UserData.instance.level.ToString();
-        int build = 0;
+        int complete = 0;
         // Completion is the sum of each owned building's configured complete value, so two
         // buildings with the same static id count twice.
         foreach(string key in UserData.instance.BUILD.Keys)
         {
-            build += Conf.build(UserData.instance.BUILD[key].staticId).complete;
+            complete += Conf.build(UserData.instance.BUILD[key].staticId).complete;
         }
-        __txt_complete.text = build.ToString();
+        __txt_complete.text = complete.ToString();
         // The vip entry is read through its string form, so a value that does not parse as an int
         // throws here.
         Tools.setVip(__img_vip, int.Parse(UserData.instance.vip["level"].ToString()));
