@@ -19,7 +19,7 @@ public class LevelUp : UIDialogBase
     public Text __txt_tips;
     public Image __img_title;
 
-    List<KeyValuePair<string,string>> dict = new List<KeyValuePair<string,string>>();
+    List<KeyValuePair<string,string>> unlocks = new List<KeyValuePair<string,string>>();
 
 
 	void Awake () {
@@ -39,42 +39,42 @@ public class LevelUp : UIDialogBase
         __img_title.transform.DOShakeScale(1.5f, 1, 10, 90);
         // The list is reused across calls and must be cleared first, or entries from the previous
         // level would stay.
-        dict.Clear();
+        unlocks.Clear();
         // A zero id means the slot is unused, so it adds no entry.
         if (vo.build1 > 0)
         {
-            dict.Add(new KeyValuePair<string, string>(Conf.build(vo.build1).name, Conf.build(vo.build1).icon));
+            unlocks.Add(new KeyValuePair<string, string>(Conf.build(vo.build1).name, Conf.build(vo.build1).icon));
         }
         if (vo.build2 > 0)
         {
-            dict.Add(new KeyValuePair<string, string>(Conf.build(vo.build2).name, Conf.build(vo.build2).icon));
+            unlocks.Add(new KeyValuePair<string, string>(Conf.build(vo.build2).name, Conf.build(vo.build2).icon));
         }
         if (vo.item1 > 0)
         {
-            dict.Add(new KeyValuePair<string, string>(Conf.item(vo.item1).name, Conf.item(vo.item1).icon));
+            unlocks.Add(new KeyValuePair<string, string>(Conf.item(vo.item1).name, Conf.item(vo.item1).icon));
         }
         if (vo.item2 > 0)
         {
-            dict.Add(new KeyValuePair<string, string>(Conf.item(vo.item2).name, Conf.item(vo.item2).icon));
+            unlocks.Add(new KeyValuePair<string, string>(Conf.item(vo.item2).name, Conf.item(vo.item2).icon));
         }
         if (vo.item3 > 0)
         {
-            dict.Add(new KeyValuePair<string, string>(Conf.item(vo.item3).name, Conf.item(vo.item3).icon));
+            unlocks.Add(new KeyValuePair<string, string>(Conf.item(vo.item3).name, Conf.item(vo.item3).icon));
         }
         
 
         // Each entry is 160 wide, e.g. three entries give a 480 by 200 content area.
-        __rect_content.sizeDelta = new Vector2(160 * dict.Count, 200);
+        __rect_content.sizeDelta = new Vector2(160 * unlocks.Count, 200);
         // Five slots match the five possible entries; __go_item needs at least five elements.
         for (int i = 0; i < 5; i++)
         {
-            if (i < dict.Count)
+            if (i < unlocks.Count)
             {
                 __go_item[i].SetActive(true);
                 Image icon = __go_item[i].transform.FindChild("icon").GetComponent<Image>();
                 Text title = __go_item[i].transform.FindChild("name").GetComponent<Text>();
-                common.Atlas.setName(icon, dict[i].Value,70);
-                title.text = dict[i].Key;
+                common.Atlas.setName(icon, unlocks[i].Value,70);
+                title.text = unlocks[i].Key;
             }
             else
             {
