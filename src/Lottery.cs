@@ -112,8 +112,8 @@ public class Lottery : UIDialogBase
     {
         int time = Util.str2time(Conf.lotlabel(focusId).otime);
         // Seconds left equals the duration etime minus the time since otime.
-        int cguse = Conf.lotlabel(focusId).etime - (Util.dt2time() - time);
-        __txt_cdtime.text = Util.sec2cd(cguse);
+        int secondsLeft = Conf.lotlabel(focusId).etime - (Util.dt2time() - time);
+        __txt_cdtime.text = Util.sec2cd(secondsLeft);
         int luck = 0;
         if (UserData.instance.lotteryLuck.ContainsKey(focusId))
         {
