@@ -303,14 +303,14 @@ public class Lottery : UIDialogBase
         //抽奖逻辑
         Dictionary<int, int> dict = new Dictionary<int, int>();
         // Only the total weight is accumulated here; the weighted pick is made from dict.
-        int rand = 0;
+        int totalOdds = 0;
         foreach (int lotteryId in BaseEntity<LotteryVo>.list.Keys)
         {
             LotteryVo vo = BaseEntity<LotteryVo>.list[lotteryId];
             if (vo.labelId == labelId)
             {
                 dict.Add(lotteryId, vo.odds);
-                rand += vo.odds;                
+                totalOdds += vo.odds;                
             }
         }
         List<int> resultList =  Util.rands(dict, num, false);
