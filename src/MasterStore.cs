@@ -32,7 +32,7 @@ public partial class MasterStore : UIDialogBase
 	public GameObject __go_gold;
 	public Text __go_money_val;
 	public Text __go_gold_val;
-	static private EventTriggerListener.VoidDelegate dl = null;
+	static private EventTriggerListener.VoidDelegate onLanded = null;
 
 	void Awake()
 	{
@@ -231,9 +231,9 @@ public partial class MasterStore : UIDialogBase
 		trans.position = pos;
 		trans.DOMove(__go_basket.transform.position, 0.5f).OnComplete(() => {
 			Destroy(tmp);
-			if (dl != null)
+			if (onLanded != null)
 			{
-				dl(__go_basket);
+				onLanded(__go_basket);
 			}
 		});
 		if (full)
@@ -242,7 +242,7 @@ public partial class MasterStore : UIDialogBase
 			__go_gold.SetActive(true);
 			__go_money_val.text = "+" + order.gold;
 			__go_gold_val.text = "+" + order.exp;
-			dl = (GameObject go) => { dl = null; selled(order); };
+			onLanded = (GameObject go) => { onLanded = null; selled(order); };
 		}
 	}
 
