@@ -223,14 +223,14 @@ public partial class MasterStore : UIDialogBase
 			}
 			full = full && got >= num;
 		}
-		GameObject tmp = new GameObject();
-		RectTransform trans = tmp.AddComponent<RectTransform>();
+		GameObject flying = new GameObject();
+		RectTransform trans = flying.AddComponent<RectTransform>();
 		trans.SetParent(this.transform);
 		trans.localScale = new Vector3(1, 1, 1);
-		Atlas.setName(tmp.AddComponent<Image>(), Conf.item(itemId).icon, 80f);
+		Atlas.setName(flying.AddComponent<Image>(), Conf.item(itemId).icon, 80f);
 		trans.position = pos;
 		trans.DOMove(__go_basket.transform.position, 0.5f).OnComplete(() => {
-			Destroy(tmp);
+			Destroy(flying);
 			if (onLanded != null)
 			{
 				onLanded(__go_basket);
