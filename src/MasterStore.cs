@@ -69,11 +69,11 @@ public partial class MasterStore : UIDialogBase
 			memory.Clear();
 		}
 		orderId = order.orderId;
-		JsonData ques = order.item;
+		JsonData items = order.item;
 		// Only as many slots as the order has lines are shown; the rest are hidden.
 		for(int i = 0 ; i < __sell_item.Length ; i ++)
 		{
-			if (ques.Count > i)
+			if (items.Count > i)
 			{
 				__sell_item[i].SetActive(true);
 				Image icon = __sell_item[i].transform.FindChild("icon").GetComponent<Image>();
@@ -83,9 +83,9 @@ public partial class MasterStore : UIDialogBase
 				Text basketVal = __sell_item[i].transform.FindChild("basketVal").GetComponent<Text>();
 				basket.gameObject.SetActive(false);
 				basketVal.gameObject.SetActive(false);
-				int itemId = int.Parse(ques[i]["itemId"].ToString());
+				int itemId = int.Parse(items[i]["itemId"].ToString());
 				Atlas.setName(icon, Conf.item(itemId).icon, 80);
-				num.text = "x" +ques[i]["num"].ToString();
+				num.text = "x" +items[i]["num"].ToString();
 				num.enabled = true;
 				done.gameObject.SetActive(false);
 			}
@@ -97,13 +97,13 @@ public partial class MasterStore : UIDialogBase
 
 		for(int i = 0 ; i < __have_item.Length ; i ++)
 		{
-			if (ques.Count > i)
+			if (items.Count > i)
 			{
 				__have_item[i].SetActive(true);
 				Image icon = __have_item[i].transform.FindChild("icon").GetComponent<Image>();
 				Text num = __have_item[i].transform.FindChild("num").GetComponent<Text>();
 				Image question = __have_item[i].transform.FindChild("question").GetComponent<Image>();
-				int itemId = int.Parse(ques[i]["itemId"].ToString());
+				int itemId = int.Parse(items[i]["itemId"].ToString());
 				// Owned count with 999 as the second argument; zero or less shows the question
 				// marker.
 				int val = UserData.instance.itemNum(itemId, 999);
