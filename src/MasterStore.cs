@@ -106,8 +106,8 @@ public partial class MasterStore : UIDialogBase
 				int itemId = int.Parse(items[i]["itemId"].ToString());
 				// Owned count with 999 as the second argument; zero or less shows the question
 				// marker.
-				int val = UserData.instance.itemNum(itemId, 999);
-				if (val > 0)
+				int owned = UserData.instance.itemNum(itemId, 999);
+				if (owned > 0)
 				{
 					question.gameObject.SetActive(false);
 					// Replaces any earlier handler so a reused slot no longer opens the shortage
@@ -126,7 +126,7 @@ public partial class MasterStore : UIDialogBase
 					question.gameObject.SetActive(true);
 				}
 				Atlas.setName(icon, Conf.item(itemId).icon, 80);
-				num.text = val.ToString();
+				num.text = owned.ToString();
 			}
 			else
 			{
@@ -168,7 +168,7 @@ public partial class MasterStore : UIDialogBase
 	/// </summary>
 	void evt_sell(GameObject go, string args)
 	{
-		int val = int.Parse(UserData.instance.ORDER[index].item[int.Parse(args)]["num"].ToString());
+		int asked = int.Parse(UserData.instance.ORDER[index].item[int.Parse(args)]["num"].ToString());
 		int itemId = int.Parse(UserData.instance.ORDER[index].item[int.Parse(args)]["itemId"].ToString());
 		if (UserData.instance.itemNum(itemId) <= 0)
 		{
@@ -181,7 +181,7 @@ public partial class MasterStore : UIDialogBase
 		if (memory.ContainsKey(itemId))
 		{
 			// Clicks past the requested count are ignored.
-			if (memory[itemId] >= val)
+			if (memory[itemId] >= asked)
 			{
 				return ;
 			}
