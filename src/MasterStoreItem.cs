@@ -32,30 +32,30 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 	}
 
 	public void update (){
-		OrderRole temp = UserData.instance.ORDER[index];
+		OrderRole order = UserData.instance.ORDER[index];
 		
-		int cd = temp.delay - (Util.dt2time () - temp.stime);
+		int cd = order.delay - (Util.dt2time () - order.stime);
 		if (cd > 0) {
 			__txt_cdtime.text = Util.sec2cd (cd);
 		} else {
-			if (temp.show == false || temp.init){
+			if (order.show == false || order.init){
 				__txt_cdtime.text = "在路上";
 			}else{
 				__go_wait.SetActive(false);
 				__go_detial.SetActive(true);
 			}
 		}
-		__img_slider.fillAmount=(Util.dt2time () - temp.stime) / (float)temp.delay;
+		__img_slider.fillAmount=(Util.dt2time () - order.stime) / (float)order.delay;
 	}
 	public void setData (int _index){
 		
 		index = _index;
-		OrderRole temp = UserData.instance.ORDER[index];
+		OrderRole order = UserData.instance.ORDER[index];
 		
-		orderId = temp.orderId;
+		orderId = order.orderId;
 		
-		int cd = temp.delay - (Util.dt2time () - temp.stime);
-		if (cd > 0 || temp.init || temp.show == false) {
+		int cd = order.delay - (Util.dt2time () - order.stime);
+		if (cd > 0 || order.init || order.show == false) {
 			isread = false;
 			__go_wait.SetActive(true);
 			__go_detial.SetActive(false);
@@ -67,7 +67,7 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 		update ();
 
 		//ITEM
-		LitJson.JsonData items = temp.item;
+		LitJson.JsonData items = order.item;
 		for (int i = 0; i < __go_item.Length; i++) {
 			if (i < items.Count) {
 				__go_item [i].SetActive (true);
@@ -91,14 +91,14 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 			}
 		}
 		for (int i = 0; i < __go_star.Length; i++) {
-			if (i < temp.star) {
+			if (i < order.star) {
 				__go_star[i].SetActive(true);
 			}else{
 				__go_star[i].SetActive(false);
 			}
 		}
-		__txt_gold.text = temp.gold.ToString ();
-		__txt_exp.text = temp.exp.ToString ();
+		__txt_gold.text = order.gold.ToString ();
+		__txt_exp.text = order.exp.ToString ();
 	}
 
 	private void evt_handle(GameObject go, string args){
