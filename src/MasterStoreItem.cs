@@ -22,7 +22,7 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 	//data
 	private int index;
 	private int orderId;
-	private bool isread;
+	private bool isReady;
 
 	// Use this for initialization
 	void Awake () {
@@ -56,11 +56,11 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 		
 		int cd = order.delay - (Util.dt2time () - order.stime);
 		if (cd > 0 || order.init || order.show == false) {
-			isread = false;
+			isReady = false;
 			__go_wait.SetActive(true);
 			__go_detial.SetActive(false);
 		} else {
-			isread = true;
+			isReady = true;
 			__go_wait.SetActive(false);
 			__go_detial.SetActive(true);
 		}
@@ -117,7 +117,7 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 
     public void OnPointerClick(PointerEventData data)
     {
-        if (!isread) return;
+        if (!isReady) return;
         MasterStore.instance.refresh(index);
         MasterStoreList.instance.gameObject.SetActive(false);
     }
