@@ -224,9 +224,7 @@ public partial class Factory : MonoBehaviour {
 
 			Text priceVal = __btn_addRank.transform.FindChild("PriceVal").GetComponent<Text> ();
 			// With 3 slots open the next slot costs 5, and any other count below 5 costs 50.
-			string price = builddata.args1 == 3 ? "5" : "50";
-
-			priceVal.text = price;
+			priceVal.text = builddata.args1 == 3 ? "5" : "50";
 		}
         this.__go_list.GetComponent<RectTransform>().DOAnchorPos(new Vector2(0, -15), 0.4f, false).SetEase(Ease.OutExpo).OnComplete(delegate()
         {
