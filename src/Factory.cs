@@ -329,22 +329,22 @@ public partial class Factory : MonoBehaviour {
 		// 检查是否可以生产
 		bool canDo = true;
 		
-		Dictionary<int, int> list = new Dictionary<int, int> ();
-		// Every material is checked before anything is taken away, and list collects each
+		Dictionary<int, int> lack = new Dictionary<int, int> ();
+		// Every material is checked before anything is taken away, and lack collects each
 		// shortfall, e.g. needing 5 with 2 owned records 3.
 		foreach (int key in expend.Keys) {
 			int sum = UserData.instance.itemNum(key);
 			if (sum < expend [key]) {
 				canDo = false;
 				
-				list.Add (key, expend [key] - sum);
+				lack.Add (key, expend [key] - sum);
 			}
 		}
 		
 		if (!canDo) {
 			UIDialog.instance.show("UI_DIALOG_UNENOUGH");
 
-			Unenough.instance.setData(2, list);
+			Unenough.instance.setData(2, lack);
 			
 			return;
 		}
