@@ -333,11 +333,11 @@ public partial class Factory : MonoBehaviour {
 		// Every material is checked before anything is taken away, and lack collects each
 		// shortfall, e.g. needing 5 with 2 owned records 3.
 		foreach (int key in expend.Keys) {
-			int sum = UserData.instance.itemNum(key);
-			if (sum < expend [key]) {
+			int owned = UserData.instance.itemNum(key);
+			if (owned < expend [key]) {
 				canDo = false;
 				
-				lack.Add (key, expend [key] - sum);
+				lack.Add (key, expend [key] - owned);
 			}
 		}
 		
