@@ -11,7 +11,7 @@ public class BubbleItem : MonoBehaviour,IPointerClickHandler,IBeginDragHandler,I
 
     private Vector3 pos;
     private Vector3 old;
-    private RectTransform pe;
+    private RectTransform canvasRect;
     private RectTransform rt;
 
     private Image icon;
@@ -75,14 +75,14 @@ public class BubbleItem : MonoBehaviour,IPointerClickHandler,IBeginDragHandler,I
         UITouchArea.instance.stopDrag();
         Build.instance.touchDown();
 
-        pe = UIMain.instance.transform.parent.GetComponent<RectTransform> ();
+        canvasRect = UIMain.instance.transform.parent.GetComponent<RectTransform> ();
         rt = icon.transform.GetComponent<RectTransform> ();
         // Saved so the icon can be put back where it started once the drag ends.
         old = rt.position;
     }
 
     public void OnDrag (PointerEventData data){
-        if (RectTransformUtility.ScreenPointToWorldPointInRectangle (pe, data.position, data.pressEventCamera, out pos)) {
+        if (RectTransformUtility.ScreenPointToWorldPointInRectangle (canvasRect, data.position, data.pressEventCamera, out pos)) {
             rt.position = pos;
         }
     }
