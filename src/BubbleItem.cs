@@ -10,7 +10,7 @@ using entity;
 public class BubbleItem : MonoBehaviour,IPointerClickHandler,IBeginDragHandler,IDragHandler,IEndDragHandler{
 
     private Vector3 pos;
-    private Vector3 old;
+    private Vector3 startPosition;
     private RectTransform canvasRect;
     private RectTransform rt;
 
@@ -78,7 +78,7 @@ public class BubbleItem : MonoBehaviour,IPointerClickHandler,IBeginDragHandler,I
         canvasRect = UIMain.instance.transform.parent.GetComponent<RectTransform> ();
         rt = icon.transform.GetComponent<RectTransform> ();
         // Saved so the icon can be put back where it started once the drag ends.
-        old = rt.position;
+        startPosition = rt.position;
     }
 
     public void OnDrag (PointerEventData data){
@@ -99,7 +99,7 @@ public class BubbleItem : MonoBehaviour,IPointerClickHandler,IBeginDragHandler,I
         Build.instance.crop_plant_id = 0;
         Build.instance.farm_feed_id = 0;
         Build.instance.farm_build_id = null;
-        rt.position = old;
+        rt.position = startPosition;
 
         Bubble.instance.close ();
     }
