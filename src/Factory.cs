@@ -385,7 +385,7 @@ public partial class Factory : MonoBehaviour {
 		// The job is appended after the materials are taken and the worker and start time are set,
 		// so the empty-queue checks above still see the old count.
 		UserData.instance.BUILD [buildId].work.Add (selectItemId);
-        UserData.instance.SetEvent(6, selectItemId, 1);
+        UserData.instance.SetEvent(Task.TAG_PRODUCT, selectItemId, 1);
 
         Guide.instance.FactoryDoWork();
 
