@@ -253,7 +253,7 @@ public partial class MasterStore : UIDialogBase
 	{
 		Order.instance.gotoBack(orderId, 1);
 		refresh(0);
-		UserData.instance.SetEvent(9, 1);
+		UserData.instance.SetEvent(Task.TAG_ORDER, 1);
 		UIDialog.instance.hide("UI_DIALOG_MAIN_STORE");
 		Guide.instance.__ui_hand.SetActive(false);
 		UserData.instance.addGold(data.gold);
