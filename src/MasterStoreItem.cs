@@ -73,7 +73,7 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 				__go_item [i].SetActive (true);
 				Image _img_icon = __go_item [i].transform.FindChild ("icon").GetComponent<Image> ();
 				Text _txt_num = __go_item [i].transform.FindChild ("num").GetComponent<Text> ();
-                Image _img_flag = __go_item[i].transform.FindChild("complete").GetComponent<Image>();
+                Image _img_complete = __go_item[i].transform.FindChild("complete").GetComponent<Image>();
 
 				int itemId = int.Parse(items[i]["itemId"].ToString());
 				common.Atlas.setName(_img_icon, Conf.item (itemId).icon, 60f);
@@ -81,10 +81,10 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 				
 				if (UserData.instance.itemNum(itemId) >= int.Parse(_txt_num.text)){
 					_txt_num.enabled = false;
-                    _img_flag.gameObject.SetActive(true);
+                    _img_complete.gameObject.SetActive(true);
 				}else{
 					_txt_num.enabled = true;
-                    _img_flag.gameObject.SetActive(false);
+                    _img_complete.gameObject.SetActive(false);
                 }
 			} else {
 				__go_item [i].SetActive (false);
