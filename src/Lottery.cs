@@ -110,9 +110,9 @@ public class Lottery : UIDialogBase
 
     public void update()
     {
-        int time = Util.str2time(Conf.lotlabel(focusId).otime);
+        int openTime = Util.str2time(Conf.lotlabel(focusId).otime);
         // Seconds left equals the duration etime minus the time since otime.
-        int secondsLeft = Conf.lotlabel(focusId).etime - (Util.dt2time() - time);
+        int secondsLeft = Conf.lotlabel(focusId).etime - (Util.dt2time() - openTime);
         __txt_cdtime.text = Util.sec2cd(secondsLeft);
         int luck = 0;
         if (UserData.instance.lotteryLuck.ContainsKey(focusId))
