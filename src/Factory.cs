@@ -224,9 +224,7 @@ public partial class Factory : MonoBehaviour {
 
 			Text priceVal = __btn_addRank.transform.FindChild("PriceVal").GetComponent<Text> ();
 			// With 3 slots open the next slot costs 5, and any other count below 5 costs 50.
-			string price = builddata.args1 == 3 ? "5" : "50";
-
-			priceVal.text = price;
+			priceVal.text = builddata.args1 == 3 ? "5" : "50";
 		}
         this.__go_list.GetComponent<RectTransform>().DOAnchorPos(new Vector2(0, -15), 0.4f, false).SetEase(Ease.OutExpo).OnComplete(delegate()
         {
@@ -331,22 +329,22 @@ public partial class Factory : MonoBehaviour {
 		// 检查是否可以生产
 		bool canDo = true;
 		
-		Dictionary<int, int> list = new Dictionary<int, int> ();
-		// Every material is checked before anything is taken away, and list collects each
+		Dictionary<int, int> lack = new Dictionary<int, int> ();
+		// Every material is checked before anything is taken away, and lack collects each
 		// shortfall, e.g. needing 5 with 2 owned records 3.
 		foreach (int key in expend.Keys) {
-			int sum = UserData.instance.itemNum(key);
-			if (sum < expend [key]) {
+			int owned = UserData.instance.itemNum(key);
+			if (owned < expend [key]) {
 				canDo = false;
 				
-				list.Add (key, expend [key] - sum);
+				lack.Add (key, expend [key] - owned);
 			}
 		}
 		
 		if (!canDo) {
 			UIDialog.instance.show("UI_DIALOG_UNENOUGH");
 
-			Unenough.instance.setData(2, list);
+			Unenough.instance.setData(2, lack);
 			
 			return;
 		}
@@ -387,7 +385,7 @@ public partial class Factory : MonoBehaviour {
 		// The job is appended after the materials are taken and the worker and start time are set,
 		// so the empty-queue checks above still see the old count.
 		UserData.instance.BUILD [buildId].work.Add (selectItemId);
-        UserData.instance.SetEvent(6, selectItemId, 1);
+        UserData.instance.SetEvent(Task.TAG_PRODUCT, selectItemId, 1);
 
         Guide.instance.FactoryDoWork();
 

@@ -110,10 +110,10 @@ public class Lottery : UIDialogBase
 
     public void update()
     {
-        int time = Util.str2time(Conf.lotlabel(focusId).otime);
+        int openTime = Util.str2time(Conf.lotlabel(focusId).otime);
         // Seconds left equals the duration etime minus the time since otime.
-        int cguse = Conf.lotlabel(focusId).etime - (Util.dt2time() - time);
-        __txt_cdtime.text = Util.sec2cd(cguse);
+        int secondsLeft = Conf.lotlabel(focusId).etime - (Util.dt2time() - openTime);
+        __txt_cdtime.text = Util.sec2cd(secondsLeft);
         int luck = 0;
         if (UserData.instance.lotteryLuck.ContainsKey(focusId))
         {
@@ -303,14 +303,14 @@ public class Lottery : UIDialogBase
         //抽奖逻辑
         Dictionary<int, int> dict = new Dictionary<int, int>();
         // Only the total weight is accumulated here; the weighted pick is made from dict.
-        int rand = 0;
+        int totalOdds = 0;
         foreach (int lotteryId in BaseEntity<LotteryVo>.list.Keys)
         {
             LotteryVo vo = BaseEntity<LotteryVo>.list[lotteryId];
             if (vo.labelId == labelId)
             {
                 dict.Add(lotteryId, vo.odds);
-                rand += vo.odds;                
+                totalOdds += vo.odds;                
             }
         }
         List<int> resultList =  Util.rands(dict, num, false);

@@ -32,7 +32,7 @@ public partial class MasterStore : UIDialogBase
 	public GameObject __go_gold;
 	public Text __go_money_val;
 	public Text __go_gold_val;
-	static private EventTriggerListener.VoidDelegate dl = null;
+	static private EventTriggerListener.VoidDelegate onLanded = null;
 
 	void Awake()
 	{
@@ -69,11 +69,11 @@ public partial class MasterStore : UIDialogBase
 			memory.Clear();
 		}
 		orderId = order.orderId;
-		JsonData ques = order.item;
+		JsonData items = order.item;
 		// Only as many slots as the order has lines are shown; the rest are hidden.
 		for(int i = 0 ; i < __sell_item.Length ; i ++)
 		{
-			if (ques.Count > i)
+			if (items.Count > i)
 			{
 				__sell_item[i].SetActive(true);
 				Image icon = __sell_item[i].transform.FindChild("icon").GetComponent<Image>();
@@ -83,9 +83,9 @@ public partial class MasterStore : UIDialogBase
 				Text basketVal = __sell_item[i].transform.FindChild("basketVal").GetComponent<Text>();
 				basket.gameObject.SetActive(false);
 				basketVal.gameObject.SetActive(false);
-				int itemId = int.Parse(ques[i]["itemId"].ToString());
+				int itemId = int.Parse(items[i]["itemId"].ToString());
 				Atlas.setName(icon, Conf.item(itemId).icon, 80);
-				num.text = "x" +ques[i]["num"].ToString();
+				num.text = "x" +items[i]["num"].ToString();
 				num.enabled = true;
 				done.gameObject.SetActive(false);
 			}
@@ -97,17 +97,17 @@ public partial class MasterStore : UIDialogBase
 
 		for(int i = 0 ; i < __have_item.Length ; i ++)
 		{
-			if (ques.Count > i)
+			if (items.Count > i)
 			{
 				__have_item[i].SetActive(true);
 				Image icon = __have_item[i].transform.FindChild("icon").GetComponent<Image>();
 				Text num = __have_item[i].transform.FindChild("num").GetComponent<Text>();
 				Image question = __have_item[i].transform.FindChild("question").GetComponent<Image>();
-				int itemId = int.Parse(ques[i]["itemId"].ToString());
+				int itemId = int.Parse(items[i]["itemId"].ToString());
 				// Owned count with 999 as the second argument; zero or less shows the question
 				// marker.
-				int val = UserData.instance.itemNum(itemId, 999);
-				if (val > 0)
+				int owned = UserData.instance.itemNum(itemId, 999);
+				if (owned > 0)
 				{
 					question.gameObject.SetActive(false);
 					// Replaces any earlier handler so a reused slot no longer opens the shortage
@@ -126,7 +126,7 @@ public partial class MasterStore : UIDialogBase
 					question.gameObject.SetActive(true);
 				}
 				Atlas.setName(icon, Conf.item(itemId).icon, 80);
-				num.text = val.ToString();
+				num.text = owned.ToString();
 			}
 			else
 			{
@@ -168,7 +168,7 @@ public partial class MasterStore : UIDialogBase
 	/// </summary>
 	void evt_sell(GameObject go, string args)
 	{
-		int val = int.Parse(UserData.instance.ORDER[index].item[int.Parse(args)]["num"].ToString());
+		int asked = int.Parse(UserData.instance.ORDER[index].item[int.Parse(args)]["num"].ToString());
 		int itemId = int.Parse(UserData.instance.ORDER[index].item[int.Parse(args)]["itemId"].ToString());
 		if (UserData.instance.itemNum(itemId) <= 0)
 		{
@@ -181,7 +181,7 @@ public partial class MasterStore : UIDialogBase
 		if (memory.ContainsKey(itemId))
 		{
 			// Clicks past the requested count are ignored.
-			if (memory[itemId] >= val)
+			if (memory[itemId] >= asked)
 			{
 				return ;
 			}
@@ -223,17 +223,17 @@ public partial class MasterStore : UIDialogBase
 			}
 			full = full && got >= num;
 		}
-		GameObject tmp = new GameObject();
-		RectTransform trans = tmp.AddComponent<RectTransform>();
+		GameObject flying = new GameObject();
+		RectTransform trans = flying.AddComponent<RectTransform>();
 		trans.SetParent(this.transform);
 		trans.localScale = new Vector3(1, 1, 1);
-		Atlas.setName(tmp.AddComponent<Image>(), Conf.item(itemId).icon, 80f);
+		Atlas.setName(flying.AddComponent<Image>(), Conf.item(itemId).icon, 80f);
 		trans.position = pos;
 		trans.DOMove(__go_basket.transform.position, 0.5f).OnComplete(() => {
-			Destroy(tmp);
-			if (dl != null)
+			Destroy(flying);
+			if (onLanded != null)
 			{
-				dl(__go_basket);
+				onLanded(__go_basket);
 			}
 		});
 		if (full)
@@ -242,7 +242,7 @@ public partial class MasterStore : UIDialogBase
 			__go_gold.SetActive(true);
 			__go_money_val.text = "+" + order.gold;
 			__go_gold_val.text = "+" + order.exp;
-			dl = (GameObject go) => { dl = null; selled(order); };
+			onLanded = (GameObject go) => { onLanded = null; selled(order); };
 		}
 	}
 
@@ -253,7 +253,7 @@ public partial class MasterStore : UIDialogBase
 	{
 		Order.instance.gotoBack(orderId, 1);
 		refresh(0);
-		UserData.instance.SetEvent(9, 1);
+		UserData.instance.SetEvent(Task.TAG_ORDER, 1);
 		UIDialog.instance.hide("UI_DIALOG_MAIN_STORE");
 		Guide.instance.__ui_hand.SetActive(false);
 		UserData.instance.addGold(data.gold);

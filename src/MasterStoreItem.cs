@@ -22,7 +22,7 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 	//data
 	private int index;
 	private int orderId;
-	private bool isread;
+	private bool isReady;
 
 	// Use this for initialization
 	void Awake () {
@@ -32,48 +32,48 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 	}
 
 	public void update (){
-		OrderRole temp = UserData.instance.ORDER[index];
+		OrderRole order = UserData.instance.ORDER[index];
 		
-		int cd = temp.delay - ((int)Util.dt2time () - temp.stime);
+		int cd = order.delay - (Util.dt2time () - order.stime);
 		if (cd > 0) {
 			__txt_cdtime.text = Util.sec2cd (cd);
 		} else {
-			if (temp.show == false || temp.init){
+			if (order.show == false || order.init){
 				__txt_cdtime.text = "在路上";
 			}else{
 				__go_wait.SetActive(false);
 				__go_detial.SetActive(true);
 			}
 		}
-		__img_slider.fillAmount=(Util.dt2time () - temp.stime) / (float)temp.delay;
+		__img_slider.fillAmount=(Util.dt2time () - order.stime) / (float)order.delay;
 	}
 	public void setData (int _index){
 		
 		index = _index;
-		OrderRole temp = UserData.instance.ORDER[index];
+		OrderRole order = UserData.instance.ORDER[index];
 		
-		orderId = temp.orderId;
+		orderId = order.orderId;
 		
-		int cd = temp.delay - ((int)Util.dt2time () - temp.stime);
-		if (cd > 0 || temp.init || temp.show == false) {
-			isread = false;
+		int cd = order.delay - (Util.dt2time () - order.stime);
+		if (cd > 0 || order.init || order.show == false) {
+			isReady = false;
 			__go_wait.SetActive(true);
 			__go_detial.SetActive(false);
 		} else {
-			isread = true;
+			isReady = true;
 			__go_wait.SetActive(false);
 			__go_detial.SetActive(true);
 		}
 		update ();
 
 		//ITEM
-		LitJson.JsonData items = temp.item;
+		LitJson.JsonData items = order.item;
 		for (int i = 0; i < __go_item.Length; i++) {
 			if (i < items.Count) {
 				__go_item [i].SetActive (true);
 				Image _img_icon = __go_item [i].transform.FindChild ("icon").GetComponent<Image> ();
 				Text _txt_num = __go_item [i].transform.FindChild ("num").GetComponent<Text> ();
-                Image _img_flag = __go_item[i].transform.FindChild("complete").GetComponent<Image>();
+                Image _img_complete = __go_item[i].transform.FindChild("complete").GetComponent<Image>();
 
 				int itemId = int.Parse(items[i]["itemId"].ToString());
 				common.Atlas.setName(_img_icon, Conf.item (itemId).icon, 60f);
@@ -81,24 +81,24 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 				
 				if (UserData.instance.itemNum(itemId) >= int.Parse(_txt_num.text)){
 					_txt_num.enabled = false;
-                    _img_flag.gameObject.SetActive(true);
+                    _img_complete.gameObject.SetActive(true);
 				}else{
 					_txt_num.enabled = true;
-                    _img_flag.gameObject.SetActive(false);
+                    _img_complete.gameObject.SetActive(false);
                 }
 			} else {
 				__go_item [i].SetActive (false);
 			}
 		}
 		for (int i = 0; i < __go_star.Length; i++) {
-			if (i < temp.star) {
+			if (i < order.star) {
 				__go_star[i].SetActive(true);
 			}else{
 				__go_star[i].SetActive(false);
 			}
 		}
-		__txt_gold.text = temp.gold.ToString ();
-		__txt_exp.text = temp.exp.ToString ();
+		__txt_gold.text = order.gold.ToString ();
+		__txt_exp.text = order.exp.ToString ();
 	}
 
 	private void evt_handle(GameObject go, string args){
@@ -117,7 +117,7 @@ public class MasterStoreItem : MonoBehaviour,IPointerClickHandler,IPointerDownHa
 
     public void OnPointerClick(PointerEventData data)
     {
-        if (!isread) return;
+        if (!isReady) return;
         MasterStore.instance.refresh(index);
         MasterStoreList.instance.gameObject.SetActive(false);
     }
