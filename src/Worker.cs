@@ -85,13 +85,13 @@ public class Worker : MonoBehaviour {
 		}
 
 		foreach( string id in UserData.instance.BUILD.Keys ){
-			BuildDataVo buildId = UserData.instance.BUILD[ id ];
-			if( buildId.typeId != 1 ){
+			BuildDataVo build = UserData.instance.BUILD[ id ];
+			if( build.typeId != 1 ){
 				// Starts at 1, so a building's first row and column stay walkable. Type 1
 				// buildings never block.
-				for( var x=1;x<buildId.w;x++ ){
-					for( var y=1;y<buildId.h;y++ ){
-						nodes[buildId.x + x,buildId.y + y].obstacle = true;
+				for( var x=1;x<build.w;x++ ){
+					for( var y=1;y<build.h;y++ ){
+						nodes[build.x + x,build.y + y].obstacle = true;
 					}
 				}
 			}
