@@ -121,7 +121,7 @@ public class Worker : MonoBehaviour {
 
 	public void createRole( Vector2 target ){
 
-		GameObject role = (GameObject)GameObject.Instantiate( __go_spine );
+		GameObject role = GameObject.Instantiate( __go_spine );
 
 		role.SetActive(true);
 
@@ -151,7 +151,7 @@ public class Worker : MonoBehaviour {
 	
 	public void buyRole(){
 
-		GameObject role = (GameObject)GameObject.Instantiate( __go_spine );
+		GameObject role = GameObject.Instantiate( __go_spine );
 
 		role.SetActive(true);
 		
