@@ -185,15 +185,15 @@ public class Worker : MonoBehaviour {
 		int nearId = -1;
 		float dis = 0;
 
-		bool firstFlas = true;
+		bool firstIdle = true;
 
 		for( int i = 0; i < roleDict.Count ; i++ ){
 			if( !roleDict[i].doWork ){
 
 				float d = Vector3.Distance( build.go.transform.position , roleDict[i].transform.position );
 
-				if( firstFlas ){
-					firstFlas = false;
+				if( firstIdle ){
+					firstIdle = false;
 					nearId = i;
 					dis = d;
 				}else{
