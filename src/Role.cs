@@ -298,12 +298,12 @@ public class Role : MonoBehaviour
 		_target = target;
 	}
 
-	private void doMove(Vector3[] path,float speed,Const.PathDelegate callback){
+	private void doMove(Vector3[] path,float duration,Const.PathDelegate callback){
 		setRotation (path [0]);
 		// At each waypoint a cancel or job request stops the tween and replans from the previous
 		// waypoint (index-1), so not at the start (index 0); a cancel also drops the job it ends, and a
 		// later job drops the cancel.
-		transform.DOLocalPath (path, speed).OnWaypointChange ((int index) => {
+		transform.DOLocalPath (path, duration).OnWaypointChange ((int index) => {
 			if(_cancelWork && index > 0){
 				_cancelWork = false;
 				_gotoLabour = false;
