@@ -71,7 +71,7 @@ public class Role : MonoBehaviour
 
 		PriorityQueue closeList = new PriorityQueue();
 		Node node = null;
-		int next = 0;
+		int expanded = 0;
 		while (openList.Length != 0) {
 			node = openList.First();
 			if (node.pos == goals.pos) {
@@ -80,7 +80,7 @@ public class Role : MonoBehaviour
 
 			// Caps the search at 200 expansions; if the cap is hit, the worker walks toward the
 			// last node expanded rather than the goal.
-			if(next >= 200){
+			if(expanded >= 200){
 				break;
 			}
 
@@ -108,7 +108,7 @@ public class Role : MonoBehaviour
 			}
 			closeList.Push(node);
 			openList.Remove(node);
-			next ++;
+			expanded ++;
 		}
 		ArrayList al = new ArrayList();
 		while (node != null){
