@@ -64,17 +64,17 @@ public class Role : MonoBehaviour
 			position.y = 0; 
 		}
 		Node start = nodes[(int)position.x,(int)position.y];
-		Node goals = nodes[(int)target.x,(int)target.y];
+		Node goal = nodes[(int)target.x,(int)target.y];
 		openList.Push(start);
 		start.nodeTotalCost = 0.0f;
-		start.estimatedCost = HeuristicEstimateCost(start.pos, goals.pos);
+		start.estimatedCost = HeuristicEstimateCost(start.pos, goal.pos);
 
 		PriorityQueue closeList = new PriorityQueue();
 		Node node = null;
 		int expanded = 0;
 		while (openList.Length != 0) {
 			node = openList.First();
-			if (node.pos == goals.pos) {
+			if (node.pos == goal.pos) {
 				break;
 			}
 
@@ -93,7 +93,7 @@ public class Role : MonoBehaviour
 				{
 					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
 					float totalCost = node.nodeTotalCost + cost;
-					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
+					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goal.pos);
 					// A node already open keeps its costs and parent unless this route is shorter.
 					if (openList.Contains(neighbourNode) && neighbourNode.nodeTotalCost <= totalCost) {
 						continue;
@@ -161,18 +161,18 @@ public class Role : MonoBehaviour
 			position.y = 0; 
 		}
 		Node start = nodes[(int)position.x,(int)position.y];
-		Node goals = nodes[(int)target.x,(int)target.y];
+		Node goal = nodes[(int)target.x,(int)target.y];
 		openList.Push(start);
 		start.nodeTotalCost = 0.0f;
-		start.estimatedCost = HeuristicEstimateCost(start.pos, goals.pos);
+		start.estimatedCost = HeuristicEstimateCost(start.pos, goal.pos);
 		
 		PriorityQueue closeList = new PriorityQueue();
 		Node node = null;
 		
 		while (openList.Length != 0) {
 			node = openList.First();
-			if (node.pos == goals.pos) {
-				Debug.Log(node.pos + " == " + goals.pos);
+			if (node.pos == goal.pos) {
+				Debug.Log(node.pos + " == " + goal.pos);
 				break;
 			}
 			
@@ -185,7 +185,7 @@ public class Role : MonoBehaviour
 				{
 					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
 					float totalCost = node.nodeTotalCost + cost;
-					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
+					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goal.pos);
 					if (openList.Contains(neighbourNode) && neighbourNode.nodeTotalCost <= totalCost) {
 						continue;
 					}
