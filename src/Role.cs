@@ -110,18 +110,18 @@ public class Role : MonoBehaviour
 			openList.Remove(node);
 			expanded ++;
 		}
-		ArrayList al = new ArrayList();
+		ArrayList cells = new ArrayList();
 		while (node != null){
-			al.Add(node.pos);
+			cells.Add(node.pos);
 			node = node.parent;
 		}
-		al.Reverse();
+		cells.Reverse();
 		// Drops the start cell so the walk does not begin by stepping onto the worker's own
 		// position.
-		al.RemoveAt(0);
-		Vector3[] path = new Vector3[al.Count];
-		for (int i = 0; i < al.Count; i++) {
-			Vector2 pos = (Vector2)al[i];
+		cells.RemoveAt(0);
+		Vector3[] path = new Vector3[cells.Count];
+		for (int i = 0; i < cells.Count; i++) {
+			Vector2 pos = (Vector2)cells[i];
 			path[i] = Util.GridPoint(pos.x, pos.y, 1f, 1f) - new Vector3(0, 0, 1);
 		}
 		if (path.Length <= 0) {
@@ -205,16 +205,16 @@ public class Role : MonoBehaviour
 			Debug.Log ("没有找到");
 			StartCoroutine (findPath());
 		}else {
-			ArrayList al = new ArrayList();
+			ArrayList cells = new ArrayList();
 			while (node != null){
-				al.Add(node.pos);
+				cells.Add(node.pos);
 				node = node.parent;
 			}
-			al.Reverse();
-			al.RemoveAt(0);
-			Vector3[] path = new Vector3[al.Count];
-			for (int i = 0; i < al.Count; i++) {
-				Vector2 pos = (Vector2)al[i];
+			cells.Reverse();
+			cells.RemoveAt(0);
+			Vector3[] path = new Vector3[cells.Count];
+			for (int i = 0; i < cells.Count; i++) {
+				Vector2 pos = (Vector2)cells[i];
 				path[i] = Util.GridPoint(pos.x, pos.y, 1f, 1f) - new Vector3(0, 0, 1);
 			}
 			if(path.Length <= 0){
