@@ -272,8 +272,8 @@ public class Role : MonoBehaviour
 	/// <summary>
 	/// Straight-line distance; with unit four-way steps each move costs 1.
 	/// </summary>
-	private float HeuristicEstimateCost(Vector2 curNode, Vector2 goalNode) {
-		Vector2 vecCost = curNode - goalNode;
+	private float HeuristicEstimateCost(Vector2 curPos, Vector2 goalPos) {
+		Vector2 vecCost = curPos - goalPos;
 		return vecCost.magnitude;
 	}
 
