@@ -273,8 +273,7 @@ public class Role : MonoBehaviour
 	/// Straight-line distance; with unit four-way steps each move costs 1.
 	/// </summary>
 	private float HeuristicEstimateCost(Vector2 curPos, Vector2 goalPos) {
-		Vector2 vecCost = curPos - goalPos;
-		return vecCost.magnitude;
+		return (curPos - goalPos).magnitude;
 	}
 
 	public void begin(){
