@@ -35,7 +35,7 @@ public class Role : MonoBehaviour
 	
 	/// <summary>
 	/// Wander step: picks a random target from Worker.normalList and walks there, then repeats
-	/// through randomAnimation.
+	/// through wanderAgain.
 	/// </summary>
 	private IEnumerator findPath() {
 		yield return null;
@@ -125,11 +125,11 @@ public class Role : MonoBehaviour
 			path[i] = Util.GridPoint(pos.x, pos.y, 1f, 1f) - new Vector3(0, 0, 1);
 		}
 		if (path.Length <= 0) {
-			randomAnimation ();
+			wanderAgain ();
 		} else {
 			// 1.2 seconds per cell while wandering.
 			doMove (path, path.Length * 1.2f, delegate {
-				randomAnimation();
+				wanderAgain();
 			}) ;
 		}
 	}
@@ -400,7 +400,7 @@ public class Role : MonoBehaviour
 		}
 	}
 
-	private void randomAnimation(){
+	private void wanderAgain(){
 		StartCoroutine (findPath());
 	}
 
