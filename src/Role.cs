@@ -278,9 +278,9 @@ public class Role : MonoBehaviour
 
 	public void begin(){
 		changeAvatar ();
-		// The +78 and +812 offsets map the local position back into grid space for Util.getMouse;
-		// doMove uses the same offsets.
-		position = Util.getMouse (transform.localPosition.x + 78f,transform.localPosition.y + 780f + 32);
+		// The map offsets, with 32 more on y, map the local position back into grid space for
+		// Util.getMouse; doMove uses the same offsets.
+		position = Util.getMouse (transform.localPosition.x - Const.MAP.OFFSET_X,transform.localPosition.y - Const.MAP.OFFSET_Y + 32);
 		StartCoroutine (findPath());
 	}
 
@@ -307,21 +307,21 @@ public class Role : MonoBehaviour
 				_cancelWork = false;
 				_gotoLabour = false;
 				transform.DOKill(false);
-				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
+				position = Util.getMouse (path[index-1].x - Const.MAP.OFFSET_X,path[index-1].y - Const.MAP.OFFSET_Y + 32);
 				StartCoroutine (findPath());
 				return;
 			}
 			if(_gotoLabour && index > 0){
 				_gotoLabour = false;
 				transform.DOKill(false);
-				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
+				position = Util.getMouse (path[index-1].x - Const.MAP.OFFSET_X,path[index-1].y - Const.MAP.OFFSET_Y + 32);
 				StartCoroutine (findYield(_target));
 				return;
 			}
 			if(index < path.Length){
 				setRotation(path [index]);
 			}else{
-				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
+				position = Util.getMouse (path[index-1].x - Const.MAP.OFFSET_X,path[index-1].y - Const.MAP.OFFSET_Y + 32);
 				callback();
 			}
 		}).SetEase(Ease.Linear);//匀速缓动效果
