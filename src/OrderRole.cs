@@ -44,8 +44,7 @@ public class OrderRole
             skeleton.skeletonDataAsset = Worker.instance.longmao_SkeletonData;
         }
         skeleton.loop = true;
-        string skin = "xfz_" + style; ;
-        skeleton.initialSkinName = skin;
+        skeleton.initialSkinName = "xfz_" + style;
         skeleton.AnimationName = "zhanli";
         skeleton.Reset();
         skeleton.transform.localPosition = GridPoint(pathList[atIndex].x, pathList[atIndex].y, 1, 1);
@@ -204,8 +203,7 @@ public class OrderRole
         skeleton.transform.localRotation = Quaternion.identity;
         skeleton.skeletonDataAsset = Worker.instance.longmao_bei_SkeletonData;
 
-        string skin = "xfz_" + style; ;
-        skeleton.initialSkinName = skin;
+        skeleton.initialSkinName = "xfz_" + style;
         skeleton.AnimationName = "run";
         skeleton.Reset();
         Vector3[] path = null;
