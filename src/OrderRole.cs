@@ -265,8 +265,8 @@ public class OrderRole
 
     private void setRotation(Vector3 next)
     {
-        float a = 180 - Mathf.Atan2(skeleton.transform.localPosition.x - next.x, skeleton.transform.localPosition.y - next.y) * 180 / Mathf.PI;
-        if (a >= 0 && a < 90)
+        float angle = 180 - Mathf.Atan2(skeleton.transform.localPosition.x - next.x, skeleton.transform.localPosition.y - next.y) * 180 / Mathf.PI;
+        if (angle >= 0 && angle < 90)
         {
             if (skeleton.skeletonDataAsset.name != "longmao_bei_SkeletonData")
             {
@@ -275,7 +275,7 @@ public class OrderRole
             }
             skeleton.transform.localEulerAngles = new Vector3(0, 0, 0);
         }
-        else if (a >= 90 && a < 180)
+        else if (angle >= 90 && angle < 180)
         {
             if (skeleton.skeletonDataAsset.name != "longmao_SkeletonData")
             {
@@ -284,7 +284,7 @@ public class OrderRole
             }
             skeleton.transform.localEulerAngles = new Vector3(0, 0, 0);
         }
-        else if (a >= 180 && a < 270)
+        else if (angle >= 180 && angle < 270)
         {
             if (skeleton.skeletonDataAsset.name != "longmao_SkeletonData")
             {
@@ -293,7 +293,7 @@ public class OrderRole
             }
             skeleton.transform.localEulerAngles = new Vector3(0, 180, 0);
         }
-        else if (a >= 270 && a < 360)
+        else if (angle >= 270 && angle < 360)
         {
             if (skeleton.skeletonDataAsset.name != "longmao_bei_SkeletonData")
             {
