@@ -281,33 +281,33 @@ public class BuildDataVo
 	}
 
 	/// <summary>
-	/// Defaults are scale 70, random 100, time 10, spot 80; staticIds 3001 to 3005 override some of
+	/// Defaults are scale 70, base y 100, x offset 10, y offset 80; staticIds 3001 to 3005 override some of
 	/// them and pick the animal name. Any other id keeps the defaults with an empty name.
 	/// </summary>
 	public void setPet(int index, int petId, int status, int etime)
 	{
 		string _name = string.Empty;
 		float _scale = 70f;
-		float _random = 100f;
-		float _time = 10f;
-		float _spot = 80f;
+		float _baseY = 100f;
+		float _offsetX = 10f;
+		float _offsetY = 80f;
 
 		if (staticId == 3001)
 		{
-			_random = 80f;
-			_spot = 50f;
+			_baseY = 80f;
+			_offsetY = 50f;
 			_scale = 60f;
 			_name = "ji";
 		}
 		else if (staticId == 3002)
 		{
-			_spot = 60f;
+			_offsetY = 60f;
 			_scale = 50f;
 			_name = "nainiu";
 		}
 		else if (staticId == 3003)
 		{
-			_spot = 50f;
+			_offsetY = 50f;
 			_name = "zhu";
 		}
 		else if (staticId == 3004)
@@ -331,7 +331,7 @@ public class BuildDataVo
 		this.pet[petId].petName = _name;
 		this.pet[petId].status = status;
 		this.pet[petId].etime = etime;
-		this.pet[petId].setPos(index, _random, _time, _spot);
+		this.pet[petId].setPos(index, _baseY, _offsetX, _offsetY);
 	}
 
 	/// <summary>
