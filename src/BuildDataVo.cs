@@ -94,8 +94,7 @@ public class BuildDataVo
 			{
 				if (i == 0)
 				{
-					int id = work[i];
-					_work = id.ToString();
+					_work = work[i].ToString();
 				}
 				else
 				{
@@ -108,8 +107,7 @@ public class BuildDataVo
 			{
 				if (i == 0)
 				{
-					int id = complete[i];
-					_complete = id.ToString();
+					_complete = complete[i].ToString();
 				}
 				else
 				{
