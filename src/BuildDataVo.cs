@@ -238,7 +238,7 @@ public class BuildDataVo
 
 					// A ready tree gets a new "tx" star effect each time init() runs; nothing here
 					// removes an earlier one.
-					GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star) as GameObject;
+					GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star);
 					tx.SetActive(true);
 					tx.name = "tx";
 					tx.transform.SetParent(go.transform);
@@ -318,7 +318,7 @@ public class BuildDataVo
 			_name = "shanyang";
 		}
 
-		GameObject pet = MonoBehaviour.Instantiate( Build.instance.__go_pet ) as GameObject;
+		GameObject pet = MonoBehaviour.Instantiate( Build.instance.__go_pet );
 		pet.SetActive(true);
 		pet.transform.SetParent(go.transform);
 		pet.transform.localScale = new Vector3(_scale, _scale, 0f);
@@ -680,7 +680,7 @@ public class BuildDataVo
 					if ( obj  == null )
 					{
 
-						GameObject temp  = MonoBehaviour.Instantiate(Build.instance.__go_adorn) as GameObject ;
+						GameObject temp  = MonoBehaviour.Instantiate(Build.instance.__go_adorn);
 						temp.SetActive(true);
 						temp.name = "plant";
 						obj = temp.transform;
@@ -707,7 +707,7 @@ public class BuildDataVo
 						this.status = 4;
 						// The crop is set to 4 in the same step, so this branch does not run again
 						// and the effect is added once.
-						GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star) as GameObject;
+						GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star);
 						tx.SetActive(true);
 						tx.name = "tx";
 						tx.transform.SetParent(go.transform);
@@ -729,7 +729,7 @@ public class BuildDataVo
 					this.status = 4;
 					// Throws if init() did not find the fruit child.
 					fruit.gameObject.SetActive(true);
-					GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star) as GameObject;
+					GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star);
 					tx.SetActive(true);
 					tx.name = "tx";
 					tx.transform.SetParent(go.transform);
