@@ -1001,8 +1001,8 @@ public class BuildDataVo
 			Vector3 pos = Build.instance.__go_map.transform.InverseTransformPoint(pet[key].transform.position);
 			// Shifts the map-local point by the fixed offset (-78, -780) before turning it into
 			// grid cell px/py; feeding() matches on these cells.
-			float _x = pos.x - -78;
-			float _y = pos.y - -780;
+			float _x = pos.x - Const.MAP.OFFSET_X;
+			float _y = pos.y - Const.MAP.OFFSET_Y;
 			Vector2 vec = Util.getMouse( _x, _y);
 			pet[key].px = (int)vec.x;
 			pet[key].py = (int)vec.y;
