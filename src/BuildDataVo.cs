@@ -250,17 +250,17 @@ public class BuildDataVo
 	}
 
 	//1=sleep,2=work
-	public void changeState(int style )
+	public void changeState(int state )
 	{
 		SkeletonAnimation skeleton = go.transform.FindChild("Donghua").GetComponent<SkeletonAnimation>();
 
 		changeAvatar();
 
-		if (style == 2 )
+		if (state == 2 )
 		{
 			skeleton.AnimationName = "z_" +this.icon ;
 		}
-		else if ( style == 1 )
+		else if ( state == 1 )
 		{
 			skeleton.AnimationName = "z_"+ this.icon +"2"; 
 		}
