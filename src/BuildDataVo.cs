@@ -676,23 +676,23 @@ public class BuildDataVo
 			{
 				if (args1 > 0 && this.status == 3)
 				{
-					Transform obj = go.transform.FindChild("plant");
-					if ( obj  == null )
+					Transform plant = go.transform.FindChild("plant");
+					if ( plant  == null )
 					{
 
-						GameObject temp  = MonoBehaviour.Instantiate(Build.instance.__go_adorn);
-						temp.SetActive(true);
-						temp.name = "plant";
-						obj = temp.transform;
-						obj.SetParent( go.transform ) ;
-						obj.localPosition = new Vector3(0, 0, -5) ;
-						obj.localScale = new Vector3(100f, 100f, 1f);
+						GameObject plantGo  = MonoBehaviour.Instantiate(Build.instance.__go_adorn);
+						plantGo.SetActive(true);
+						plantGo.name = "plant";
+						plant = plantGo.transform;
+						plant.SetParent( go.transform ) ;
+						plant.localPosition = new Vector3(0, 0, -5) ;
+						plant.localScale = new Vector3(100f, 100f, 1f);
 
 
 					}
 
 					shape = Tools.getCropShape(etime , args1) ;
-					common.Atlas.setName(obj.GetComponent<SpriteRenderer>(), shape);
+					common.Atlas.setName(plant.GetComponent<SpriteRenderer>(), shape);
 
 					ItemVo itemVo = Conf.item(args1);
 
@@ -711,7 +711,7 @@ public class BuildDataVo
 						tx.SetActive(true);
 						tx.name = "tx";
 						tx.transform.SetParent(go.transform);
-						tx.transform.localPosition = obj.transform.localPosition - new Vector3(0f, -40f, 1f);
+						tx.transform.localPosition = plant.transform.localPosition - new Vector3(0f, -40f, 1f);
 						tx.transform.localScale = new Vector3(1, 1, 1);
 					}
 				}
