@@ -318,14 +318,14 @@ public class BuildDataVo
 			_name = "shanyang";
 		}
 
-		GameObject pet = MonoBehaviour.Instantiate( Build.instance.__go_pet );
-		pet.SetActive(true);
-		pet.transform.SetParent(go.transform);
-		pet.transform.localScale = new Vector3(_scale, _scale, 0f);
+		GameObject petGo = MonoBehaviour.Instantiate( Build.instance.__go_pet );
+		petGo.SetActive(true);
+		petGo.transform.SetParent(go.transform);
+		petGo.transform.localScale = new Vector3(_scale, _scale, 0f);
 
 		// Dictionary.Add throws on a repeated petId, so the saved pet keys must be unique.
-		this.pet.Add(petId, pet.AddComponent<Pet>());
-		this.pet[petId].skeleton = pet.GetComponent<SkeletonAnimation>();
+		this.pet.Add(petId, petGo.AddComponent<Pet>());
+		this.pet[petId].skeleton = petGo.GetComponent<SkeletonAnimation>();
 		this.pet[petId].petName = _name;
 		this.pet[petId].status = status;
 		this.pet[petId].etime = etime;
