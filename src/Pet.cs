@@ -78,9 +78,9 @@ public class Pet : MonoBehaviour
 	private Vector3 pos(){
 		int px = 0;
 		int py = 0;
-		int wood = 150;
+		int midY = 150;
 		px = UnityEngine.Random.Range (100,-100);
-		py = UnityEngine.Random.Range (wood+60,wood-60);
+		py = UnityEngine.Random.Range (midY+60,midY-60);
 		return new Vector3 (px,py,-0.9f);
 	}
 
