@@ -76,12 +76,12 @@ public class Pet : MonoBehaviour
 	/// are accepted by Random.Range.
 	/// </summary>
 	private Vector3 pos(){
-		int px = 0;
-		int py = 0;
+		int x = 0;
+		int y = 0;
 		int midY = 150;
-		px = UnityEngine.Random.Range (100,-100);
-		py = UnityEngine.Random.Range (midY+60,midY-60);
-		return new Vector3 (px,py,-0.9f);
+		x = UnityEngine.Random.Range (100,-100);
+		y = UnityEngine.Random.Range (midY+60,midY-60);
+		return new Vector3 (x,y,-0.9f);
 	}
 
 	/// <summary>
