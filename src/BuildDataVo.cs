@@ -94,8 +94,7 @@ public class BuildDataVo
 			{
 				if (i == 0)
 				{
-					int id = work[i];
-					_work = id.ToString();
+					_work = work[i].ToString();
 				}
 				else
 				{
@@ -108,8 +107,7 @@ public class BuildDataVo
 			{
 				if (i == 0)
 				{
-					int id = complete[i];
-					_complete = id.ToString();
+					_complete = complete[i].ToString();
 				}
 				else
 				{
@@ -240,7 +238,7 @@ public class BuildDataVo
 
 					// A ready tree gets a new "tx" star effect each time init() runs; nothing here
 					// removes an earlier one.
-					GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star) as GameObject;
+					GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star);
 					tx.SetActive(true);
 					tx.name = "tx";
 					tx.transform.SetParent(go.transform);
@@ -252,17 +250,17 @@ public class BuildDataVo
 	}
 
 	//1=sleep,2=work
-	public void changeState(int style )
+	public void changeState(int state )
 	{
 		SkeletonAnimation skeleton = go.transform.FindChild("Donghua").GetComponent<SkeletonAnimation>();
 
 		changeAvatar();
 
-		if (style == 2 )
+		if (state == 2 )
 		{
 			skeleton.AnimationName = "z_" +this.icon ;
 		}
-		else if ( style == 1 )
+		else if ( state == 1 )
 		{
 			skeleton.AnimationName = "z_"+ this.icon +"2"; 
 		}
@@ -281,33 +279,33 @@ public class BuildDataVo
 	}
 
 	/// <summary>
-	/// Defaults are scale 70, random 100, time 10, spot 80; staticIds 3001 to 3005 override some of
+	/// Defaults are scale 70, base y 100, x offset 10, y offset 80; staticIds 3001 to 3005 override some of
 	/// them and pick the animal name. Any other id keeps the defaults with an empty name.
 	/// </summary>
 	public void setPet(int index, int petId, int status, int etime)
 	{
 		string _name = string.Empty;
 		float _scale = 70f;
-		float _random = 100f;
-		float _time = 10f;
-		float _spot = 80f;
+		float _baseY = 100f;
+		float _offsetX = 10f;
+		float _offsetY = 80f;
 
 		if (staticId == 3001)
 		{
-			_random = 80f;
-			_spot = 50f;
+			_baseY = 80f;
+			_offsetY = 50f;
 			_scale = 60f;
 			_name = "ji";
 		}
 		else if (staticId == 3002)
 		{
-			_spot = 60f;
+			_offsetY = 60f;
 			_scale = 50f;
 			_name = "nainiu";
 		}
 		else if (staticId == 3003)
 		{
-			_spot = 50f;
+			_offsetY = 50f;
 			_name = "zhu";
 		}
 		else if (staticId == 3004)
@@ -320,18 +318,18 @@ public class BuildDataVo
 			_name = "shanyang";
 		}
 
-		GameObject pet = MonoBehaviour.Instantiate( Build.instance.__go_pet ) as GameObject;
-		pet.SetActive(true);
-		pet.transform.SetParent(go.transform);
-		pet.transform.localScale = new Vector3(_scale, _scale, 0f);
+		GameObject petGo = MonoBehaviour.Instantiate( Build.instance.__go_pet );
+		petGo.SetActive(true);
+		petGo.transform.SetParent(go.transform);
+		petGo.transform.localScale = new Vector3(_scale, _scale, 0f);
 
 		// Dictionary.Add throws on a repeated petId, so the saved pet keys must be unique.
-		this.pet.Add(petId, pet.AddComponent<Pet>());
-		this.pet[petId].skeleton = pet.GetComponent<SkeletonAnimation>();
+		this.pet.Add(petId, petGo.AddComponent<Pet>());
+		this.pet[petId].skeleton = petGo.GetComponent<SkeletonAnimation>();
 		this.pet[petId].petName = _name;
 		this.pet[petId].status = status;
 		this.pet[petId].etime = etime;
-		this.pet[petId].setPos(index, _random, _time, _spot);
+		this.pet[petId].setPos(index, _baseY, _offsetX, _offsetY);
 	}
 
 	/// <summary>
@@ -678,23 +676,23 @@ public class BuildDataVo
 			{
 				if (args1 > 0 && this.status == 3)
 				{
-					Transform obj = go.transform.FindChild("plant");
-					if ( obj  == null )
+					Transform plant = go.transform.FindChild("plant");
+					if ( plant  == null )
 					{
 
-						GameObject temp  = MonoBehaviour.Instantiate(Build.instance.__go_adorn) as GameObject ;
-						temp.SetActive(true);
-						temp.name = "plant";
-						obj = temp.transform;
-						obj.SetParent( go.transform ) ;
-						obj.localPosition = new Vector3(0, 0, -5) ;
-						obj.localScale = new Vector3(100f, 100f, 1f);
+						GameObject plantGo  = MonoBehaviour.Instantiate(Build.instance.__go_adorn);
+						plantGo.SetActive(true);
+						plantGo.name = "plant";
+						plant = plantGo.transform;
+						plant.SetParent( go.transform ) ;
+						plant.localPosition = new Vector3(0, 0, -5) ;
+						plant.localScale = new Vector3(100f, 100f, 1f);
 
 
 					}
 
 					shape = Tools.getCropShape(etime , args1) ;
-					common.Atlas.setName(obj.GetComponent<SpriteRenderer>(), shape);
+					common.Atlas.setName(plant.GetComponent<SpriteRenderer>(), shape);
 
 					ItemVo itemVo = Conf.item(args1);
 
@@ -709,11 +707,11 @@ public class BuildDataVo
 						this.status = 4;
 						// The crop is set to 4 in the same step, so this branch does not run again
 						// and the effect is added once.
-						GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star) as GameObject;
+						GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star);
 						tx.SetActive(true);
 						tx.name = "tx";
 						tx.transform.SetParent(go.transform);
-						tx.transform.localPosition = obj.transform.localPosition - new Vector3(0f, -40f, 1f);
+						tx.transform.localPosition = plant.transform.localPosition - new Vector3(0f, -40f, 1f);
 						tx.transform.localScale = new Vector3(1, 1, 1);
 					}
 				}
@@ -731,7 +729,7 @@ public class BuildDataVo
 					this.status = 4;
 					// Throws if init() did not find the fruit child.
 					fruit.gameObject.SetActive(true);
-					GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star) as GameObject;
+					GameObject tx = MonoBehaviour.Instantiate(Build.instance.__tx_light_star);
 					tx.SetActive(true);
 					tx.name = "tx";
 					tx.transform.SetParent(go.transform);
@@ -1003,8 +1001,8 @@ public class BuildDataVo
 			Vector3 pos = Build.instance.__go_map.transform.InverseTransformPoint(pet[key].transform.position);
 			// Shifts the map-local point by the fixed offset (-78, -780) before turning it into
 			// grid cell px/py; feeding() matches on these cells.
-			float _x = pos.x - -78;
-			float _y = pos.y - -780;
+			float _x = pos.x - Const.MAP.OFFSET_X;
+			float _y = pos.y - Const.MAP.OFFSET_Y;
 			Vector2 vec = Util.getMouse( _x, _y);
 			pet[key].px = (int)vec.x;
 			pet[key].py = (int)vec.y;

@@ -35,7 +35,7 @@ public class Role : MonoBehaviour
 	
 	/// <summary>
 	/// Wander step: picks a random target from Worker.normalList and walks there, then repeats
-	/// through randomAnimation.
+	/// through wanderAgain.
 	/// </summary>
 	private IEnumerator findPath() {
 		yield return null;
@@ -64,23 +64,23 @@ public class Role : MonoBehaviour
 			position.y = 0; 
 		}
 		Node start = nodes[(int)position.x,(int)position.y];
-		Node goals = nodes[(int)target.x,(int)target.y];
+		Node goal = nodes[(int)target.x,(int)target.y];
 		openList.Push(start);
 		start.nodeTotalCost = 0.0f;
-		start.estimatedCost = HeuristicEstimateCost(start.pos, goals.pos);
+		start.estimatedCost = HeuristicEstimateCost(start.pos, goal.pos);
 
 		PriorityQueue closeList = new PriorityQueue();
 		Node node = null;
-		int next = 0;
+		int expanded = 0;
 		while (openList.Length != 0) {
 			node = openList.First();
-			if (node.pos == goals.pos) {
+			if (node.pos == goal.pos) {
 				break;
 			}
 
 			// Caps the search at 200 expansions; if the cap is hit, the worker walks toward the
 			// last node expanded rather than the goal.
-			if(next >= 200){
+			if(expanded >= 200){
 				break;
 			}
 
@@ -93,7 +93,7 @@ public class Role : MonoBehaviour
 				{
 					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
 					float totalCost = node.nodeTotalCost + cost;
-					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
+					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goal.pos);
 					// A node already open keeps its costs and parent unless this route is shorter.
 					if (openList.Contains(neighbourNode) && neighbourNode.nodeTotalCost <= totalCost) {
 						continue;
@@ -108,28 +108,28 @@ public class Role : MonoBehaviour
 			}
 			closeList.Push(node);
 			openList.Remove(node);
-			next ++;
+			expanded ++;
 		}
-		ArrayList al = new ArrayList();
+		ArrayList cells = new ArrayList();
 		while (node != null){
-			al.Add(node.pos);
+			cells.Add(node.pos);
 			node = node.parent;
 		}
-		al.Reverse();
+		cells.Reverse();
 		// Drops the start cell so the walk does not begin by stepping onto the worker's own
 		// position.
-		al.RemoveAt(0);
-		Vector3[] path = new Vector3[al.Count];
-		for (int i = 0; i < al.Count; i++) {
-			Vector2 pos = (Vector2)al[i];
+		cells.RemoveAt(0);
+		Vector3[] path = new Vector3[cells.Count];
+		for (int i = 0; i < cells.Count; i++) {
+			Vector2 pos = (Vector2)cells[i];
 			path[i] = Util.GridPoint(pos.x, pos.y, 1f, 1f) - new Vector3(0, 0, 1);
 		}
 		if (path.Length <= 0) {
-			randomAnimation ();
+			wanderAgain ();
 		} else {
 			// 1.2 seconds per cell while wandering.
 			doMove (path, path.Length * 1.2f, delegate {
-				randomAnimation();
+				wanderAgain();
 			}) ;
 		}
 	}
@@ -161,18 +161,18 @@ public class Role : MonoBehaviour
 			position.y = 0; 
 		}
 		Node start = nodes[(int)position.x,(int)position.y];
-		Node goals = nodes[(int)target.x,(int)target.y];
+		Node goal = nodes[(int)target.x,(int)target.y];
 		openList.Push(start);
 		start.nodeTotalCost = 0.0f;
-		start.estimatedCost = HeuristicEstimateCost(start.pos, goals.pos);
+		start.estimatedCost = HeuristicEstimateCost(start.pos, goal.pos);
 		
 		PriorityQueue closeList = new PriorityQueue();
 		Node node = null;
 		
 		while (openList.Length != 0) {
 			node = openList.First();
-			if (node.pos == goals.pos) {
-				Debug.Log(node.pos + " == " + goals.pos);
+			if (node.pos == goal.pos) {
+				Debug.Log(node.pos + " == " + goal.pos);
 				break;
 			}
 			
@@ -185,7 +185,7 @@ public class Role : MonoBehaviour
 				{
 					float cost = HeuristicEstimateCost(node.pos, neighbourNode.pos);
 					float totalCost = node.nodeTotalCost + cost;
-					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goals.pos);
+					float neighbourNodeEstCost = HeuristicEstimateCost(neighbourNode.pos,goal.pos);
 					if (openList.Contains(neighbourNode) && neighbourNode.nodeTotalCost <= totalCost) {
 						continue;
 					}
@@ -205,16 +205,16 @@ public class Role : MonoBehaviour
 			Debug.Log ("没有找到");
 			StartCoroutine (findPath());
 		}else {
-			ArrayList al = new ArrayList();
+			ArrayList cells = new ArrayList();
 			while (node != null){
-				al.Add(node.pos);
+				cells.Add(node.pos);
 				node = node.parent;
 			}
-			al.Reverse();
-			al.RemoveAt(0);
-			Vector3[] path = new Vector3[al.Count];
-			for (int i = 0; i < al.Count; i++) {
-				Vector2 pos = (Vector2)al[i];
+			cells.Reverse();
+			cells.RemoveAt(0);
+			Vector3[] path = new Vector3[cells.Count];
+			for (int i = 0; i < cells.Count; i++) {
+				Vector2 pos = (Vector2)cells[i];
 				path[i] = Util.GridPoint(pos.x, pos.y, 1f, 1f) - new Vector3(0, 0, 1);
 			}
 			if(path.Length <= 0){
@@ -272,16 +272,15 @@ public class Role : MonoBehaviour
 	/// <summary>
 	/// Straight-line distance; with unit four-way steps each move costs 1.
 	/// </summary>
-	private float HeuristicEstimateCost(Vector2 curNode, Vector2 goalNode) {
-		Vector2 vecCost = curNode - goalNode;
-		return vecCost.magnitude;
+	private float HeuristicEstimateCost(Vector2 curPos, Vector2 goalPos) {
+		return (curPos - goalPos).magnitude;
 	}
 
 	public void begin(){
 		changeAvatar ();
-		// The +78 and +812 offsets map the local position back into grid space for Util.getMouse;
-		// doMove uses the same offsets.
-		position = Util.getMouse (transform.localPosition.x + 78f,transform.localPosition.y + 780f + 32);
+		// The map offsets, with 32 more on y, map the local position back into grid space for
+		// Util.getMouse; doMove uses the same offsets.
+		position = Util.getMouse (transform.localPosition.x - Const.MAP.OFFSET_X,transform.localPosition.y - Const.MAP.OFFSET_Y + 32);
 		StartCoroutine (findPath());
 	}
 
@@ -298,31 +297,31 @@ public class Role : MonoBehaviour
 		_target = target;
 	}
 
-	private void doMove(Vector3[] path,float speed,Const.PathDelegate callback){
+	private void doMove(Vector3[] path,float duration,Const.PathDelegate callback){
 		setRotation (path [0]);
 		// At each waypoint a cancel or job request stops the tween and replans from the previous
 		// waypoint (index-1), so not at the start (index 0); a cancel also drops the job it ends, and a
 		// later job drops the cancel.
-		transform.DOLocalPath (path, speed).OnWaypointChange ((int index) => {
+		transform.DOLocalPath (path, duration).OnWaypointChange ((int index) => {
 			if(_cancelWork && index > 0){
 				_cancelWork = false;
 				_gotoLabour = false;
 				transform.DOKill(false);
-				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
+				position = Util.getMouse (path[index-1].x - Const.MAP.OFFSET_X,path[index-1].y - Const.MAP.OFFSET_Y + 32);
 				StartCoroutine (findPath());
 				return;
 			}
 			if(_gotoLabour && index > 0){
 				_gotoLabour = false;
 				transform.DOKill(false);
-				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
+				position = Util.getMouse (path[index-1].x - Const.MAP.OFFSET_X,path[index-1].y - Const.MAP.OFFSET_Y + 32);
 				StartCoroutine (findYield(_target));
 				return;
 			}
 			if(index < path.Length){
 				setRotation(path [index]);
 			}else{
-				position = Util.getMouse (path[index-1].x + 78f,path[index-1].y + 780f + 32);
+				position = Util.getMouse (path[index-1].x - Const.MAP.OFFSET_X,path[index-1].y - Const.MAP.OFFSET_Y + 32);
 				callback();
 			}
 		}).SetEase(Ease.Linear);//匀速缓动效果
@@ -401,7 +400,7 @@ public class Role : MonoBehaviour
 		}
 	}
 
-	private void randomAnimation(){
+	private void wanderAgain(){
 		StartCoroutine (findPath());
 	}
 

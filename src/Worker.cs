@@ -85,13 +85,13 @@ public class Worker : MonoBehaviour {
 		}
 
 		foreach( string id in UserData.instance.BUILD.Keys ){
-			BuildDataVo buildId = UserData.instance.BUILD[ id ];
-			if( buildId.typeId != 1 ){
+			BuildDataVo build = UserData.instance.BUILD[ id ];
+			if( build.typeId != 1 ){
 				// Starts at 1, so a building's first row and column stay walkable. Type 1
 				// buildings never block.
-				for( var x=1;x<buildId.w;x++ ){
-					for( var y=1;y<buildId.h;y++ ){
-						nodes[buildId.x + x,buildId.y + y].obstacle = true;
+				for( var x=1;x<build.w;x++ ){
+					for( var y=1;y<build.h;y++ ){
+						nodes[build.x + x,build.y + y].obstacle = true;
 					}
 				}
 			}
@@ -121,7 +121,7 @@ public class Worker : MonoBehaviour {
 
 	public void createRole( Vector2 target ){
 
-		GameObject role = (GameObject)GameObject.Instantiate( __go_spine );
+		GameObject role = GameObject.Instantiate( __go_spine );
 
 		role.SetActive(true);
 
@@ -151,7 +151,7 @@ public class Worker : MonoBehaviour {
 	
 	public void buyRole(){
 
-		GameObject role = (GameObject)GameObject.Instantiate( __go_spine );
+		GameObject role = GameObject.Instantiate( __go_spine );
 
 		role.SetActive(true);
 		
@@ -185,15 +185,15 @@ public class Worker : MonoBehaviour {
 		int nearId = -1;
 		float dis = 0;
 
-		bool firstFlas = true;
+		bool firstIdle = true;
 
 		for( int i = 0; i < roleDict.Count ; i++ ){
 			if( !roleDict[i].doWork ){
 
 				float d = Vector3.Distance( build.go.transform.position , roleDict[i].transform.position );
 
-				if( firstFlas ){
-					firstFlas = false;
+				if( firstIdle ){
+					firstIdle = false;
 					nearId = i;
 					dis = d;
 				}else{
