@@ -886,7 +886,7 @@ public class BuildDataVo
 			float x = (Build.instance.__go_camera.transform.localPosition.x - this.go.transform.localPosition.x) * -1;
 			float y = (Build.instance.__go_camera.transform.localPosition.y - this.go.transform.localPosition.y) * -1;
 
-			UserData.instance.SetEvent(7, args1, 2);
+			UserData.instance.SetEvent(Task.TAG_COLLECT, args1, 2);
 			// A crop gives 2 of the planted item; trees, pens and factories give 1.
 			UserData.instance.addItem(this.args1, 2);
 			UIMain.instance.getItem(new Vector2(x, y), args1);
@@ -907,7 +907,7 @@ public class BuildDataVo
 			float x = (Build.instance.__go_camera.transform.localPosition.x - this.go.transform.localPosition.x) * -1;
 			float y = (Build.instance.__go_camera.transform.localPosition.y - this.go.transform.localPosition.y) * -1;
 
-			UserData.instance.SetEvent(7, Conf.build(staticId).itemId1, 1);
+			UserData.instance.SetEvent(Task.TAG_COLLECT, Conf.build(staticId).itemId1, 1);
 			UserData.instance.addItem(Conf.build(staticId).itemId1, 1);
 			UIMain.instance.getItem(new Vector2(x, y), Conf.build(staticId).itemId1);	
 			UserData.instance.addExp(Conf.item(Conf.build(staticId).itemId1).exp);
@@ -930,7 +930,7 @@ public class BuildDataVo
 					float x = (Build.instance.__go_camera.transform.localPosition.x - this.go.transform.localPosition.x) * -1;
 					float y = (Build.instance.__go_camera.transform.localPosition.y - this.go.transform.localPosition.y) * -1;
 					
-					UserData.instance.SetEvent(7, Conf.build(staticId).itemId1, 1);
+					UserData.instance.SetEvent(Task.TAG_COLLECT, Conf.build(staticId).itemId1, 1);
 					UserData.instance.addItem(Conf.build(staticId).itemId1, 1);
 					UIMain.instance.getItem(new Vector2(x, y), Conf.build(staticId).itemId1);
 					UserData.instance.addExp(Conf.item(Conf.build(staticId).itemId1).exp);
@@ -948,7 +948,7 @@ public class BuildDataVo
 			float x = (Build.instance.__go_camera.transform.localPosition.x - this.go.transform.localPosition.x) * -1;
 			float y = (Build.instance.__go_camera.transform.localPosition.y - this.go.transform.localPosition.y) * -1;
 
-			UserData.instance.SetEvent(7, complete[0], 1);
+			UserData.instance.SetEvent(Task.TAG_COLLECT, complete[0], 1);
 			UserData.instance.addItem(complete[0], 1);
 			UIMain.instance.getItem(new Vector2(x, y), complete[0]);
 			UserData.instance.addExp(Conf.item(complete[0]).exp);

@@ -81,7 +81,7 @@ public class CoalGhost : MonoBehaviour {
 
 		skeleton.Reset();
         skeleton.state.Complete += xiaoshiComplete;
-        UserData.instance.SetEvent(18, 1);
+        UserData.instance.SetEvent(Task.TAG_GHOST, 1);
 	}
 
 	void xiaoshiComplete(Spine.AnimationState state, int trackIndex, int loopCount) {

@@ -291,8 +291,8 @@ public class UIMoveBar : MonoBehaviour {
 			
 			// Refreshes event counters for every building type that is present.
 			foreach( string key in UserData.instance.BUILD.Keys ){
-				UserData.instance.SetEvent( 3 , UserData.instance.BUILD[key].staticId , UserData.instance.buildNum( UserData.instance.BUILD[key].staticId ) );
-				UserData.instance.SetEvent( 4 , UserData.instance.BUILD[buildId].staticId , UserData.instance.buildNum( UserData.instance.BUILD[buildId].staticId ) );
+				UserData.instance.SetEvent( Task.TAG_BUILD , UserData.instance.BUILD[key].staticId , UserData.instance.buildNum( UserData.instance.BUILD[key].staticId ) );
+				UserData.instance.SetEvent( Task.TAG_SETBUILD , UserData.instance.BUILD[buildId].staticId , UserData.instance.buildNum( UserData.instance.BUILD[buildId].staticId ) );
 			}
 
 		}else if( mode.Equals( UIMoveBar.MOVE ) ){
