@@ -6,9 +6,9 @@ using System.Collections;
 
 public class Check : MonoBehaviour
 {
-	private Queue<string> sFile = new Queue<string>();
+	private Queue<string> pendingFiles = new Queue<string>();
     
-	private List<string> update = new List<string>();
+	private List<string> localVersions = new List<string>();
 
 	private string version;
 	
@@ -42,7 +42,7 @@ public class Check : MonoBehaviour
 				string[] node = ids.Split(';');
 				while (node.Length > 3)
 				{
-					update.Add(node[3]);
+					localVersions.Add(node[3]);
 					ids = sr.ReadLine();
 					if(ids == null){ break; }
 					node = ids.Split(';');
@@ -56,9 +56,9 @@ public class Check : MonoBehaviour
 				if(line[i].IndexOf(';') != -1)
 				{
 					string[] node = line[i].Split(';');
-					if(!update.Contains(node[3]))
+					if(!localVersions.Contains(node[3]))
 					{
-						sFile.Enqueue(node[0]);
+						pendingFiles.Enqueue(node[0]);
 					}
 				}
 			}
@@ -75,9 +75,9 @@ public class Check : MonoBehaviour
 
 	IEnumerator loadAssets()
 	{
-		if(sFile.Count > 0)
+		if(pendingFiles.Count > 0)
 		{
-			string file = sFile.Dequeue();
+			string file = pendingFiles.Dequeue();
 			string path = Util.RES_PATH + file;
 			if (!isInResPath(path))
 			{
