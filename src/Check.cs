@@ -17,7 +17,7 @@ public class Check : MonoBehaviour
 		if (Application.internetReachability == NetworkReachability.NotReachable)
         {
 			Debug.Log("没有网络");
-			Application.LoadLevel("Login");
+			Application.LoadLevel(Const.SCENES.LOGIN);
 		}
         else
         {
@@ -101,7 +101,7 @@ public class Check : MonoBehaviour
 		else
 		{
 			Util.writeAssets(Util.RES_PATH + "version.dy", version);
-			Application.LoadLevel("Login");
+			Application.LoadLevel(Const.SCENES.LOGIN);
 		}
 	}
 
