@@ -78,7 +78,7 @@ namespace Const {
 	public struct STORE_TYPE{
 		public const int BUILD       = 1;
 		public const int ROLE        = 2;
-		public const int IMTE        = 3;
+		public const int ITEM        = 3;
 		public const int PAY         = 4;
 	}
 }
