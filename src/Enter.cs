@@ -44,7 +44,7 @@ public class Enter : MonoBehaviour {
 	}
 	
 	public void begin() {
-		Vector3 pos2 = new Vector3(-160, -100, 0);
+		Vector3 quickPos = new Vector3(-160, -100, 0);
 		Vector3 loginpos = __btn_login.transform.localPosition ;
 
 		__btn_quick.gameObject.SetActive (true) ;
@@ -55,7 +55,7 @@ public class Enter : MonoBehaviour {
 		}
 		else
 		{
-			pos2 = new Vector3(0 , -100 , 0) ;
+			quickPos = new Vector3(0 , -100 , 0) ;
 			__btn_login.gameObject.SetActive (false) ;			
 		}
 
@@ -67,7 +67,7 @@ public class Enter : MonoBehaviour {
 		
 		__btn_quick.transform.DOScale(new Vector3(1, 1, 1), 0.8f).SetEase(DG.Tweening.Ease.OutBack);
 		__btn_login.transform.DOScale(new Vector3(1, 1, 1), 0.8f).SetEase(DG.Tweening.Ease.OutBack);
-		__btn_quick.transform.DOLocalMove(pos2, 0.8f).SetEase(DG.Tweening.Ease.OutBack);
+		__btn_quick.transform.DOLocalMove(quickPos, 0.8f).SetEase(DG.Tweening.Ease.OutBack);
 		__btn_login.transform.DOLocalMove(loginpos, 0.8f).SetEase(DG.Tweening.Ease.OutBack);
 	}
 
