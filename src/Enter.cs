@@ -149,7 +149,7 @@ public class Enter : MonoBehaviour {
 	
 	void evt_skip(GameObject go, string args) {
 		instance.__ske_movie.Reset();
-		Util.Go("NMain");
+		Util.Go(Const.SCENES.MAIN);
 	}
 	
 	public void show()
