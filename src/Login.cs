@@ -63,7 +63,7 @@ public class Login : MonoBehaviour {
 						Util.delCookie();
 					}
 					if(isNew>0) {
-						Util.Go("NMain");
+						Util.Go(Const.SCENES.MAIN);
 					}
 					else {
 						Enter.instance.__go_login.SetActive(false);
@@ -99,7 +99,7 @@ public class Login : MonoBehaviour {
 	void CompleteAnimation (Spine.AnimationState state, int trackIndex, int loopCount) {
 		if(loopCount>=1) {
 			Enter.instance.__ske_movie.state.Complete -= CompleteAnimation;
-			Util.Go("NMain");
+			Util.Go(Const.SCENES.MAIN);
 		}
 	}
 	
