@@ -53,7 +53,7 @@ public class Loading : MonoBehaviour {
 				}
 				if(count==6 && Const.Session.userId==userId) {
 
-					localeLoadData();
+					localLoadData();
 
 				} else {
 
@@ -66,7 +66,7 @@ public class Loading : MonoBehaviour {
 		}
 	}
 	// loading data from local
-	void localeLoadData() {
+	void localLoadData() {
 
 		string buildTmp = Util.load(Util.DATA_PATH + "/build.dy");
 		init_build (JsonMapper.ToObject(buildTmp));
