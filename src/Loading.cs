@@ -142,8 +142,8 @@ public class Loading : MonoBehaviour {
 	
 	void init_build(JsonData data) {
 		UserData.instance.BUILD.Clear ();
-		foreach(string param1 in data.Inst_Object.Keys) {
-			UserData.instance.BUILD.Add (param1, new BuildDataVo (param1, data [param1].ToString()));
+		foreach(string key in data.Inst_Object.Keys) {
+			UserData.instance.BUILD.Add (key, new BuildDataVo (key, data [key].ToString()));
 		}
 	}
 	
@@ -151,8 +151,8 @@ public class Loading : MonoBehaviour {
 	void init_berth(JsonData data) {
 		
 		UserData.instance.BERTH.Clear ();
-		foreach(string param1 in data.Inst_Object.Keys) {
-			UserData.instance.BERTH.Add(param1, data[param1]);
+		foreach(string key in data.Inst_Object.Keys) {
+			UserData.instance.BERTH.Add(key, data[key]);
 		}
 	}
 	
@@ -171,9 +171,9 @@ public class Loading : MonoBehaviour {
 	
 	public void init_friend(JsonData data) {
 		UserData.instance.FRIEND.Clear ();		
-		IDictionary<string, JsonData> item = data ["list"].Inst_Object;
-		foreach(string tmpKey in item.Keys) {
-			UserData.instance.FRIEND.Add(tmpKey, item[tmpKey]);
+		IDictionary<string, JsonData> friends = data ["list"].Inst_Object;
+		foreach(string key in friends.Keys) {
+			UserData.instance.FRIEND.Add(key, friends[key]);
 		}
 	}
 
