@@ -279,11 +279,11 @@ public class Loading : MonoBehaviour {
 	}
 	void Update() {
 		if (async != null) {
-			float f = async.progress * 100;
-			if (f >= 85) {
-				f = 100;
+			float percent = async.progress * 100;
+			if (percent >= 85) {
+				percent = 100;
 			}
-			__txt_status.text = string.Format("{0:F}", f)+"%";
+			__txt_status.text = string.Format("{0:F}", percent)+"%";
 		}
 	}
 }
