@@ -27,7 +27,7 @@ public class Loading : MonoBehaviour {
 	
 	IEnumerator load() {
 		yield return null;
-		if (scenesName.Equals ("NMain")) {
+		if (scenesName.Equals (Const.SCENES.MAIN)) {
 			if(Const.Session.userId==Const.Session.viewId){
 				int count = 0, userId = 0;
 	            if (File.Exists(Util.DATA_PATH + "/build.dy")) {
