@@ -63,13 +63,13 @@ public class Util
 		UserData.instance = null;
 		UIBoat.instance = null;
 		Loading.scenesName = scenes;
-		Application.LoadLevel("Loading");
+		Application.LoadLevel(Const.SCENES.LOADING);
 	}
 
 	public static void Go(int viewId)
 	{
 		Const.Session.viewId = viewId;
-		Go("NMain");
+		Go(Const.SCENES.MAIN);
 	}
 
 	/// <summary>
