@@ -206,8 +206,8 @@ public class Util
         {
 			pz = h - 1f;
 		}
-		return new Vector3(y * 64f - x * 64f + -78f,
-                x * 32 + y * 32 + -780, (100f - ((x + y) * 32f + 32f) / 32f) * -1f + pz);
+		return new Vector3(y * 64f - x * 64f + Const.MAP.OFFSET_X,
+                x * 32 + y * 32 + Const.MAP.OFFSET_Y, (100f - ((x + y) * 32f + 32f) / 32f) * -1f + pz);
 	}
 
     /// <summary>
