@@ -220,7 +220,7 @@ public class Util
     {
         float smallSlope = Mathf.Abs(py / 0.5f);//菱形小斜边长度
         float bigSlope = Mathf.Sqrt(Mathf.Pow(32, 2) + Mathf.Pow(64, 2));//菱形大斜边的长度
-        float beilv = Mathf.Abs(py) / smallSlope;//比率，鼠标所对应的坐标的点距离原点的距离与菱形小斜边的比率
+        float ratio = Mathf.Abs(py) / smallSlope;//比率，鼠标所对应的坐标的点距离原点的距离与菱形小斜边的比率
 
         float smallX = 0;
         if (px > 0)
@@ -242,10 +242,10 @@ public class Util
             bigX = (smallSlope + Mathf.Abs(px)) / 2;
         }
 
-        float bigText = beilv * bigX;
+        float bigText = ratio * bigX;
         float bigEffectSlope = Mathf.Sqrt(Mathf.Pow(bigText, 2) + Mathf.Pow(bigX, 2));//鼠标所对应的坐标的点和（0，bigStartX）连线长度
 
-        float smallText = beilv * smallX;
+        float smallText = ratio * smallX;
         float smallEffectSlope = Mathf.Sqrt(Mathf.Pow(smallText, 2) + Mathf.Pow(smallX, 2));//鼠标所对应的坐标的点和（0，smallStartX）连线长度
                
         float offsetY = Mathf.Sqrt(Mathf.Pow(py, 2) + Mathf.Pow(smallSlope, 2)) - bigEffectSlope;//用得出的长度减去大斜边的长度再除以大斜边长度可以得到纵坐标
