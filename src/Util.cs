@@ -329,21 +329,21 @@ public class Util
 		{
 			Directory.CreateDirectory(DATA_PATH);
 		}
-		byte[] bufferBase64 = System.Text.Encoding.UTF8.GetBytes(content);
-		string contextBase64 = System.Convert.ToBase64String(bufferBase64);
+		byte[] contentBytes = System.Text.Encoding.UTF8.GetBytes(content);
+		string contextBase64 = System.Convert.ToBase64String(contentBytes);
 		
-		byte[] bufferClear = System.Text.Encoding.UTF8.GetBytes(contextBase64);
+		byte[] base64Bytes = System.Text.Encoding.UTF8.GetBytes(contextBase64);
 		StreamWriter sw = new StreamWriter(path, false);
 		BinaryWriter bw = new BinaryWriter(sw.BaseStream);
 		
-		int length = bufferClear.Length;
+		int length = base64Bytes.Length;
 		bw.Write(length);
 		int key = UnityEngine.Random.Range(160, 200);
 		bw.Write(key);
 		
 		for (int i = 0; i < length; i++)
 		{
-			bw.Write((byte)(bufferClear[i] + key));
+			bw.Write((byte)(base64Bytes[i] + key));
 		}
 		
 		bw.Close();
@@ -362,15 +362,15 @@ public class Util
         int key = br.ReadInt32();
 
 
-        byte[] bufferClear = new byte[length];
+        byte[] base64Bytes = new byte[length];
         for (int i = 0; i < length; i++)
         {
-            bufferClear[i] = br.ReadByte();
-            bufferClear[i] = (byte)(bufferClear[i] - key);
+            base64Bytes[i] = br.ReadByte();
+            base64Bytes[i] = (byte)(base64Bytes[i] - key);
         }
-        string contextBase64 = System.Text.Encoding.UTF8.GetString(bufferClear);
-        byte[] bufferBase64 = System.Convert.FromBase64String(contextBase64);
-        string context = System.Text.Encoding.UTF8.GetString(bufferBase64);
+        string contextBase64 = System.Text.Encoding.UTF8.GetString(base64Bytes);
+        byte[] contentBytes = System.Convert.FromBase64String(contextBase64);
+        string context = System.Text.Encoding.UTF8.GetString(contentBytes);
         br.Close();
         sr.Close();
         return context;
