@@ -113,11 +113,11 @@ public class Util
 			total += list[k];
 		}
 		int r = UnityEngine.Random.Range(1, total + 1);
-		int item = 0;
+		int cumulative = 0;
 		foreach(int k in list.Keys)
 		{
-			item += list[k];
-			if(r <= item)
+			cumulative += list[k];
+			if(r <= cumulative)
 			{
 				return k;
 			}
