@@ -5,8 +5,8 @@ using UnityEngine;
 
 public class StaticData
 {
-    private static Dictionary<string, Dictionary<int, JsonData>> dict1 = new Dictionary<string, Dictionary<int, JsonData>>();
-    private static Dictionary<string, string[]> dict2 = new Dictionary<string, string[]>();
+    private static Dictionary<string, Dictionary<int, JsonData>> tables = new Dictionary<string, Dictionary<int, JsonData>>();
+    private static Dictionary<string, string[]> tableIds = new Dictionary<string, string[]>();
 
     /// <summary>
     /// 读取json 静态数据文件
@@ -15,8 +15,8 @@ public class StaticData
     /// <returns></returns>
     public static Dictionary<int, JsonData> Load(string name)
     {
-        if (dict1.ContainsKey(name))
-            return dict1[name];
+        if (tables.ContainsKey(name))
+            return tables[name];
 
         Dictionary<int, JsonData> dict = new Dictionary<int, JsonData>();
 
@@ -51,14 +51,14 @@ public class StaticData
         stream.Close();
         sr.Close();
         Debug.Log(path + " - " + name + " table is " + dict.Count + " rows data");
-        dict1.Add(name, dict);
+        tables.Add(name, dict);
         return dict;
     }
 
     public static string[] LoadIds(string name)
     {
-        if (dict2.ContainsKey(name))
-            return dict2[name];
+        if (tableIds.ContainsKey(name))
+            return tableIds[name];
 
         string path = Util.RES_PATH + name.ToLower() + ".json";
         if (!File.Exists(path))
@@ -72,7 +72,7 @@ public class StaticData
         stream.Close();
         sr.Close();
         string[] keys = info.Split(new char[] { ',' });
-        dict2.Add(name, keys);
+        tableIds.Add(name, keys);
         return keys;
     }
 }
