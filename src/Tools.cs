@@ -32,9 +32,9 @@ public class Tools
         }
     }
 
-    public static string getCropShape(long etime, int args1)
+    public static string getCropShape(long etime, int cropId)
     {
-        entity.CropVo vo = Conf.crop(args1);
+        entity.CropVo vo = Conf.crop(cropId);
         if (Util.dt2time() - etime + 1 >= vo.time4)
         {
             return vo.shape4;
