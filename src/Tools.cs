@@ -60,9 +60,9 @@ public class Tools
     {
         switch (priceType)
         {
-            case 2:
+            case Const.PRICE_TYPE.DIAMOND:
                 return "Icon_Diamonds";
-            case 3:
+            case Const.PRICE_TYPE.GOLD:
                 return "Icon_Gold";
             default:
                 return string.Empty;
