@@ -12,12 +12,12 @@ public class Sound
         if (isPause) { return; }
         if (!audio.ContainsKey(name))
         {
-            AudioClip obj = Resources.Load<AudioClip>("Sound/sound/" + name);
-            if (obj == null)
+            AudioClip clip = Resources.Load<AudioClip>("Sound/sound/" + name);
+            if (clip == null)
             {
                 return;
             }
-            audio.Add(name, obj);
+            audio.Add(name, clip);
         }
         sound.audioClip = audio[name];
         sound.Play();
