@@ -40,16 +40,16 @@ namespace libs.util
         public static JsonData decode(string param)
         {
             // Returns null on malformed JSON after logging it.
-            JsonData jDate = null;
+            JsonData data = null;
             try
             {
-                jDate = JsonMapper.ToObject(param);
+                data = JsonMapper.ToObject(param);
             }
             catch (JsonException ex)
             {
                 Debug.Log(param + ex);
             }
-            return jDate;
+            return data;
         }
 
         /// <summary>
