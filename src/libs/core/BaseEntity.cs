@@ -42,16 +42,16 @@ namespace libs.core
         {
 
             var model = Activator.CreateInstance<T>();
-            var list = data.Inst_Object.Keys;
-            foreach (string key in list)
+            var keys = data.Inst_Object.Keys;
+            foreach (string key in keys)
             {
-                FieldInfo property = model.GetType().GetField(key, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
-                if (property == null)
+                FieldInfo field = model.GetType().GetField(key, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
+                if (field == null)
                 {
                     UnityEngine.Debug.LogWarning(string.Format("Object \"{0}\" hasnot field \"{1}\".", model, key));
                     continue;
                 }
-                property.SetValue(model, ParseJsonValue(property.FieldType, data[key]));
+                field.SetValue(model, ParseJsonValue(field.FieldType, data[key]));
             }
 
             return model;
