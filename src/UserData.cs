@@ -631,16 +631,16 @@ public class UserData
         }
         // TASK_TADAY is stamped with today whenever any daily task has a record, which stops the
         // unlock back-fill above from running twice on one day.
-        bool isTady = false;//设置清零时间
+        bool hasDailyTask = false;//设置清零时间
         foreach (int kId in instance.TASK.Keys)
         {
             if (Conf.task(kId).type == 2)
             {
-                isTady = true;
+                hasDailyTask = true;
                 break;
             }
         }
-        if (isTady)
+        if (hasDailyTask)
         {
             instance.TASK_TADAY = Util.TADAY;
         }
