@@ -821,10 +821,10 @@ public class UserData
             // so the completion list survives a save and reload.
             for (int i = 0; i < TASK_COMPLETE.Count; i++)
             {
-                int od = TASK_COMPLETE[i];
-                if (!TASK.ContainsKey(od))
+                int taskId = TASK_COMPLETE[i];
+                if (!TASK.ContainsKey(taskId))
                 {
-                    jw.WritePropertyName(od.ToString());
+                    jw.WritePropertyName(taskId.ToString());
                     jw.WriteObjectStart();
                     jw.WritePropertyName("num");
                     jw.Write(0);
