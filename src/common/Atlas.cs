@@ -72,23 +72,23 @@ namespace common
 
                 float width = sprite.rect.width;
                 float height = sprite.rect.height;
-                bool _width = width > max;
-                bool _height = height > max;
+                bool tooWide = width > max;
+                bool tooHigh = height > max;
 
-                if (!_width && !_height) return;
+                if (!tooWide && !tooHigh) return;
 
-                int flag = 0;
-                if (_width && _height)
+                int fitWidth = 0;
+                if (tooWide && tooHigh)
                 {
-                    flag = width > height ? 1 : 0;
+                    fitWidth = width > height ? 1 : 0;
                 }
-                else if (_width)
+                else if (tooWide)
                 {
-                    flag = 1;
+                    fitWidth = 1;
                 }
 
                 float size = 100;
-                if (flag == 1)
+                if (fitWidth == 1)
                 {
                     size = max / width * 100;
                 }
@@ -128,28 +128,28 @@ namespace common
 
                 float width = sprite.rect.width;
                 float height = sprite.rect.height;
-                bool _width = width > max;
-                bool _height = height > max;
+                bool tooWide = width > max;
+                bool tooHigh = height > max;
 
-                if (!_width && !_height)
+                if (!tooWide && !tooHigh)
                 {
                     sr.rectTransform.sizeDelta = new Vector2(width, height);
                     return;
                 }
 
-                int flag = 0;
-                if (_width && _height)
+                int fitWidth = 0;
+                if (tooWide && tooHigh)
                 {
-                    flag = width > height ? 1 : 0;
+                    fitWidth = width > height ? 1 : 0;
                 }
-                else if (_width)
+                else if (tooWide)
                 {
-                    flag = 1;
+                    fitWidth = 1;
                 }                
 
                 float w = 0;
                 float h = 0;
-                if (flag == 1)
+                if (fitWidth == 1)
                 {
                     w = max;
                     h = height * max / width;
