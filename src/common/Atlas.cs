@@ -29,22 +29,22 @@ namespace common
 
             _spritesCache.Clear();
             Sprite[] adorns = Resources.LoadAll<Sprite>("Atlas/Adorn");
-            foreach (Sprite temp in adorns)
+            foreach (Sprite sprite in adorns)
             {
-                string key = temp.name.ToLower().Replace(".png", string.Empty);
+                string key = sprite.name.ToLower().Replace(".png", string.Empty);
                 if (!_spritesCache.ContainsKey(key))
                 {
-                    _spritesCache.Add(key, temp);
+                    _spritesCache.Add(key, sprite);
                 }
             }
 
             Sprite[] icons = Resources.LoadAll<Sprite>("Atlas/Icon");
-            foreach (Sprite temp in icons)
+            foreach (Sprite sprite in icons)
             {
-                string key = temp.name.ToLower().Replace(".png", string.Empty);
+                string key = sprite.name.ToLower().Replace(".png", string.Empty);
                 if (!_spritesCache.ContainsKey(key))
                 {
-                    _spritesCache.Add(key, temp);
+                    _spritesCache.Add(key, sprite);
                 }
             }
         }
