@@ -59,14 +59,14 @@ namespace libs.util
         public static Parse parse(string param)
         {
             var jsonData = decode(param);
-            Parse ret = new Parse();
-            ret.ret = int.Parse(jsonData["ret"] + string.Empty);
-            ret.op = jsonData["op"] + string.Empty;
-            ret.version = jsonData["version"] + string.Empty;
-            ret.unixtime = long.Parse(jsonData["unixtime"] + string.Empty);
-            ret.msg = jsonData["msg"];
-            Util.SyncServerTime(ret.unixtime);
-            return ret;
+            Parse result = new Parse();
+            result.ret = int.Parse(jsonData["ret"] + string.Empty);
+            result.op = jsonData["op"] + string.Empty;
+            result.version = jsonData["version"] + string.Empty;
+            result.unixtime = long.Parse(jsonData["unixtime"] + string.Empty);
+            result.msg = jsonData["msg"];
+            Util.SyncServerTime(result.unixtime);
+            return result;
         }
     }
 
