@@ -29,7 +29,7 @@ public class HTTP : BaseMonoBehaviour<HTTP>
         ipe = new IPEndPoint(ip, int.Parse(Const.NET.APP_PORT));
     }
 
-    public Vector3 mousePos()
+    public Vector3 cameraPos()
     {
         if (Camera.main == null)
         {
