@@ -17,7 +17,7 @@ public class HTTP : BaseMonoBehaviour<HTTP>
 
     private Socket socket;
     private IPAddress ip;
-    private IPEndPoint ipe;
+    private IPEndPoint endPoint;
     private bool isLoading;
     private IAsyncResult result;
 
@@ -26,7 +26,7 @@ public class HTTP : BaseMonoBehaviour<HTTP>
         DontDestroyOnLoad(gameObject);
         socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         ip = IPAddress.Parse(Const.NET.APP_IP);
-        ipe = new IPEndPoint(ip, int.Parse(Const.NET.APP_PORT));
+        endPoint = new IPEndPoint(ip, int.Parse(Const.NET.APP_PORT));
     }
 
     public Vector3 cameraPos()
@@ -107,7 +107,7 @@ public class HTTP : BaseMonoBehaviour<HTTP>
     public IEnumerator ping()
     {
         yield return new WaitForSeconds(30);
-        IAsyncResult pending = result = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket
+        IAsyncResult pending = result = socket.BeginConnect(endPoint, new AsyncCallback(connectCallback), socket
         );
         for (float waited = 0; !pending.IsCompleted && waited < 5; waited += Time.deltaTime) yield return null;
         bool success = pending.IsCompleted;
