@@ -330,9 +330,9 @@ public class Util
 			Directory.CreateDirectory(DATA_PATH);
 		}
 		byte[] contentBytes = System.Text.Encoding.UTF8.GetBytes(content);
-		string contextBase64 = System.Convert.ToBase64String(contentBytes);
+		string base64Text = System.Convert.ToBase64String(contentBytes);
 		
-		byte[] base64Bytes = System.Text.Encoding.UTF8.GetBytes(contextBase64);
+		byte[] base64Bytes = System.Text.Encoding.UTF8.GetBytes(base64Text);
 		StreamWriter sw = new StreamWriter(path, false);
 		BinaryWriter bw = new BinaryWriter(sw.BaseStream);
 		
@@ -368,12 +368,12 @@ public class Util
             base64Bytes[i] = br.ReadByte();
             base64Bytes[i] = (byte)(base64Bytes[i] - key);
         }
-        string contextBase64 = System.Text.Encoding.UTF8.GetString(base64Bytes);
-        byte[] contentBytes = System.Convert.FromBase64String(contextBase64);
-        string context = System.Text.Encoding.UTF8.GetString(contentBytes);
+        string base64Text = System.Text.Encoding.UTF8.GetString(base64Bytes);
+        byte[] contentBytes = System.Convert.FromBase64String(base64Text);
+        string content = System.Text.Encoding.UTF8.GetString(contentBytes);
         br.Close();
         sr.Close();
-        return context;
+        return content;
     }
 
     private static long _serverTimeTicks = 0;
