@@ -277,14 +277,14 @@ public class Util
         return new Vector2(x, y);
     }
 
-	public static void writeAssets(string path, string context)
+	public static void writeAssets(string path, string content)
 	{
 		if (!Directory.Exists(RES_PATH))
 		{
 			Directory.CreateDirectory(RES_PATH);
 		}
 		StreamWriter sw = new StreamWriter(path, false, Encoding.UTF8);
-		sw.Write(context + "\n");
+		sw.Write(content + "\n");
 		sw.Close();
 	}
 
