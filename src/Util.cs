@@ -48,7 +48,7 @@ public class Util
 		application.Call("Statistics", key + "|" + args);
 	}
 
-	public static void Go(string scenes)
+	public static void Go(string scene)
 	{
 		if(UIBoat.instance != null)
 		{
@@ -62,7 +62,7 @@ public class Util
 		UIDialog.DIALOG_IS_OPEN = false;
 		UserData.instance = null;
 		UIBoat.instance = null;
-		Loading.scenesName = scenes;
+		Loading.scenesName = scene;
 		Application.LoadLevel(Const.SCENES.LOADING);
 	}
 
