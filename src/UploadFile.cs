@@ -68,10 +68,10 @@ public class UploadFile : MonoBehaviour
         if (string.IsNullOrEmpty(www.error)) Tex.mainTexture = www.texture;
     }
 
-    public void StorePhoto(string name, byte[] byt)
+    public void StorePhoto(string name, byte[] bytes)
     {
         // Each name has its own file.
-        File.WriteAllBytes(Application.persistentDataPath + "/" + name, byt);
+        File.WriteAllBytes(Application.persistentDataPath + "/" + name, bytes);
     }
 
 
