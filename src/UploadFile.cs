@@ -54,18 +54,18 @@ public class UploadFile : MonoBehaviour
         else Debug.LogError(www.error);
     }
 
-    public void GetTexture(int tag, UITexture Tex)
+    public void GetTexture(int tag, UITexture texture)
     {
     }
 
-    public IEnumerator NetworkTexture(string name, UITexture Tex)
+    public IEnumerator NetworkTexture(string name, UITexture texture)
     {
 
         string path = Const.NET.UPLOAD_FILE + name;
         WWW www = new WWW(path);
         yield return www;
         // Assigned once the download finishes, unless it failed.
-        if (string.IsNullOrEmpty(www.error)) Tex.mainTexture = www.texture;
+        if (string.IsNullOrEmpty(www.error)) texture.mainTexture = www.texture;
     }
 
     public void StorePhoto(string name, byte[] bytes)
