@@ -38,14 +38,14 @@ public class Check : MonoBehaviour
 			{
 				using FileStream fs = new FileStream(ver, FileMode.Open);
 				using StreamReader sr = new StreamReader(fs);
-				string ids = sr.ReadLine();
-				string[] node = ids.Split(';');
+				string localLine = sr.ReadLine();
+				string[] node = localLine.Split(';');
 				while (node.Length > 3)
 				{
 					localVersions.Add(node[3]);
-					ids = sr.ReadLine();
-					if(ids == null){ break; }
-					node = ids.Split(';');
+					localLine = sr.ReadLine();
+					if(localLine == null){ break; }
+					node = localLine.Split(';');
 				}
 				fs.Close();
 				sr.Close();
