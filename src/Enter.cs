@@ -21,7 +21,7 @@ public class Enter : MonoBehaviour {
 
 	public static Enter instance = null;
 	
-	private bool    loging;
+	private bool    loggingIn;
 	public Text     __txt_result;
 	
 	void Start() {
@@ -98,12 +98,12 @@ public class Enter : MonoBehaviour {
 		}
 		else
 		{
-			if (loging)
+			if (loggingIn)
 			{
 				return;
 			}
 
-			loging = true;
+			loggingIn = true;
 			Enter.instance.__txt_result.text = "正在使用小米账户登录..";
 
 			AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
@@ -119,7 +119,7 @@ public class Enter : MonoBehaviour {
 		string[] ret = msg.Split('|');
 		if (ret.Length == 2) {
 			UIDialog.instance.tips(ret[0]);
-			loging = false;
+			loggingIn = false;
 		}
 		else if (ret.Length == 4) {
 			if (int.Parse (ret [3]) == 0) {
@@ -128,16 +128,16 @@ public class Enter : MonoBehaviour {
 				body["b"] = ret [1];
 				body["c"] = ret [0];
 				Recv.send (1014, body.ToJson(), (string[] res) => {
-					loging = false;
+					loggingIn = false;
 					Login.instance.login (ret [1], ret [1], res);
 				});
 			}
 			else {
-				loging = false;
+				loggingIn = false;
 			}
 		}
 		else {
-			loging = false;
+			loggingIn = false;
 		}
 	}
 
