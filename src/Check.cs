@@ -31,7 +31,7 @@ public class Check : MonoBehaviour
 		yield return www;
 		if(www.isDone)
 		{
-			string[] line = www.text.Split('\n');
+			string[] lines = www.text.Split('\n');
 			string ver = Util.RES_PATH + "version.dy";
             Debug.Log(ver);
 			if (File.Exists(ver)) 
@@ -51,11 +51,11 @@ public class Check : MonoBehaviour
 				sr.Close();
 			}
 
-			for(int i = 0; i < line.Length; i++)
+			for(int i = 0; i < lines.Length; i++)
 			{
-				if(line[i].IndexOf(';') != -1)
+				if(lines[i].IndexOf(';') != -1)
 				{
-					string[] node = line[i].Split(';');
+					string[] node = lines[i].Split(';');
 					if(!localVersions.Contains(node[3]))
 					{
 						pendingFiles.Enqueue(node[0]);
