@@ -6,9 +6,9 @@ using System.Collections;
 
 public class Check : MonoBehaviour
 {
-	private Queue<string> sFile = new Queue<string>();
+	private Queue<string> pendingFiles = new Queue<string>();
     
-	private List<string> update = new List<string>();
+	private List<string> localVersions = new List<string>();
 
 	private string version;
 	
@@ -17,7 +17,7 @@ public class Check : MonoBehaviour
 		if (Application.internetReachability == NetworkReachability.NotReachable)
         {
 			Debug.Log("没有网络");
-			Application.LoadLevel("Login");
+			Application.LoadLevel(Const.SCENES.LOGIN);
 		}
         else
         {
@@ -31,34 +31,34 @@ public class Check : MonoBehaviour
 		yield return www;
 		if(www.isDone)
 		{
-			string[] line = www.text.Split('\n');
+			string[] lines = www.text.Split('\n');
 			string ver = Util.RES_PATH + "version.dy";
             Debug.Log(ver);
 			if (File.Exists(ver)) 
 			{
 				using FileStream fs = new FileStream(ver, FileMode.Open);
 				using StreamReader sr = new StreamReader(fs);
-				string ids = sr.ReadLine();
-				string[] node = ids.Split(';');
+				string localLine = sr.ReadLine();
+				string[] node = localLine.Split(';');
 				while (node.Length > 3)
 				{
-					update.Add(node[3]);
-					ids = sr.ReadLine();
-					if(ids == null){ break; }
-					node = ids.Split(';');
+					localVersions.Add(node[3]);
+					localLine = sr.ReadLine();
+					if(localLine == null){ break; }
+					node = localLine.Split(';');
 				}
 				fs.Close();
 				sr.Close();
 			}
 
-			for(int i = 0; i < line.Length; i++)
+			for(int i = 0; i < lines.Length; i++)
 			{
-				if(line[i].IndexOf(';') != -1)
+				if(lines[i].IndexOf(';') != -1)
 				{
-					string[] node = line[i].Split(';');
-					if(!update.Contains(node[3]))
+					string[] node = lines[i].Split(';');
+					if(!localVersions.Contains(node[3]))
 					{
-						sFile.Enqueue(node[0]);
+						pendingFiles.Enqueue(node[0]);
 					}
 				}
 			}
@@ -75,9 +75,9 @@ public class Check : MonoBehaviour
 
 	IEnumerator loadAssets()
 	{
-		if(sFile.Count > 0)
+		if(pendingFiles.Count > 0)
 		{
-			string file = sFile.Dequeue();
+			string file = pendingFiles.Dequeue();
 			string path = Util.RES_PATH + file;
 			if (!isInResPath(path))
 			{
@@ -101,7 +101,7 @@ public class Check : MonoBehaviour
 		else
 		{
 			Util.writeAssets(Util.RES_PATH + "version.dy", version);
-			Application.LoadLevel("Login");
+			Application.LoadLevel(Const.SCENES.LOGIN);
 		}
 	}
 

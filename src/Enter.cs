@@ -21,7 +21,7 @@ public class Enter : MonoBehaviour {
 
 	public static Enter instance = null;
 	
-	private bool    loging;
+	private bool    loggingIn;
 	public Text     __txt_result;
 	
 	void Start() {
@@ -44,7 +44,7 @@ public class Enter : MonoBehaviour {
 	}
 	
 	public void begin() {
-		Vector3 pos2 = new Vector3(-160, -100, 0);
+		Vector3 quickPos = new Vector3(-160, -100, 0);
 		Vector3 loginpos = __btn_login.transform.localPosition ;
 
 		__btn_quick.gameObject.SetActive (true) ;
@@ -55,7 +55,7 @@ public class Enter : MonoBehaviour {
 		}
 		else
 		{
-			pos2 = new Vector3(0 , -100 , 0) ;
+			quickPos = new Vector3(0 , -100 , 0) ;
 			__btn_login.gameObject.SetActive (false) ;			
 		}
 
@@ -67,7 +67,7 @@ public class Enter : MonoBehaviour {
 		
 		__btn_quick.transform.DOScale(new Vector3(1, 1, 1), 0.8f).SetEase(DG.Tweening.Ease.OutBack);
 		__btn_login.transform.DOScale(new Vector3(1, 1, 1), 0.8f).SetEase(DG.Tweening.Ease.OutBack);
-		__btn_quick.transform.DOLocalMove(pos2, 0.8f).SetEase(DG.Tweening.Ease.OutBack);
+		__btn_quick.transform.DOLocalMove(quickPos, 0.8f).SetEase(DG.Tweening.Ease.OutBack);
 		__btn_login.transform.DOLocalMove(loginpos, 0.8f).SetEase(DG.Tweening.Ease.OutBack);
 	}
 
@@ -98,12 +98,12 @@ public class Enter : MonoBehaviour {
 		}
 		else
 		{
-			if (loging)
+			if (loggingIn)
 			{
 				return;
 			}
 
-			loging = true;
+			loggingIn = true;
 			Enter.instance.__txt_result.text = "正在使用小米账户登录..";
 
 			AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
@@ -119,7 +119,7 @@ public class Enter : MonoBehaviour {
 		string[] ret = msg.Split('|');
 		if (ret.Length == 2) {
 			UIDialog.instance.tips(ret[0]);
-			loging = false;
+			loggingIn = false;
 		}
 		else if (ret.Length == 4) {
 			if (int.Parse (ret [3]) == 0) {
@@ -128,16 +128,16 @@ public class Enter : MonoBehaviour {
 				body["b"] = ret [1];
 				body["c"] = ret [0];
 				Recv.send (1014, body.ToJson(), (string[] res) => {
-					loging = false;
+					loggingIn = false;
 					Login.instance.login (ret [1], ret [1], res);
 				});
 			}
 			else {
-				loging = false;
+				loggingIn = false;
 			}
 		}
 		else {
-			loging = false;
+			loggingIn = false;
 		}
 	}
 
@@ -149,7 +149,7 @@ public class Enter : MonoBehaviour {
 	
 	void evt_skip(GameObject go, string args) {
 		instance.__ske_movie.Reset();
-		Util.Go("NMain");
+		Util.Go(Const.SCENES.MAIN);
 	}
 	
 	public void show()

@@ -27,7 +27,7 @@ public class Loading : MonoBehaviour {
 	
 	IEnumerator load() {
 		yield return null;
-		if (scenesName.Equals ("NMain")) {
+		if (scenesName.Equals (Const.SCENES.MAIN)) {
 			if(Const.Session.userId==Const.Session.viewId){
 				int count = 0, userId = 0;
 	            if (File.Exists(Util.DATA_PATH + "/build.dy")) {
@@ -53,7 +53,7 @@ public class Loading : MonoBehaviour {
 				}
 				if(count==6 && Const.Session.userId==userId) {
 
-					localeLoadData();
+					localLoadData();
 
 				} else {
 
@@ -66,7 +66,7 @@ public class Loading : MonoBehaviour {
 		}
 	}
 	// loading data from local
-	void localeLoadData() {
+	void localLoadData() {
 
 		string buildTmp = Util.load(Util.DATA_PATH + "/build.dy");
 		init_build (JsonMapper.ToObject(buildTmp));
@@ -142,8 +142,8 @@ public class Loading : MonoBehaviour {
 	
 	void init_build(JsonData data) {
 		UserData.instance.BUILD.Clear ();
-		foreach(string param1 in data.Inst_Object.Keys) {
-			UserData.instance.BUILD.Add (param1, new BuildDataVo (param1, data [param1].ToString()));
+		foreach(string key in data.Inst_Object.Keys) {
+			UserData.instance.BUILD.Add (key, new BuildDataVo (key, data [key].ToString()));
 		}
 	}
 	
@@ -151,8 +151,8 @@ public class Loading : MonoBehaviour {
 	void init_berth(JsonData data) {
 		
 		UserData.instance.BERTH.Clear ();
-		foreach(string param1 in data.Inst_Object.Keys) {
-			UserData.instance.BERTH.Add(param1, data[param1]);
+		foreach(string key in data.Inst_Object.Keys) {
+			UserData.instance.BERTH.Add(key, data[key]);
 		}
 	}
 	
@@ -171,9 +171,9 @@ public class Loading : MonoBehaviour {
 	
 	public void init_friend(JsonData data) {
 		UserData.instance.FRIEND.Clear ();		
-		IDictionary<string, JsonData> item = data ["list"].Inst_Object;
-		foreach(string tmpKey in item.Keys) {
-			UserData.instance.FRIEND.Add(tmpKey, item[tmpKey]);
+		IDictionary<string, JsonData> friends = data ["list"].Inst_Object;
+		foreach(string key in friends.Keys) {
+			UserData.instance.FRIEND.Add(key, friends[key]);
 		}
 	}
 
@@ -279,11 +279,11 @@ public class Loading : MonoBehaviour {
 	}
 	void Update() {
 		if (async != null) {
-			float f = async.progress * 100;
-			if (f >= 85) {
-				f = 100;
+			float percent = async.progress * 100;
+			if (percent >= 85) {
+				percent = 100;
 			}
-			__txt_status.text = string.Format("{0:F}", f)+"%";
+			__txt_status.text = string.Format("{0:F}", percent)+"%";
 		}
 	}
 }

@@ -54,24 +54,24 @@ public class UploadFile : MonoBehaviour
         else Debug.LogError(www.error);
     }
 
-    public void GetTexture(int tag, UITexture Tex)
+    public void GetTexture(int tag, UITexture texture)
     {
     }
 
-    public IEnumerator NetworkTexture(string name, UITexture Tex)
+    public IEnumerator NetworkTexture(string name, UITexture texture)
     {
 
         string path = Const.NET.UPLOAD_FILE + name;
         WWW www = new WWW(path);
         yield return www;
         // Assigned once the download finishes, unless it failed.
-        if (string.IsNullOrEmpty(www.error)) Tex.mainTexture = www.texture;
+        if (string.IsNullOrEmpty(www.error)) texture.mainTexture = www.texture;
     }
 
-    public void StorePhoto(string name, byte[] byt)
+    public void StorePhoto(string name, byte[] bytes)
     {
         // Each name has its own file.
-        File.WriteAllBytes(Application.persistentDataPath + "/" + name, byt);
+        File.WriteAllBytes(Application.persistentDataPath + "/" + name, bytes);
     }
 
 

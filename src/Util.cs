@@ -48,7 +48,7 @@ public class Util
 		application.Call("Statistics", key + "|" + args);
 	}
 
-	public static void Go(string scenes)
+	public static void Go(string scene)
 	{
 		if(UIBoat.instance != null)
 		{
@@ -62,14 +62,14 @@ public class Util
 		UIDialog.DIALOG_IS_OPEN = false;
 		UserData.instance = null;
 		UIBoat.instance = null;
-		Loading.scenesName = scenes;
-		Application.LoadLevel("Loading");
+		Loading.scenesName = scene;
+		Application.LoadLevel(Const.SCENES.LOADING);
 	}
 
 	public static void Go(int viewId)
 	{
 		Const.Session.viewId = viewId;
-		Go("NMain");
+		Go(Const.SCENES.MAIN);
 	}
 
 	/// <summary>
@@ -113,11 +113,11 @@ public class Util
 			total += list[k];
 		}
 		int r = UnityEngine.Random.Range(1, total + 1);
-		int item = 0;
+		int cumulative = 0;
 		foreach(int k in list.Keys)
 		{
-			item += list[k];
-			if(r <= item)
+			cumulative += list[k];
+			if(r <= cumulative)
 			{
 				return k;
 			}
@@ -206,8 +206,8 @@ public class Util
         {
 			pz = h - 1f;
 		}
-		return new Vector3(y * 64f - x * 64f + -78f,
-                x * 32 + y * 32 + -780, (100f - ((x + y) * 32f + 32f) / 32f) * -1f + pz);
+		return new Vector3(y * 64f - x * 64f + Const.MAP.OFFSET_X,
+                x * 32 + y * 32 + Const.MAP.OFFSET_Y, (100f - ((x + y) * 32f + 32f) / 32f) * -1f + pz);
 	}
 
     /// <summary>
@@ -220,7 +220,7 @@ public class Util
     {
         float smallSlope = Mathf.Abs(py / 0.5f);//菱形小斜边长度
         float bigSlope = Mathf.Sqrt(Mathf.Pow(32, 2) + Mathf.Pow(64, 2));//菱形大斜边的长度
-        float beilv = Mathf.Abs(py) / smallSlope;//比率，鼠标所对应的坐标的点距离原点的距离与菱形小斜边的比率
+        float ratio = Mathf.Abs(py) / smallSlope;//比率，鼠标所对应的坐标的点距离原点的距离与菱形小斜边的比率
 
         float smallX = 0;
         if (px > 0)
@@ -242,10 +242,10 @@ public class Util
             bigX = (smallSlope + Mathf.Abs(px)) / 2;
         }
 
-        float bigText = beilv * bigX;
+        float bigText = ratio * bigX;
         float bigEffectSlope = Mathf.Sqrt(Mathf.Pow(bigText, 2) + Mathf.Pow(bigX, 2));//鼠标所对应的坐标的点和（0，bigStartX）连线长度
 
-        float smallText = beilv * smallX;
+        float smallText = ratio * smallX;
         float smallEffectSlope = Mathf.Sqrt(Mathf.Pow(smallText, 2) + Mathf.Pow(smallX, 2));//鼠标所对应的坐标的点和（0，smallStartX）连线长度
                
         float offsetY = Mathf.Sqrt(Mathf.Pow(py, 2) + Mathf.Pow(smallSlope, 2)) - bigEffectSlope;//用得出的长度减去大斜边的长度再除以大斜边长度可以得到纵坐标
@@ -277,14 +277,14 @@ public class Util
         return new Vector2(x, y);
     }
 
-	public static void writeAssets(string path, string context)
+	public static void writeAssets(string path, string content)
 	{
 		if (!Directory.Exists(RES_PATH))
 		{
 			Directory.CreateDirectory(RES_PATH);
 		}
 		StreamWriter sw = new StreamWriter(path, false, Encoding.UTF8);
-		sw.Write(context + "\n");
+		sw.Write(content + "\n");
 		sw.Close();
 	}
 
@@ -329,21 +329,21 @@ public class Util
 		{
 			Directory.CreateDirectory(DATA_PATH);
 		}
-		byte[] bufferBase64 = System.Text.Encoding.UTF8.GetBytes(content);
-		string contextBase64 = System.Convert.ToBase64String(bufferBase64);
+		byte[] contentBytes = System.Text.Encoding.UTF8.GetBytes(content);
+		string base64Text = System.Convert.ToBase64String(contentBytes);
 		
-		byte[] bufferClear = System.Text.Encoding.UTF8.GetBytes(contextBase64);
+		byte[] base64Bytes = System.Text.Encoding.UTF8.GetBytes(base64Text);
 		StreamWriter sw = new StreamWriter(path, false);
 		BinaryWriter bw = new BinaryWriter(sw.BaseStream);
 		
-		int length = bufferClear.Length;
+		int length = base64Bytes.Length;
 		bw.Write(length);
 		int key = UnityEngine.Random.Range(160, 200);
 		bw.Write(key);
 		
 		for (int i = 0; i < length; i++)
 		{
-			bw.Write((byte)(bufferClear[i] + key));
+			bw.Write((byte)(base64Bytes[i] + key));
 		}
 		
 		bw.Close();
@@ -362,18 +362,18 @@ public class Util
         int key = br.ReadInt32();
 
 
-        byte[] bufferClear = new byte[length];
+        byte[] base64Bytes = new byte[length];
         for (int i = 0; i < length; i++)
         {
-            bufferClear[i] = br.ReadByte();
-            bufferClear[i] = (byte)(bufferClear[i] - key);
+            base64Bytes[i] = br.ReadByte();
+            base64Bytes[i] = (byte)(base64Bytes[i] - key);
         }
-        string contextBase64 = System.Text.Encoding.UTF8.GetString(bufferClear);
-        byte[] bufferBase64 = System.Convert.FromBase64String(contextBase64);
-        string context = System.Text.Encoding.UTF8.GetString(bufferBase64);
+        string base64Text = System.Text.Encoding.UTF8.GetString(base64Bytes);
+        byte[] contentBytes = System.Convert.FromBase64String(base64Text);
+        string content = System.Text.Encoding.UTF8.GetString(contentBytes);
         br.Close();
         sr.Close();
-        return context;
+        return content;
     }
 
     private static long _serverTimeTicks = 0;

@@ -29,22 +29,22 @@ namespace common
 
             _spritesCache.Clear();
             Sprite[] adorns = Resources.LoadAll<Sprite>("Atlas/Adorn");
-            foreach (Sprite temp in adorns)
+            foreach (Sprite sprite in adorns)
             {
-                string key = temp.name.ToLower().Replace(".png", string.Empty);
+                string key = sprite.name.ToLower().Replace(".png", string.Empty);
                 if (!_spritesCache.ContainsKey(key))
                 {
-                    _spritesCache.Add(key, temp);
+                    _spritesCache.Add(key, sprite);
                 }
             }
 
             Sprite[] icons = Resources.LoadAll<Sprite>("Atlas/Icon");
-            foreach (Sprite temp in icons)
+            foreach (Sprite sprite in icons)
             {
-                string key = temp.name.ToLower().Replace(".png", string.Empty);
+                string key = sprite.name.ToLower().Replace(".png", string.Empty);
                 if (!_spritesCache.ContainsKey(key))
                 {
-                    _spritesCache.Add(key, temp);
+                    _spritesCache.Add(key, sprite);
                 }
             }
         }
@@ -72,23 +72,23 @@ namespace common
 
                 float width = sprite.rect.width;
                 float height = sprite.rect.height;
-                bool _width = width > max;
-                bool _height = height > max;
+                bool tooWide = width > max;
+                bool tooHigh = height > max;
 
-                if (!_width && !_height) return;
+                if (!tooWide && !tooHigh) return;
 
-                int flag = 0;
-                if (_width && _height)
+                int fitWidth = 0;
+                if (tooWide && tooHigh)
                 {
-                    flag = width > height ? 1 : 0;
+                    fitWidth = width > height ? 1 : 0;
                 }
-                else if (_width)
+                else if (tooWide)
                 {
-                    flag = 1;
+                    fitWidth = 1;
                 }
 
                 float size = 100;
-                if (flag == 1)
+                if (fitWidth == 1)
                 {
                     size = max / width * 100;
                 }
@@ -128,28 +128,28 @@ namespace common
 
                 float width = sprite.rect.width;
                 float height = sprite.rect.height;
-                bool _width = width > max;
-                bool _height = height > max;
+                bool tooWide = width > max;
+                bool tooHigh = height > max;
 
-                if (!_width && !_height)
+                if (!tooWide && !tooHigh)
                 {
                     sr.rectTransform.sizeDelta = new Vector2(width, height);
                     return;
                 }
 
-                int flag = 0;
-                if (_width && _height)
+                int fitWidth = 0;
+                if (tooWide && tooHigh)
                 {
-                    flag = width > height ? 1 : 0;
+                    fitWidth = width > height ? 1 : 0;
                 }
-                else if (_width)
+                else if (tooWide)
                 {
-                    flag = 1;
+                    fitWidth = 1;
                 }                
 
                 float w = 0;
                 float h = 0;
-                if (flag == 1)
+                if (fitWidth == 1)
                 {
                     w = max;
                     h = height * max / width;
