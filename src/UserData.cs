@@ -347,7 +347,7 @@ public class UserData
             Sound.Play("LevelUP");
             // Target 1 receives the new level, and because that target overwrites progress, level
             // tasks track the current level.
-            instance.SetEvent(1, level);
+            instance.SetEvent(Task.TAG_LEVEL, level);
             Util.Call("_DATA_EYE_LEVEL_", level.ToString());
 
         }
