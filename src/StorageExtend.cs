@@ -33,8 +33,8 @@ public class StorageExtend : UIDialogBase
 		fulfil = true;
 		// Capacity grows by 3 per extension on top of PACK_TOTAL, e.g. PACK_EXTEND 2 and
 		// PACK_TOTAL 20 gives 26, then 29 after extending.
-		__txt_now.text = "当前容量：" + (UserData.instance.PACK_EXTEND*3+UserData.instance.PACK_TOTAL);
-		__txt_next.text = "扩充后容量：" + ((UserData.instance.PACK_EXTEND+1)*3+UserData.instance.PACK_TOTAL);
+		__txt_now.text = "当前容量：" + (UserData.instance.PACK_EXTEND*Storage.EXTEND_STEP+UserData.instance.PACK_TOTAL);
+		__txt_next.text = "扩充后容量：" + ((UserData.instance.PACK_EXTEND+1)*Storage.EXTEND_STEP+UserData.instance.PACK_TOTAL);
 
 		for(int i=0; i<5; i++){
 			Image icon = __go_items[i].transform.FindChild("Icon").GetComponent<Image>();
