@@ -10,22 +10,22 @@ public class StorageExtend : UIDialogBase
 	public Text __txt_next;
 	public Button __btn_extend;
 
-	private List<int> iconList = new List<int>();
+	private List<int> materialIds = new List<int>();
 	private bool fulfil = true;
 
 	void Awake(){
 		Util.o (__btn_close).press (evt_hide_dialog, "UI_DIALOG_STORAGE_EXTEND");
 		Util.o (__btn_extend).press (evt_extend);
 
-		iconList.Add( 3001 );
-		iconList.Add( 3002 );
-		iconList.Add( 3003 );
-		iconList.Add( 3004 );
-		iconList.Add( 3005 );
+		materialIds.Add( 3001 );
+		materialIds.Add( 3002 );
+		materialIds.Add( 3003 );
+		materialIds.Add( 3004 );
+		materialIds.Add( 3005 );
 
 		for(int i=0; i<5; i++){
 			Button item = __go_items[i].GetComponent<Button>();
-			Util.o (item).press (evt_buy_stuff, iconList[i].ToString());
+			Util.o (item).press (evt_buy_stuff, materialIds[i].ToString());
 		}
 	}
 
@@ -41,9 +41,9 @@ public class StorageExtend : UIDialogBase
 			Text nums = __go_items[i].transform.FindChild("Num").GetComponent<Text>();
 			GameObject full = __go_items[i].transform.FindChild("Full").gameObject;
 			GameObject price = __go_items[i].transform.FindChild("Price").gameObject;
-			entity.ItemVo __item = Conf.item(iconList[i]);
+			entity.ItemVo __item = Conf.item(materialIds[i]);
 			// Each extension needs PACK_EXTEND + 1 of every one of the five items.
-			if(UserData.instance.itemNum(iconList[i]) >= (UserData.instance.PACK_EXTEND+1)){
+			if(UserData.instance.itemNum(materialIds[i]) >= (UserData.instance.PACK_EXTEND+1)){
 				nums.color = new Color32(110,85,50,255);
 				full.SetActive(true);
 				price.SetActive(false);
@@ -54,11 +54,11 @@ public class StorageExtend : UIDialogBase
 				Text price_val = __go_items[i].transform.FindChild("Price/PriceVal").GetComponent<Text>();
 				// Price covers only the shortfall, e.g. needing 3 while holding 1 costs 2 times
 				// the item's diamond price.
-				price_val.text = (__item.diamond * (UserData.instance.PACK_EXTEND+1 - UserData.instance.itemNum(iconList[i]))).ToString();
+				price_val.text = (__item.diamond * (UserData.instance.PACK_EXTEND+1 - UserData.instance.itemNum(materialIds[i]))).ToString();
 				// Any short item blocks evt_extend until bought or gathered.
 				fulfil = false;
 			}
-			nums.text = UserData.instance.itemNum(iconList[i],(UserData.instance.PACK_EXTEND+1))+"/"+(UserData.instance.PACK_EXTEND+1);
+			nums.text = UserData.instance.itemNum(materialIds[i],(UserData.instance.PACK_EXTEND+1))+"/"+(UserData.instance.PACK_EXTEND+1);
 			Atlas.setName(icon, __item.icon, 90);
 		}
 	}
@@ -99,8 +99,8 @@ public class StorageExtend : UIDialogBase
 		// required to have.
 		UserData.instance.PACK_EXTEND ++;
 		UIDialog.instance.hide("UI_DIALOG_STORAGE_EXTEND");
-		for (int i = 0; i < iconList.Count; i++) {
-			UserData.instance.addItem(iconList[i], UserData.instance.PACK_EXTEND * -1);
+		for (int i = 0; i < materialIds.Count; i++) {
+			UserData.instance.addItem(materialIds[i], UserData.instance.PACK_EXTEND * -1);
 		}
 		Storage.instance.display ();
 	}
