@@ -41,7 +41,7 @@ public class StorageExtend : UIDialogBase
 			Text nums = __go_items[i].transform.FindChild("Num").GetComponent<Text>();
 			GameObject full = __go_items[i].transform.FindChild("Full").gameObject;
 			GameObject price = __go_items[i].transform.FindChild("Price").gameObject;
-			entity.ItemVo __item = Conf.item(materialIds[i]);
+			entity.ItemVo item = Conf.item(materialIds[i]);
 			// Each extension needs PACK_EXTEND + 1 of every one of the five items.
 			if(UserData.instance.itemNum(materialIds[i]) >= (UserData.instance.PACK_EXTEND+1)){
 				nums.color = new Color32(110,85,50,255);
@@ -54,12 +54,12 @@ public class StorageExtend : UIDialogBase
 				Text price_val = __go_items[i].transform.FindChild("Price/PriceVal").GetComponent<Text>();
 				// Price covers only the shortfall, e.g. needing 3 while holding 1 costs 2 times
 				// the item's diamond price.
-				price_val.text = (__item.diamond * (UserData.instance.PACK_EXTEND+1 - UserData.instance.itemNum(materialIds[i]))).ToString();
+				price_val.text = (item.diamond * (UserData.instance.PACK_EXTEND+1 - UserData.instance.itemNum(materialIds[i]))).ToString();
 				// Any short item blocks evt_extend until bought or gathered.
 				fulfil = false;
 			}
 			nums.text = UserData.instance.itemNum(materialIds[i],(UserData.instance.PACK_EXTEND+1))+"/"+(UserData.instance.PACK_EXTEND+1);
-			Atlas.setName(icon, __item.icon, 90);
+			Atlas.setName(icon, item.icon, 90);
 		}
 	}
 
