@@ -141,7 +141,7 @@ public class UIMain : MonoBehaviour {
 					__txt_good.text = (int.Parse(__txt_good.text)+1).ToString();
 
 					// Records task event 14 and saves task data after a successful like.
-					UserData.instance.SetEvent(14, 1); // 设置任务
+					UserData.instance.SetEvent(Task.TAG_GOOD, 1); // 设置任务
 					UserData.instance.save(@"USER_DATA_MODE_TASK");
 				}
 			}
