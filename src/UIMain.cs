@@ -133,9 +133,9 @@ public class UIMain : MonoBehaviour {
 		// The count shown is raised locally by one only when a 7007 reply reports success, rather
 		// than being reread from the server.
 		Recv.send(7007, @"{""uid"":""" + Const.Session.viewId + @"""}", (res) => {
-			foreach(var re in res) {
-				var o = Json.parse(re);
-				if(o.op.Equals("7007") && o.msg.Equals("succeed")) {
+			foreach(var reply in res) {
+				var parse = Json.parse(reply);
+				if(parse.op.Equals("7007") && parse.msg.Equals("succeed")) {
 					__img_good.gameObject.SetActive(false);
 					__img_gooded.gameObject.SetActive(true);
 					__txt_good.text = (int.Parse(__txt_good.text)+1).ToString();
