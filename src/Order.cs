@@ -31,7 +31,7 @@ public class Order : MonoBehaviour
 		int now = Util.dt2time ();
 		for (int i = 0; i < UserData.instance.ORDER.Count; i++) {
 			if(now - UserData.instance.ORDER[i].stime > UserData.instance.ORDER[i].delay){
-				GameObject go = (GameObject)Instantiate(__go_spine);
+				GameObject go = Instantiate(__go_spine);
 				go.SetActive(true);
 				go.transform.SetParent(transform); 
 				go.transform.localScale = new Vector3(100,100,1);
@@ -70,7 +70,7 @@ public class Order : MonoBehaviour
 				if(now - UserData.instance.ORDER[i].stime > UserData.instance.ORDER[i].delay && !UserData.instance.ORDER[i].show){
 					OrderRole order = UserData.instance.ORDER[i];
 					if(order.skeleton == null) {
-						GameObject go = (GameObject)Instantiate(Worker.instance.__go_spine);
+						GameObject go = Instantiate(Worker.instance.__go_spine);
 						go.SetActive(true);
 						go.transform.SetParent(transform); 
 						go.transform.localScale = new Vector3(100,100,1);
@@ -215,7 +215,7 @@ public class Order : MonoBehaviour
 				// Taken before Add, so this equals the index the order will occupy minus one.
 				order.atIndex = UserData.instance.ORDER.Count-1;
 
-				GameObject go = (GameObject)Instantiate(Worker.instance.__go_spine);
+				GameObject go = Instantiate(Worker.instance.__go_spine);
 				go.SetActive(true);
 				go.transform.SetParent(transform); 
 				go.transform.localScale = new Vector3(100,100,1);
