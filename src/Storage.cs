@@ -78,7 +78,7 @@ public class Storage : MonoBehaviour
 		int row = 0;
 		int col = 0;
 		for (int i = 0; i < total; i++) {
-			GameObject go = (GameObject)Instantiate (__go_item);
+			GameObject go = Instantiate (__go_item);
 			StorageItem item = go.GetComponent<StorageItem> ();
 			item.clear();
 			go.transform.SetParent (__go_content.transform);
