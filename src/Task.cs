@@ -156,7 +156,7 @@ public class Task : UIDialogBase
 		__go_content.GetComponent<RectTransform> ().sizeDelta = new Vector2 (0,height * complete.Count);
 
 		for(int i=0; i<complete.Count; i++){
-			GameObject item = GameObject.Instantiate(__go_item) as GameObject;
+			GameObject item = GameObject.Instantiate(__go_item);
 			item.name = _dataArr[complete[i]].name;
 			item.transform.SetParent( __go_content.transform );
 			TaskItem obj = item.GetComponent<TaskItem>();
