@@ -27,7 +27,7 @@ public class UIFriend : MonoBehaviour {
 
 		int i2 = 0;
 		foreach(string key in UserData.instance.FRIEND.Keys){
-			GameObject go = GameObject.Instantiate(__go_item) as GameObject;
+			GameObject go = GameObject.Instantiate(__go_item);
 			go.SetActive(true);
 			go.name = key.ToString();
 			UIFriendItem item = go.GetComponent<UIFriendItem>();
