@@ -20,12 +20,12 @@ public class UIFriend : MonoBehaviour {
 		}
 
 		Debug.Log("data.Count: " + UserData.instance.FRIEND.Count);
-		float x = __go_item.GetComponent<RectTransform>().rect.width;
+		float width = __go_item.GetComponent<RectTransform>().rect.width;
 		// Content width is item width times friend count, e.g. 5 items of 120 gives 600; zero
 		// friends gives zero width.
-		__go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(x * UserData.instance.FRIEND.Count, 0);
+		__go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(width * UserData.instance.FRIEND.Count, 0);
 
-		int i2 = 0;
+		int index = 0;
 		foreach(string key in UserData.instance.FRIEND.Keys){
 			GameObject go = GameObject.Instantiate(__go_item);
 			go.SetActive(true);
@@ -35,9 +35,9 @@ public class UIFriend : MonoBehaviour {
 			
 			go.transform.SetParent(__go_content.transform);
 			// Items are laid out left to right at fixed steps of one item width.
-			go.transform.localPosition = new Vector3(x * i2, 0, 0);
+			go.transform.localPosition = new Vector3(width * index, 0, 0);
 			go.transform.localScale = __go_item.transform.localScale;
-			i2 ++;
+			index ++;
 		}
 	}
 }
