@@ -29,7 +29,7 @@ public class UIFriend : MonoBehaviour {
 		foreach(string key in UserData.instance.FRIEND.Keys){
 			GameObject go = GameObject.Instantiate(__go_item);
 			go.SetActive(true);
-			go.name = key.ToString();
+			go.name = key;
 			UIFriendItem item = go.GetComponent<UIFriendItem>();
 			item.setData(key);
 			
