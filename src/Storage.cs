@@ -160,7 +160,7 @@ public class Storage : MonoBehaviour
 				}
 			}
 		}
-		int test = 0;
+		int emptyBlinking = 0;
 		for (int i = 0; i < itemIds.Count; i++) {
 			int itemId = itemIds[i];
 			int itemNum = UserData.instance.itemNum(itemId);
@@ -168,7 +168,7 @@ public class Storage : MonoBehaviour
 			if (type == 2 && ids.Contains(itemId)) {
 				elemList[count].blink();
 				if(itemNum <= 0){
-					test ++;
+					emptyBlinking ++;
 				}
 			}
 			elemList [count].setData (itemId, itemNum, 90, 1);
@@ -184,7 +184,7 @@ public class Storage : MonoBehaviour
 			elemList[i].clear();
 		}
 		// Blinking slots whose count is zero are excluded from the used capacity.
-		__txt_capacity.text = (data.Count-test) + "/" + total;
+		__txt_capacity.text = (data.Count-emptyBlinking) + "/" + total;
 		__go_loading.SetActive (false);
 	}
 
