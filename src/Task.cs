@@ -70,7 +70,7 @@ public class Task : UIDialogBase
 	}
 
 	private void display(){
-		Dictionary<int, TaskVo> _dataArr = BaseEntity<TaskVo>.list;
+		Dictionary<int, TaskVo> tasks = BaseEntity<TaskVo>.list;
 		elemList.Clear();
 
 		//清理子级
@@ -111,21 +111,21 @@ public class Task : UIDialogBase
 		}
 
 		//开始条件任务(没有进行中，没有已完成，开始条件满足，等级要大于）
-		foreach(int __key in _dataArr.Keys){
+		foreach(int __key in tasks.Keys){
 			// A config task starts only if not finished, not listed, and the player's level
 			// reaches it.
-			if(!( UserData.instance.TASK_COMPLETE.Contains(__key) || complete.Contains(__key) || begin.Contains(__key) || UserData.instance.level < _dataArr[__key].level)){
-				if(_dataArr[__key].type == 1){
+			if(!( UserData.instance.TASK_COMPLETE.Contains(__key) || complete.Contains(__key) || begin.Contains(__key) || UserData.instance.level < tasks[__key].level)){
+				if(tasks[__key].type == 1){
 					// require 0 means no prerequisite; otherwise that task must be completed.
-					if(_dataArr[__key].require == 0 || UserData.instance.TASK_COMPLETE.Contains(_dataArr[__key].require)){
+					if(tasks[__key].require == 0 || UserData.instance.TASK_COMPLETE.Contains(tasks[__key].require)){
 						begin.Add(__key);
 						Util.Call("_DATA_EYE_TASK_BEGIN_",__key+"|"+1);
 						UserData.instance.TASK.Add(__key, UserData.instance.newTaskData());
 					}
 				}
 				// Daily tasks (type 2) are added only when the stored day differs from today.
-				if(_dataArr[__key].type == 2 && !(Util.TADAY.Equals(UserData.instance.TASK_TADAY))){
-					if(_dataArr[__key].require == 0 || UserData.instance.TASK_COMPLETE.Contains(_dataArr[__key].require)){
+				if(tasks[__key].type == 2 && !(Util.TADAY.Equals(UserData.instance.TASK_TADAY))){
+					if(tasks[__key].require == 0 || UserData.instance.TASK_COMPLETE.Contains(tasks[__key].require)){
 						begin.Add(__key);
 						Util.Call("_DATA_EYE_TASK_BEGIN_",__key+"|"+3);
 						UserData.instance.TASK.Add(__key, UserData.instance.newTaskData());
@@ -157,7 +157,7 @@ public class Task : UIDialogBase
 
 		for(int i=0; i<complete.Count; i++){
 			GameObject item = GameObject.Instantiate(__go_item);
-			item.name = _dataArr[complete[i]].name;
+			item.name = tasks[complete[i]].name;
 			item.transform.SetParent( __go_content.transform );
 			TaskItem obj = item.GetComponent<TaskItem>();
 			obj.setData(complete[i]);
