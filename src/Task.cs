@@ -134,15 +134,15 @@ public class Task : UIDialogBase
 			}
 		}
 
-		bool flag = false;
+		bool hasDaily = false;
 		// The day is stamped only if a daily task exists, so with none the day check repeats on
 		// the next display.
 		foreach(int __t in UserData.instance.TASK.Keys){
 			if(Conf.task(__t).type == 2){
-				flag = true;
+				hasDaily = true;
 			}
 		}
-		if (flag) {
+		if (hasDaily) {
 			UserData.instance.TASK_TADAY = Util.TADAY;
 		}
 
