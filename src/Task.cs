@@ -159,8 +159,8 @@ public class Task : UIDialogBase
 			GameObject item = GameObject.Instantiate(__go_item);
 			item.name = tasks[complete[i]].name;
 			item.transform.SetParent( __go_content.transform );
-			TaskItem obj = item.GetComponent<TaskItem>();
-			obj.setData(complete[i]);
+			TaskItem taskItem = item.GetComponent<TaskItem>();
+			taskItem.setData(complete[i]);
 			item.transform.localPosition = new Vector3(0, i*(height)*-1, 0);
 			item.transform.localScale = __go_item.transform.localScale;
 
