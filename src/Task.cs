@@ -83,9 +83,9 @@ public class Task : UIDialogBase
 		//任务跨天了，清理前一天任务
 		if (!UserData.instance.TASK_TADAY.Equals (Util.TADAY)) {
 			List<int> clearTask = new List<int>();
-			foreach(int __key in UserData.instance.TASK.Keys){
-				if(Conf.task(__key).level != UserData.instance.level){
-					clearTask.Add(__key);
+			foreach(int taskId in UserData.instance.TASK.Keys){
+				if(Conf.task(taskId).level != UserData.instance.level){
+					clearTask.Add(taskId);
 				}
 			}
 			for(int i=0; i<clearTask.Count; i++){
@@ -94,7 +94,7 @@ public class Task : UIDialogBase
 
 			}
 			// A daily task claimed on an earlier day starts again.
-			UserData.instance.TASK_COMPLETE.RemoveAll(__id => Conf.task(__id).type == 2);
+			UserData.instance.TASK_COMPLETE.RemoveAll(taskId => Conf.task(taskId).type == 2);
 
 		}
 
@@ -102,33 +102,33 @@ public class Task : UIDialogBase
 		List<int> complete = new List<int>();
 		List<int> begin = new List<int>();
 		//执行完成的任务
-		foreach(int __key in UserData.instance.TASK.Keys){
-			if(int.Parse(UserData.instance.TASK[__key]["status"].ToString()) == 2){
-				complete.Add(__key);
+		foreach(int taskId in UserData.instance.TASK.Keys){
+			if(int.Parse(UserData.instance.TASK[taskId]["status"].ToString()) == 2){
+				complete.Add(taskId);
 			}else{
-				begin.Add(__key);
+				begin.Add(taskId);
 			}
 		}
 
 		//开始条件任务(没有进行中，没有已完成，开始条件满足，等级要大于）
-		foreach(int __key in tasks.Keys){
+		foreach(int taskId in tasks.Keys){
 			// A config task starts only if not finished, not listed, and the player's level
 			// reaches it.
-			if(!( UserData.instance.TASK_COMPLETE.Contains(__key) || complete.Contains(__key) || begin.Contains(__key) || UserData.instance.level < tasks[__key].level)){
-				if(tasks[__key].type == 1){
+			if(!( UserData.instance.TASK_COMPLETE.Contains(taskId) || complete.Contains(taskId) || begin.Contains(taskId) || UserData.instance.level < tasks[taskId].level)){
+				if(tasks[taskId].type == 1){
 					// require 0 means no prerequisite; otherwise that task must be completed.
-					if(tasks[__key].require == 0 || UserData.instance.TASK_COMPLETE.Contains(tasks[__key].require)){
-						begin.Add(__key);
-						Util.Call("_DATA_EYE_TASK_BEGIN_",__key+"|"+1);
-						UserData.instance.TASK.Add(__key, UserData.instance.newTaskData());
+					if(tasks[taskId].require == 0 || UserData.instance.TASK_COMPLETE.Contains(tasks[taskId].require)){
+						begin.Add(taskId);
+						Util.Call("_DATA_EYE_TASK_BEGIN_",taskId+"|"+1);
+						UserData.instance.TASK.Add(taskId, UserData.instance.newTaskData());
 					}
 				}
 				// Daily tasks (type 2) are added only when the stored day differs from today.
-				if(tasks[__key].type == 2 && !(Util.TADAY.Equals(UserData.instance.TASK_TADAY))){
-					if(tasks[__key].require == 0 || UserData.instance.TASK_COMPLETE.Contains(tasks[__key].require)){
-						begin.Add(__key);
-						Util.Call("_DATA_EYE_TASK_BEGIN_",__key+"|"+3);
-						UserData.instance.TASK.Add(__key, UserData.instance.newTaskData());
+				if(tasks[taskId].type == 2 && !(Util.TADAY.Equals(UserData.instance.TASK_TADAY))){
+					if(tasks[taskId].require == 0 || UserData.instance.TASK_COMPLETE.Contains(tasks[taskId].require)){
+						begin.Add(taskId);
+						Util.Call("_DATA_EYE_TASK_BEGIN_",taskId+"|"+3);
+						UserData.instance.TASK.Add(taskId, UserData.instance.newTaskData());
 					}
 				}
 			}
@@ -137,8 +137,8 @@ public class Task : UIDialogBase
 		bool hasDaily = false;
 		// The day is stamped only if a daily task exists, so with none the day check repeats on
 		// the next display.
-		foreach(int __t in UserData.instance.TASK.Keys){
-			if(Conf.task(__t).type == 2){
+		foreach(int taskId in UserData.instance.TASK.Keys){
+			if(Conf.task(taskId).type == 2){
 				hasDaily = true;
 			}
 		}
