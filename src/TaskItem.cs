@@ -27,21 +27,21 @@ public class TaskItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 
 	public void setData(int id){
 		taskId = id;
-		TaskVo __t = Conf.task (id);
+		TaskVo task = Conf.task (id);
 		// Targets 1 and 4 recompute progress live from level or building count instead of stored
 		// progress.
-		if (__t.target == 1) {
+		if (task.target == 1) {
 			UserData.instance.TASK[id]["num"] = (JsonData)UserData.instance.level;
 		}
-		if (__t.target == 4) {
-			UserData.instance.TASK[id]["num"] = (JsonData)UserData.instance.buildNum(__t.args1);
+		if (task.target == 4) {
+			UserData.instance.TASK[id]["num"] = (JsonData)UserData.instance.buildNum(task.args1);
 		}
-		string _num = "（"+UserData.instance.TASK[id]["num"]+"/"+__t.args2+"）";
-		__txt_name.text = __t.name + _num;
-		__txt_desc.text = __t.desc;
-		__txt_gold.text = __t.gold.ToString ();
-		__txt_exp.text = __t.exp.ToString ();
-		if (__t.type == 1) {
+		string _num = "（"+UserData.instance.TASK[id]["num"]+"/"+task.args2+"）";
+		__txt_name.text = task.name + _num;
+		__txt_desc.text = task.desc;
+		__txt_gold.text = task.gold.ToString ();
+		__txt_exp.text = task.exp.ToString ();
+		if (task.type == 1) {
 			__img_icon1.gameObject.SetActive(true);
 			__img_icon2.gameObject.SetActive(false);
 		} else {
@@ -61,7 +61,7 @@ public class TaskItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 	}
 
 	private void evt_submit_give(GameObject go, string args){
-		entity.TaskVo __t = Conf.task (taskId);
+		entity.TaskVo task = Conf.task (taskId);
 		Sound.Play ("TaskComplete");
 		// The reward dialog opens first; the actual rewards are granted in evt_close_callback when
 		// it closes.
@@ -70,21 +70,21 @@ public class TaskItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		// Only positive rewards are written, so the reward JSON lists just what this task grants.
 		JsonWriter jw = new JsonWriter ();
 		jw.WriteObjectStart ();
-		if (__t.exp > 0) {
+		if (task.exp > 0) {
 			jw.WritePropertyName("exp");
-			jw.Write(__t.exp);
+			jw.Write(task.exp);
 		}
-		if (__t.gold > 0) {
+		if (task.gold > 0) {
 			jw.WritePropertyName("gold");
-			jw.Write(__t.gold);
+			jw.Write(task.gold);
 		}
-		if (__t.diamond > 0) {
+		if (task.diamond > 0) {
 			jw.WritePropertyName("diamond");
-			jw.Write(__t.diamond);
+			jw.Write(task.diamond);
 		}
-		if (__t.itemId > 0) {
+		if (task.itemId > 0) {
 			jw.WritePropertyName("item");
-			jw.Write(__t.itemId);
+			jw.Write(task.itemId);
 		}
 		jw.WriteObjectEnd ();
 		Reward.instance.setData (JsonMapper.ToObject (jw.ToString ()));
@@ -99,19 +99,19 @@ public class TaskItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 	}
 
 	private void evt_close_callback(){
-		entity.TaskVo __t = Conf.task (taskId);
-		if(__t.exp > 0){
-			UserData.instance.addExp(__t.exp);
+		entity.TaskVo task = Conf.task (taskId);
+		if(task.exp > 0){
+			UserData.instance.addExp(task.exp);
 		}
-		if(__t.gold > 0){
-			UserData.instance.addGold(__t.gold);
+		if(task.gold > 0){
+			UserData.instance.addGold(task.gold);
 		}
-		if(__t.diamond > 0){
-			UserData.instance.addDiamond(__t.diamond);
+		if(task.diamond > 0){
+			UserData.instance.addDiamond(task.diamond);
 		}
-		if(__t.itemId > 0){
+		if(task.itemId > 0){
 			// One unit of the reward item is granted.
-			UserData.instance.addItem(__t.itemId,1);
+			UserData.instance.addItem(task.itemId,1);
 		}
 		// Rebuilds the list so the claimed row disappears and follow-up tasks can start.
 		Task.instance.refresh ();
