@@ -91,19 +91,19 @@ public class SpeedUpConfirm : UIDialogBase
 	public void setData(string _buildId){
 		SpeedType = 1;
 		buildId = _buildId;
-		BuildDataVo __b = UserData.instance.BUILD[buildId];
+		BuildDataVo build = UserData.instance.BUILD[buildId];
 		int itemId = 0;
 		// The icon shows what is being worked on: for type 4 the first queued work item, for type
 		// 1 args1, otherwise the building's first configured item.
-		if (__b.typeId == 4) {
-			itemId = __b.work [0];
-		} else if (__b.typeId == 1) {
-			itemId = __b.args1;
+		if (build.typeId == 4) {
+			itemId = build.work [0];
+		} else if (build.typeId == 1) {
+			itemId = build.args1;
 		} else {
-			itemId =Conf.build(__b.staticId).itemId1;
+			itemId =Conf.build(build.staticId).itemId1;
 		}
-		ItemVo __i = Conf.item (itemId);
-		Atlas.setName (__img_icon, __i.icon, 80);
+		ItemVo item = Conf.item (itemId);
+		Atlas.setName (__img_icon, item.icon, 80);
 
 		update ();
 		Guide.instance.OpenSpeedUpConfirm();
