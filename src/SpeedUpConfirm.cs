@@ -58,8 +58,8 @@ public class SpeedUpConfirm : UIDialogBase
 		} else if (SpeedType == 2 && types == 1) {
 			// Remaining seconds are elapsed time since ctime subtracted from total; the price is
 			// one diamond per started 900 seconds, e.g. 1801 seconds left costs 3.
-			int seconde = total - (Util.dt2time () - ctime);
-			int pay = Mathf.CeilToInt (seconde / 900.0f);
+			int remaining = total - (Util.dt2time () - ctime);
+			int pay = Mathf.CeilToInt (remaining / 900.0f);
 			if (UserData.instance.diamond < pay) {
 				UIDialog.instance.tips ("钻石不足");
 				return;
@@ -128,13 +128,13 @@ public class SpeedUpConfirm : UIDialogBase
 			__txt_submit2.text = UserData.instance.BUILD[buildId].aPrice().ToString();
 			__img_slider.fillAmount = UserData.instance.BUILD [buildId].fillAmount;
 		} else if (SpeedType == 2) {
-			int seconde = total - (Util.dt2time () - ctime);
+			int remaining = total - (Util.dt2time () - ctime);
 
-			__txt_cdtime.text = Util.sec2cd (seconde);
+			__txt_cdtime.text = Util.sec2cd (remaining);
 			// Elapsed over total gives the bar fill; total must be non-zero.
 			__img_slider.fillAmount =(float) (Util.dt2time () - ctime)/total;
 
-			string msg = Mathf.CeilToInt (seconde / 900.0f).ToString ();
+			string msg = Mathf.CeilToInt (remaining / 900.0f).ToString ();
 			// Both buttons show the same price for area clearing, since there is one cost.
 			__txt_submit2.text = __txt_submit1.text = msg;
 		}
