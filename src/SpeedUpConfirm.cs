@@ -134,9 +134,9 @@ public class SpeedUpConfirm : UIDialogBase
 			// Elapsed over total gives the bar fill; total must be non-zero.
 			__img_slider.fillAmount =(float) (Util.dt2time () - ctime)/total;
 
-			string msg = Mathf.CeilToInt (remaining / 900.0f).ToString ();
+			string price = Mathf.CeilToInt (remaining / 900.0f).ToString ();
 			// Both buttons show the same price for area clearing, since there is one cost.
-			__txt_submit2.text = __txt_submit1.text = msg;
+			__txt_submit2.text = __txt_submit1.text = price;
 		}
 	}
 
