@@ -43,16 +43,16 @@ public class SpeedUpConfirm : UIDialogBase
 	private void evt_speed_up (GameObject go, string args)
 	{
 		Sound.Play ("ButtonOn");
-		bool flag = false;
+		bool spedUp = false;
 		// SpeedType 1 charges through the building's own speedup, and the dialog closes only when
 		// it reports success.
 		if (SpeedType == 1) {
 			if (args.Equals ("sig")) {
-				flag = UserData.instance.BUILD [buildId].speedup (false);
+				spedUp = UserData.instance.BUILD [buildId].speedup (false);
 			} else {
-				flag = UserData.instance.BUILD [buildId].speedup (true);
+				spedUp = UserData.instance.BUILD [buildId].speedup (true);
 			}
-			if (flag) {
+			if (spedUp) {
 				Guide.instance.DoSpeed();
 			}
 		} else if (SpeedType == 2 && types == 1) {
@@ -81,9 +81,9 @@ public class SpeedUpConfirm : UIDialogBase
 			UIStatus.instance.update ();
 			Adorn.instance.refresh ();
 
-			flag = true;
+			spedUp = true;
 		}
-		if (flag) {
+		if (spedUp) {
 			UIDialog.instance.hide ("UI_DIALOG_SPEED_UP_CONFIRM");
 		}
 	}
