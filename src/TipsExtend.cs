@@ -43,12 +43,12 @@ public class TipsExtend : UIDialogBase
 
 	private void evt_submit(GameObject go, string args){
 		if (area.Equals ("e")) {
-			int __repair = 500000;
-			if(UserData.instance.gold < __repair){
+			int repairCost = 500000;
+			if(UserData.instance.gold < repairCost){
 				UIDialog.instance.tips("金币不足");
 				return;
 			}
-			UserData.instance.addGold(__repair * -1);
+			UserData.instance.addGold(repairCost * -1);
 			// Bridge status 2 marks it repaired before openBridge runs.
 			UserData.instance.bridge["status"] = (JsonData)2;
 			Adorn.instance.openBridge();
