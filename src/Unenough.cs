@@ -41,21 +41,21 @@ public class Unenough : UIDialogBase
 			__go_mode1.SetActive(true);
 			__go_mode2.SetActive(false);
 			foreach (int k in ids.Keys) {
-				ItemVo __item = Conf.item(k);
-				Dictionary<int,BuildVo> __buildList = BaseEntity<BuildVo>.list;
+				ItemVo item = Conf.item(k);
+				Dictionary<int,BuildVo> builds = BaseEntity<BuildVo>.list;
 				string name = string.Empty;
 				// The first building producing the item via itemId1 to itemId8 gives the hint;
 				// none leaves the name empty.
-				foreach (int kk in __buildList.Keys) {
-					if(__buildList[kk].itemId1 == k || __buildList[kk].itemId2 == k || __buildList[kk].itemId3 == k || __buildList[kk].itemId4 == k || __buildList[kk].itemId5 == k || __buildList[kk].itemId6 == k || __buildList[kk].itemId7 == k || __buildList[kk].itemId8 == k){
-						name = __buildList[kk].name;
+				foreach (int kk in builds.Keys) {
+					if(builds[kk].itemId1 == k || builds[kk].itemId2 == k || builds[kk].itemId3 == k || builds[kk].itemId4 == k || builds[kk].itemId5 == k || builds[kk].itemId6 == k || builds[kk].itemId7 == k || builds[kk].itemId8 == k){
+						name = builds[kk].name;
 						break;
 					}
 				}
-				Atlas.setName(__img_m1_icon, __item.icon, 120);
-				__txt_m1_name.text = "缺少<color=#990000>"+__item.name+"</color>";
+				Atlas.setName(__img_m1_icon, item.icon, 120);
+				__txt_m1_name.text = "缺少<color=#990000>"+item.name+"</color>";
 				__txt_m1_nums.text = "x"+ids[k];
-				__txt_m1_tips.text = "<color=#990000>"+__item.name+"</color>可以在<color=#990000>"+name+"</color>获得";
+				__txt_m1_tips.text = "<color=#990000>"+item.name+"</color>可以在<color=#990000>"+name+"</color>获得";
 				// Only the first missing item is shown in mode 1.
 				break;
 			}
@@ -68,13 +68,13 @@ public class Unenough : UIDialogBase
 			int index = 0;
 			foreach (int k in ids.Keys) {
 				__go_items[index].SetActive(true);
-				entity.ItemVo __item = Conf.item (k);
-				price += __item.diamond * ids[k];
+				entity.ItemVo item = Conf.item (k);
+				price += item.diamond * ids[k];
 
-				Image __icon = __go_items[index].transform.FindChild("ItemIcon").GetComponent<Image>();
-				Atlas.setName(__icon, __item.icon,70);
-				Text __name = __go_items[index].transform.FindChild("ItemName").GetComponent<Text>();
-				__name.text = __item.name+"<color=#990000>x"+ids[k]+"</color>";
+				Image icon = __go_items[index].transform.FindChild("ItemIcon").GetComponent<Image>();
+				Atlas.setName(icon, item.icon,70);
+				Text label = __go_items[index].transform.FindChild("ItemName").GetComponent<Text>();
+				label.text = item.name+"<color=#990000>x"+ids[k]+"</color>";
 
 				
 				index++;
