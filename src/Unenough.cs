@@ -43,19 +43,19 @@ public class Unenough : UIDialogBase
 			foreach (int k in ids.Keys) {
 				ItemVo item = Conf.item(k);
 				Dictionary<int,BuildVo> builds = BaseEntity<BuildVo>.list;
-				string name = string.Empty;
+				string buildName = string.Empty;
 				// The first building producing the item via itemId1 to itemId8 gives the hint;
 				// none leaves the name empty.
 				foreach (int kk in builds.Keys) {
 					if(builds[kk].itemId1 == k || builds[kk].itemId2 == k || builds[kk].itemId3 == k || builds[kk].itemId4 == k || builds[kk].itemId5 == k || builds[kk].itemId6 == k || builds[kk].itemId7 == k || builds[kk].itemId8 == k){
-						name = builds[kk].name;
+						buildName = builds[kk].name;
 						break;
 					}
 				}
 				Atlas.setName(__img_m1_icon, item.icon, 120);
 				__txt_m1_name.text = "缺少<color=#990000>"+item.name+"</color>";
 				__txt_m1_nums.text = "x"+ids[k];
-				__txt_m1_tips.text = "<color=#990000>"+item.name+"</color>可以在<color=#990000>"+name+"</color>获得";
+				__txt_m1_tips.text = "<color=#990000>"+item.name+"</color>可以在<color=#990000>"+buildName+"</color>获得";
 				// Only the first missing item is shown in mode 1.
 				break;
 			}
