@@ -52,22 +52,22 @@ public class SetNickname : MonoBehaviour
             UIDialog.instance.tips("需要输入一个响亮的昵称哟！");
             return;
         }
-        Dictionary<string, string> xdic = new Dictionary<string, string>();
-        xdic.Add("nickname", this.__txt_nickname.text);
-        xdic.Add("gender", this.gender);
-        Recv.send(2007, libs.util.Json.encode(xdic), delegate(string[] res)
+        Dictionary<string, string> request = new Dictionary<string, string>();
+        request.Add("nickname", this.__txt_nickname.text);
+        request.Add("gender", this.gender);
+        Recv.send(2007, libs.util.Json.encode(request), delegate(string[] res)
         {
             // The response may hold several messages; only the first op 2007 reply with a code is
             // handled.
             for (int i = 0; i < res.Length; i++)
             {
-                Parse xparse = libs.util.Json.parse(res[i]);
-                if (xparse.op.Equals("2007") && xparse.msg.Inst_Object.ContainsKey("code"))
+                Parse parse = libs.util.Json.parse(res[i]);
+                if (parse.op.Equals("2007") && parse.msg.Inst_Object.ContainsKey("code"))
                 {
-                    int xcode = int.Parse(xparse.msg["code"].ToString());
+                    int code = int.Parse(parse.msg["code"].ToString());
                     // Code 1 means the name was accepted; any other code is treated as the name
                     // being already taken.
-                    if (xcode == 1)
+                    if (code == 1)
                     {
                         UserData.instance.nickname = __txt_nickname.text;
                         UserData.instance.gender = int.Parse(gender);
