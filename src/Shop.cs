@@ -28,15 +28,15 @@ public partial class Shop : UIDialogBase {
         instance = this;
         Util.o(__btn_close).press(evt_hide_window, "UI_DIALOG_SHOP");
         rectTransform = __go_scroll.GetComponent<RectTransform>();
-        Toggle[] xs = __tr_toggle_group.GetComponentsInChildren<Toggle>();
-        for (int i = 0; i < xs.Length; i++)
+        Toggle[] toggles = __tr_toggle_group.GetComponentsInChildren<Toggle>();
+        for (int i = 0; i < toggles.Length; i++)
         {
-            TabItem xb = xs[i].gameObject.AddComponent<TabItem>();
-            xb.index = i + 1;
-            xb.selectCallback = select;
-            if (xb.index == focusLabelId)
+            TabItem tab = toggles[i].gameObject.AddComponent<TabItem>();
+            tab.index = i + 1;
+            tab.selectCallback = select;
+            if (tab.index == focusLabelId)
             {
-                xb.selected();
+                tab.selected();
             }
         }
         cloudTween();
