@@ -48,11 +48,11 @@ public partial class Shop : UIDialogBase {
     {
         this.select(focusLabelId);
     }
-    void select(int lableId)
+    void select(int labelId)
     {
         __go_content.SetActive(false);
         __go_loading.SetActive(true);
-        toggle_disable(lableId);
+        toggle_disable(labelId);
     }
     /// <summary>
     /// About every 0.1 s, entries further from the scroll view's centre than one view width are
