@@ -93,8 +93,8 @@ public partial class Shop : UIDialogBase {
         for (int i = 0; i < __go_content.transform.childCount; i++)
             GameObject.Destroy(__go_content.transform.GetChild(i).gameObject);
 
-        Dictionary<int, StoreVo> dicX = new Dictionary<int, StoreVo>();
-        Dictionary<int, StoreVo> disY = new Dictionary<int, StoreVo>();
+        Dictionary<int, StoreVo> entries = new Dictionary<int, StoreVo>();
+        Dictionary<int, StoreVo> soldOut = new Dictionary<int, StoreVo>();
 
         foreach (int i in dic.Keys)
         {
@@ -116,25 +116,25 @@ public partial class Shop : UIDialogBase {
                 }
                 if (b)
                 {
-                    disY.Add(i, dic[i]);
+                    soldOut.Add(i, dic[i]);
                 }
                 else
                 {
-                    dicX.Add(i, dic[i]);
+                    entries.Add(i, dic[i]);
                 }
             }
         }
-        foreach (int i in disY.Keys)
+        foreach (int i in soldOut.Keys)
         {
-            dicX.Add(i, disY[i]);
+            entries.Add(i, soldOut[i]);
         }
-        Debug.Log("data.Count: " + dicX.Count);
+        Debug.Log("data.Count: " + entries.Count);
         float itemWidth = __go_item.GetComponent<RectTransform>().rect.width;
         // The content width is item width times item count; for example 6 items 200 wide make it
         // 1200 wide.
-        __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth * dicX.Count, 0);
+        __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth * entries.Count, 0);
         int ix = 0;
-        foreach (int i in dicX.Keys)
+        foreach (int i in entries.Keys)
         {
             GameObject go = GameObject.Instantiate(__go_item);
             go.name = i.ToString();
