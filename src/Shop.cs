@@ -100,21 +100,21 @@ public partial class Shop : UIDialogBase {
         {
             if (focusLabelId == dic[i].lableId && dic[i].typeId > 0)
             {
-                bool b = false;
+                bool atLimit = false;
                 // Types 7 and 8 go to the end once one is built, and type 6 once five are owned,
                 // matching the limits ShopItem enforces.
                 if (dic[i].typeId == 7 || dic[i].typeId == 8)
                 {
                     if (UserData.instance.buildNum(dic[i].itemId) > 0)
                     {
-                        b = true;
+                        atLimit = true;
                     }
                 }
                 if (dic[i].typeId == 6 && UserData.instance.petNum(dic[i].itemId) >= 5)
                 {
-                    b = true;
+                    atLimit = true;
                 }
-                if (b)
+                if (atLimit)
                 {
                     soldOut.Add(i, dic[i]);
                 }
