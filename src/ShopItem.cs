@@ -41,24 +41,24 @@ public class ShopItem : MonoBehaviour,IPointerClickHandler,IPointerDownHandler,I
         storeId = id;
         unlock = 0;
         __txt_title.text = vo.name;
-        string xicon = string.Empty;
+        string icon = string.Empty;
         
         buildId = vo.itemId;
         __go_unlock.SetActive(true);
         // Types 1 and 6 are roles; 2, 4, 5, 7, 8 and 9 are buildings; 3 is an item.
         if (vo.typeId == 1 || vo.typeId == 6)
         {
-            xicon = Conf.role(vo.itemId).icon;
-            RoleVo xr = Conf.role(vo.itemId);
-            if (xr.unlock <= UserData.instance.level)
+            icon = Conf.role(vo.itemId).icon;
+            RoleVo role = Conf.role(vo.itemId);
+            if (role.unlock <= UserData.instance.level)
             {
                 __go_unlock.SetActive(false);
             }
             else
             {
 
-                __go_unlock.transform.FindChild("UnlockVal").GetComponent<Text>().text = xr.unlock + "级解锁";
-                unlock = xr.unlock;
+                __go_unlock.transform.FindChild("UnlockVal").GetComponent<Text>().text = role.unlock + "级解锁";
+                unlock = role.unlock;
             }
             // Type 6 is shown as owned once five are held, the same limit checked on click.
             if (vo.typeId == 6 && UserData.instance.petNum(buildId)>=5)
@@ -75,16 +75,16 @@ public class ShopItem : MonoBehaviour,IPointerClickHandler,IPointerDownHandler,I
         }
         else if (vo.typeId == 2 || vo.typeId == 4 || vo.typeId == 5 || vo.typeId == 7 || vo.typeId == 8 || vo.typeId == 9)
         {
-            BuildVo xb = Conf.build(vo.itemId);
-            xicon = xb.icon;
-            if (xb.unlock <= UserData.instance.level)
+            BuildVo build = Conf.build(vo.itemId);
+            icon = build.icon;
+            if (build.unlock <= UserData.instance.level)
             {
                 __go_unlock.SetActive(false);
             }
             else
             {
-                __go_unlock.transform.FindChild("UnlockVal").GetComponent<Text>().text = xb.unlock + "级解锁";
-                unlock = xb.unlock;
+                __go_unlock.transform.FindChild("UnlockVal").GetComponent<Text>().text = build.unlock + "级解锁";
+                unlock = build.unlock;
             }
             if (vo.typeId == 2)
             {
@@ -104,15 +104,15 @@ public class ShopItem : MonoBehaviour,IPointerClickHandler,IPointerDownHandler,I
             // using hstime.
             if (vo.typeId == 9)
             {
-                __txt_happy.text = "+" + xb.hatime + "/小时";
+                __txt_happy.text = "+" + build.hatime + "/小时";
             }
             else
             {
-                __txt_happy.text = "-" + xb.hstime + "/小时";
+                __txt_happy.text = "-" + build.hstime + "/小时";
             }
-            __txt_time.text = Util.sec2cd(xb.ctime);
-            __txt_size.text = xb.sx + "x" + xb.sy;
-            __txt_complete.text = xb.complete.ToString();
+            __txt_time.text = Util.sec2cd(build.ctime);
+            __txt_size.text = build.sx + "x" + build.sy;
+            __txt_complete.text = build.complete.ToString();
             // Types 7 and 8 can be bought once, so the owned badge appears once one exists.
             if (vo.typeId == 7 || vo.typeId == 8)
             {
@@ -131,23 +131,23 @@ public class ShopItem : MonoBehaviour,IPointerClickHandler,IPointerDownHandler,I
         }
         else if (vo.typeId == 3)
         {
-            ItemVo xi = Conf.item(vo.itemId);
-            xicon = xi.icon;
-            if (xi.unlock <= UserData.instance.level)
+            ItemVo item = Conf.item(vo.itemId);
+            icon = item.icon;
+            if (item.unlock <= UserData.instance.level)
             {
                 __go_unlock.SetActive(false);
             }
             else
             {
-                __go_unlock.transform.FindChild("UnlockVal").GetComponent<Text>().text = xi.unlock + "级解锁";
-                unlock = xi.unlock;
+                __go_unlock.transform.FindChild("UnlockVal").GetComponent<Text>().text = item.unlock + "级解锁";
+                unlock = item.unlock;
             }
             __txt_happy.text = "0";
-            __txt_time.text = Util.sec2cd(xi.ctime);
+            __txt_time.text = Util.sec2cd(item.ctime);
             __txt_size.text = "1x1";
             __txt_complete.text = "0";
         }
-        common.Atlas.setName(__img_icon, xicon,120);
+        common.Atlas.setName(__img_icon, icon,120);
         // Role price depends on how many are already held: the key is store id times 100 plus
         // count, with a count of 0 treated as 1. For example, store 12 with 3 held looks up 1203.
         if (vo.typeId == 1 || vo.typeId == 6)
