@@ -154,9 +154,9 @@ public class ShopItem : MonoBehaviour,IPointerClickHandler,IPointerDownHandler,I
         {
             int num = UserData.instance.petNum(vo.itemId);
             if (num <= 0) num = 1;
-            int id2 = vo.id * 100 + num;
-            int nn = Conf.roleprice(id2).money;
-            __txt_price.text = nn.ToString();
+            int priceId = vo.id * 100 + num;
+            int price = Conf.roleprice(priceId).money;
+            __txt_price.text = price.ToString();
         }else
         {
             __txt_price.text = vo.price.ToString();
