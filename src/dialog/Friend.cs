@@ -123,7 +123,7 @@ namespace dialog
                         {
                             // Only the first returned user is shown.
                             foreach(string key in parse.msg.Inst_Object.Keys){
-                                showDetial(int.Parse(key), parse.msg[key]);
+                                showDetail(int.Parse(key), parse.msg[key]);
                                 break;
                             }
                         }
@@ -137,7 +137,7 @@ namespace dialog
             });
         }
 
-        private void showDetial(int userId, JsonData msg)
+        private void showDetail(int userId, JsonData msg)
         {
             UIDialog.instance.show("UI_DIALOG_USER_DETAIL");
             UserDetail.instance.setData(userId, int.Parse(msg["gender"].ToString()), int.Parse(msg["level"].ToString()), int.Parse(msg["vip"].ToString()), int.Parse(msg["buildCount"].ToString()), msg["nickname"].ToString(), msg["sign"].ToString());
