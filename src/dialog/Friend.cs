@@ -195,9 +195,9 @@ namespace dialog
             __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, height * Mathf.CeilToInt(data.Count / 5f));//设置行数
             // FRIEND is rebuilt from this reply, so the count text matches the grid.
             UserData.instance.FRIEND.Clear();
-            int rown = 0;
+            int row = 0;
             int index = 0;
-            int rowindex = 0;
+            int col = 0;
             //保存数据
             foreach (string roleId in data.Keys)
             {
@@ -212,16 +212,16 @@ namespace dialog
                     int.Parse(data[roleId]["buildCount"].ToString()),
                     data[roleId]["nickname"].ToString(),
                     data[roleId]["sign"].ToString());
-                o.transform.localPosition = new Vector3(width * rowindex, rown * height * -1, 0);
+                o.transform.localPosition = new Vector3(width * col, row * height * -1, 0);
                 o.transform.localScale = __go_item.transform.localScale;
-                rowindex++;
+                col++;
                 index++;
                 // After the fifth cell in a row, the next one starts a new row at x = 0.
                 if (index == 5)
                 {
-                    rown++;
+                    row++;
                     index = 0;
-                    rowindex = 0;
+                    col = 0;
                 }
                 elemList.Add(o);
             }
