@@ -199,19 +199,19 @@ namespace dialog
             int index = 0;
             int col = 0;
             //保存数据
-            foreach (string roleId in data.Keys)
+            foreach (string userId in data.Keys)
             {
                 GameObject o = GameObject.Instantiate(__go_item);
-                o.name = roleId;
-                UserData.instance.FRIEND.Add(roleId, data[roleId]);
+                o.name = userId;
+                UserData.instance.FRIEND.Add(userId, data[userId]);
                 o.transform.SetParent(__go_content.transform);
-                o.GetComponent<FriendItem>().setData(int.Parse(roleId), 
-                    int.Parse(data[roleId]["gender"].ToString()), 
-                    int.Parse(data[roleId]["level"].ToString()), 
-                    int.Parse(data[roleId]["vip"].ToString()), 
-                    int.Parse(data[roleId]["buildCount"].ToString()),
-                    data[roleId]["nickname"].ToString(),
-                    data[roleId]["sign"].ToString());
+                o.GetComponent<FriendItem>().setData(int.Parse(userId), 
+                    int.Parse(data[userId]["gender"].ToString()), 
+                    int.Parse(data[userId]["level"].ToString()), 
+                    int.Parse(data[userId]["vip"].ToString()), 
+                    int.Parse(data[userId]["buildCount"].ToString()),
+                    data[userId]["nickname"].ToString(),
+                    data[userId]["sign"].ToString());
                 o.transform.localPosition = new Vector3(width * col, row * height * -1, 0);
                 o.transform.localScale = __go_item.transform.localScale;
                 col++;
