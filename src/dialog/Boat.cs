@@ -76,10 +76,10 @@ namespace dialog
 				foreach(int key in elemList.Keys)
 				{
 					float x = Mathf.Abs(rectTransform.InverseTransformPoint(elemList[key].transform.position).x);
-					bool conf = x < rectTransform.rect.width; 
-					if(conf != elemList[key].gameObject.activeSelf)
+					bool visible = x < rectTransform.rect.width; 
+					if(visible != elemList[key].gameObject.activeSelf)
 					{
-						elemList[key].gameObject.SetActive(conf);
+						elemList[key].gameObject.SetActive(visible);
 					}
 				}
 			}
@@ -114,10 +114,10 @@ namespace dialog
 			{
 				for(int i = 0; i < res.Length; i++)
 				{
-					Parse obj = Json.parse(res[i]);
-					if(obj.op.Equals("9001"))
+					Parse parse = Json.parse(res[i]);
+					if(parse.op.Equals("9001"))
 					{
-						JsonData msg = obj.msg;
+						JsonData msg = parse.msg;
 						UserData.instance.BOAT.Clear();
 						if(msg.Inst_Object.ContainsKey("list") && msg["list"].IsObject)
 						{
