@@ -190,17 +190,17 @@ public partial class UIDialog : MonoBehaviour {
 	}
 
 	void invoke_close(){
-		bool flag = false;
+		bool anyOpen = false;
 		foreach(string key in this.dict.Keys){
 			// The mask stays on while any other dialog is still active.
 			if(this.dict[key].activeSelf){
-				flag = true;
+				anyOpen = true;
 				break;
 			}
 		}
-		this.__go_mask.SetActive(flag);
+		this.__go_mask.SetActive(anyOpen);
 		// The flag stays set while other dialogs remain open.
-		DIALOG_IS_OPEN = flag;
+		DIALOG_IS_OPEN = anyOpen;
 	}
 
 	public delegate void DIALOG_CLOSE_EVENT();
