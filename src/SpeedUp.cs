@@ -43,8 +43,8 @@ public class SpeedUp : UIDialogBase {
         {
             itemId = Conf.build(vo.staticId).itemId1;
         }
-        ItemVo iv = Conf.item(itemId);
-        Atlas.setName(__img_icon, iv.icon,80);
+        ItemVo item = Conf.item(itemId);
+        Atlas.setName(__img_icon, item.icon,80);
         // The camera moves to 64 units above the building; xx and yy then come out as 0 and -64,
         // placing the popup that far from the anchor.
         float x = vo.go.transform.localPosition.x;
