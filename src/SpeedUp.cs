@@ -83,8 +83,8 @@ public class SpeedUp : UIDialogBase {
         {
             // Remaining time is the duration minus the time since the start; for example, started
             // 3000 s ago gives 15000 s left and a fill of 3000/18000.
-            int xt = total - (Util.dt2time() - ctime);
-            __txt_cdtime.text = Util.sec2cd(xt);
+            int remaining = total - (Util.dt2time() - ctime);
+            __txt_cdtime.text = Util.sec2cd(remaining);
             __img_slider.fillAmount = (float)(Util.dt2time() - ctime) / (float)total;
         }
     }
