@@ -22,13 +22,13 @@ public class StorageItem : MonoBehaviour, IPointerClickHandler, IPointerDownHand
 	int itemId = -1;
 	int type = 1;
 
-	public void setData(int id, int num, int rule, int _type){
+	public void setData(int id, int num, int iconSize, int _type){
 		this.itemId = id;
 		this.type = _type;
 		__go_num.SetActive(true);
 		__img_icon.gameObject.SetActive(true);
 		ItemVo vo = Conf.item(id);
-		common.Atlas.setName(__img_icon, vo.icon, rule);
+		common.Atlas.setName(__img_icon, vo.icon, iconSize);
 		// A zero or negative count is drawn in red; any positive count uses the normal brown.
 		if(num <= 0){
 			__txt_num.color = new Color(1.0f, 0, 0);
