@@ -136,12 +136,12 @@ public class Order : MonoBehaviour
 			rate.Add(4, 7);
 			rate.Add(5, 3);
 			for (int i = 0; i < maxOrder ; i++) {                            
-				Dictionary<int, int> temp = new Dictionary<int, int>();
+				Dictionary<int, int> candidates = new Dictionary<int, int>();
 				foreach(int key in dict.Keys){
 					// An order template is a candidate only while the player level lies inside its
 					// unlock..uplock range, both ends inclusive.
 					if(level >= dict[key].unlock && level <= dict[key].uplock){
-						temp.Add(key, 1);
+						candidates.Add(key, 1);
 					}
 				}
 				int star = Util.rand(rate);
@@ -157,7 +157,7 @@ public class Order : MonoBehaviour
 				}
 				int exp = 0;
 				int gold = 0;
-				List<int> list = Util.rands(temp, max, true);
+				List<int> list = Util.rands(candidates, max, true);
 				JsonWriter p = new JsonWriter();
 				p.WriteArrayStart();
 				for (int j = 0; j < list.Count; j++) {
