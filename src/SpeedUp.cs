@@ -45,13 +45,13 @@ public class SpeedUp : UIDialogBase {
         }
         ItemVo item = Conf.item(itemId);
         Atlas.setName(__img_icon, item.icon,80);
-        // The camera moves to 64 units above the building; xx and yy then come out as 0 and -64,
+        // The camera moves to 64 units above the building; offsetX and offsetY then come out as 0 and -64,
         // placing the popup that far from the anchor.
         float x = vo.go.transform.localPosition.x;
         float y = vo.go.transform.localPosition.y + 64f;
-        float xx = (x - vo.go.transform.localPosition.x) * -1f;
-        float yy = (y - vo.go.transform.localPosition.y) * -1f;
-        gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(xx, yy);
+        float offsetX = (x - vo.go.transform.localPosition.x) * -1f;
+        float offsetY = (y - vo.go.transform.localPosition.y) * -1f;
+        gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(offsetX, offsetY);
         Build.instance.__go_camera.transform.DOLocalMove(new Vector3(x, y), 0.3f);
         this.update();
         Guide.instance.OpenSpeedUp();
