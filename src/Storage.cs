@@ -28,7 +28,7 @@ public class Storage : MonoBehaviour
 	private float updateDelay;
 	private int total;
 	
-	private Dictionary<int, StorageItem> data = new Dictionary<int, StorageItem>();
+	private Dictionary<int, StorageItem> slotByItem = new Dictionary<int, StorageItem>();
 	
 	private List<StorageItem> elemList = new List<StorageItem>();
 	
@@ -124,8 +124,8 @@ public class Storage : MonoBehaviour
 
 	public void refresh(int itemId){
 		// Known items only update their slot; a newly owned item forces a full relayout.
-		if(instance.data.ContainsKey(itemId)){
-			instance.data [itemId].refresh ();
+		if(instance.slotByItem.ContainsKey(itemId)){
+			instance.slotByItem [itemId].refresh ();
 		}else{
 			displayStorage(1,null);
 		}
@@ -139,7 +139,7 @@ public class Storage : MonoBehaviour
 	/// type lists all owned items. Items of typeId 2 are left out. ids is read only for type 2.
 	/// </summary>
 	public void displayStorage(int type,List<int> ids){
-		data.Clear();
+		slotByItem.Clear();
 		int count = 0;
 		List<int> itemIds = new List<int>();
 		if (type == 2) {
@@ -172,7 +172,7 @@ public class Storage : MonoBehaviour
 				}
 			}
 			elemList [count].setData (itemId, itemNum, 90, 1);
-			data.Add(itemId,elemList[count]);
+			slotByItem.Add(itemId,elemList[count]);
 			count++;
 			// Items beyond the slot count are not shown.
 			if (count >= elemList.Count) {
@@ -184,7 +184,7 @@ public class Storage : MonoBehaviour
 			elemList[i].clear();
 		}
 		// Blinking slots whose count is zero are excluded from the used capacity.
-		__txt_capacity.text = (data.Count-emptyBlinking) + "/" + total;
+		__txt_capacity.text = (slotByItem.Count-emptyBlinking) + "/" + total;
 		__go_loading.SetActive (false);
 	}
 
