@@ -31,7 +31,7 @@ public class Order : MonoBehaviour
 		int now = Util.dt2time ();
 		for (int i = 0; i < UserData.instance.ORDER.Count; i++) {
 			if(now - UserData.instance.ORDER[i].stime > UserData.instance.ORDER[i].delay){
-				GameObject go = (GameObject)Instantiate(__go_spine);
+				GameObject go = Instantiate(__go_spine);
 				go.SetActive(true);
 				go.transform.SetParent(transform); 
 				go.transform.localScale = new Vector3(100,100,1);
@@ -70,7 +70,7 @@ public class Order : MonoBehaviour
 				if(now - UserData.instance.ORDER[i].stime > UserData.instance.ORDER[i].delay && !UserData.instance.ORDER[i].show){
 					OrderRole order = UserData.instance.ORDER[i];
 					if(order.skeleton == null) {
-						GameObject go = (GameObject)Instantiate(Worker.instance.__go_spine);
+						GameObject go = Instantiate(Worker.instance.__go_spine);
 						go.SetActive(true);
 						go.transform.SetParent(transform); 
 						go.transform.localScale = new Vector3(100,100,1);
@@ -136,12 +136,12 @@ public class Order : MonoBehaviour
 			rate.Add(4, 7);
 			rate.Add(5, 3);
 			for (int i = 0; i < maxOrder ; i++) {                            
-				Dictionary<int, int> temp = new Dictionary<int, int>();
+				Dictionary<int, int> candidates = new Dictionary<int, int>();
 				foreach(int key in dict.Keys){
 					// An order template is a candidate only while the player level lies inside its
 					// unlock..uplock range, both ends inclusive.
 					if(level >= dict[key].unlock && level <= dict[key].uplock){
-						temp.Add(key, 1);
+						candidates.Add(key, 1);
 					}
 				}
 				int star = Util.rand(rate);
@@ -157,7 +157,7 @@ public class Order : MonoBehaviour
 				}
 				int exp = 0;
 				int gold = 0;
-				List<int> list = Util.rands(temp, max, true);
+				List<int> list = Util.rands(candidates, max, true);
 				JsonWriter p = new JsonWriter();
 				p.WriteArrayStart();
 				for (int j = 0; j < list.Count; j++) {
@@ -215,7 +215,7 @@ public class Order : MonoBehaviour
 				// Taken before Add, so this equals the index the order will occupy minus one.
 				order.atIndex = UserData.instance.ORDER.Count-1;
 
-				GameObject go = (GameObject)Instantiate(Worker.instance.__go_spine);
+				GameObject go = Instantiate(Worker.instance.__go_spine);
 				go.SetActive(true);
 				go.transform.SetParent(transform); 
 				go.transform.localScale = new Vector3(100,100,1);

@@ -28,15 +28,15 @@ public partial class Shop : UIDialogBase {
         instance = this;
         Util.o(__btn_close).press(evt_hide_window, "UI_DIALOG_SHOP");
         rectTransform = __go_scroll.GetComponent<RectTransform>();
-        Toggle[] xs = __tr_toggle_group.GetComponentsInChildren<Toggle>();
-        for (int i = 0; i < xs.Length; i++)
+        Toggle[] toggles = __tr_toggle_group.GetComponentsInChildren<Toggle>();
+        for (int i = 0; i < toggles.Length; i++)
         {
-            TabItem xb = xs[i].gameObject.AddComponent<TabItem>();
-            xb.index = i + 1;
-            xb.selectCallback = select;
-            if (xb.index == focusLabelId)
+            TabItem tab = toggles[i].gameObject.AddComponent<TabItem>();
+            tab.index = i + 1;
+            tab.selectCallback = select;
+            if (tab.index == focusLabelId)
             {
-                xb.selected();
+                tab.selected();
             }
         }
         cloudTween();
@@ -48,11 +48,11 @@ public partial class Shop : UIDialogBase {
     {
         this.select(focusLabelId);
     }
-    void select(int lableId)
+    void select(int labelId)
     {
         __go_content.SetActive(false);
         __go_loading.SetActive(true);
-        toggle_disable(lableId);
+        toggle_disable(labelId);
     }
     /// <summary>
     /// About every 0.1 s, entries further from the scroll view's centre than one view width are
@@ -93,48 +93,48 @@ public partial class Shop : UIDialogBase {
         for (int i = 0; i < __go_content.transform.childCount; i++)
             GameObject.Destroy(__go_content.transform.GetChild(i).gameObject);
 
-        Dictionary<int, StoreVo> dicX = new Dictionary<int, StoreVo>();
-        Dictionary<int, StoreVo> disY = new Dictionary<int, StoreVo>();
+        Dictionary<int, StoreVo> entries = new Dictionary<int, StoreVo>();
+        Dictionary<int, StoreVo> soldOut = new Dictionary<int, StoreVo>();
 
         foreach (int i in dic.Keys)
         {
             if (focusLabelId == dic[i].lableId && dic[i].typeId > 0)
             {
-                bool b = false;
+                bool atLimit = false;
                 // Types 7 and 8 go to the end once one is built, and type 6 once five are owned,
                 // matching the limits ShopItem enforces.
                 if (dic[i].typeId == 7 || dic[i].typeId == 8)
                 {
                     if (UserData.instance.buildNum(dic[i].itemId) > 0)
                     {
-                        b = true;
+                        atLimit = true;
                     }
                 }
                 if (dic[i].typeId == 6 && UserData.instance.petNum(dic[i].itemId) >= 5)
                 {
-                    b = true;
+                    atLimit = true;
                 }
-                if (b)
+                if (atLimit)
                 {
-                    disY.Add(i, dic[i]);
+                    soldOut.Add(i, dic[i]);
                 }
                 else
                 {
-                    dicX.Add(i, dic[i]);
+                    entries.Add(i, dic[i]);
                 }
             }
         }
-        foreach (int i in disY.Keys)
+        foreach (int i in soldOut.Keys)
         {
-            dicX.Add(i, disY[i]);
+            entries.Add(i, soldOut[i]);
         }
-        Debug.Log("data.Count: " + dicX.Count);
+        Debug.Log("data.Count: " + entries.Count);
         float itemWidth = __go_item.GetComponent<RectTransform>().rect.width;
         // The content width is item width times item count; for example 6 items 200 wide make it
         // 1200 wide.
-        __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth * dicX.Count, 0);
+        __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(itemWidth * entries.Count, 0);
         int ix = 0;
-        foreach (int i in dicX.Keys)
+        foreach (int i in entries.Keys)
         {
             GameObject go = GameObject.Instantiate(__go_item);
             go.name = i.ToString();

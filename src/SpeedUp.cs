@@ -43,15 +43,15 @@ public class SpeedUp : UIDialogBase {
         {
             itemId = Conf.build(vo.staticId).itemId1;
         }
-        ItemVo iv = Conf.item(itemId);
-        Atlas.setName(__img_icon, iv.icon,80);
-        // The camera moves to 64 units above the building; xx and yy then come out as 0 and -64,
+        ItemVo item = Conf.item(itemId);
+        Atlas.setName(__img_icon, item.icon,80);
+        // The camera moves to 64 units above the building; offsetX and offsetY then come out as 0 and -64,
         // placing the popup that far from the anchor.
         float x = vo.go.transform.localPosition.x;
         float y = vo.go.transform.localPosition.y + 64f;
-        float xx = (x - vo.go.transform.localPosition.x) * -1f;
-        float yy = (y - vo.go.transform.localPosition.y) * -1f;
-        gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(xx, yy);
+        float offsetX = (x - vo.go.transform.localPosition.x) * -1f;
+        float offsetY = (y - vo.go.transform.localPosition.y) * -1f;
+        gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(offsetX, offsetY);
         Build.instance.__go_camera.transform.DOLocalMove(new Vector3(x, y), 0.3f);
         this.update();
         Guide.instance.OpenSpeedUp();
@@ -83,8 +83,8 @@ public class SpeedUp : UIDialogBase {
         {
             // Remaining time is the duration minus the time since the start; for example, started
             // 3000 s ago gives 15000 s left and a fill of 3000/18000.
-            int xt = total - (Util.dt2time() - ctime);
-            __txt_cdtime.text = Util.sec2cd(xt);
+            int remaining = total - (Util.dt2time() - ctime);
+            __txt_cdtime.text = Util.sec2cd(remaining);
             __img_slider.fillAmount = (float)(Util.dt2time() - ctime) / (float)total;
         }
     }

@@ -43,23 +43,23 @@ public class SpeedUpConfirm : UIDialogBase
 	private void evt_speed_up (GameObject go, string args)
 	{
 		Sound.Play ("ButtonOn");
-		bool flag = false;
+		bool spedUp = false;
 		// SpeedType 1 charges through the building's own speedup, and the dialog closes only when
 		// it reports success.
 		if (SpeedType == 1) {
 			if (args.Equals ("sig")) {
-				flag = UserData.instance.BUILD [buildId].speedup (false);
+				spedUp = UserData.instance.BUILD [buildId].speedup (false);
 			} else {
-				flag = UserData.instance.BUILD [buildId].speedup (true);
+				spedUp = UserData.instance.BUILD [buildId].speedup (true);
 			}
-			if (flag) {
+			if (spedUp) {
 				Guide.instance.DoSpeed();
 			}
 		} else if (SpeedType == 2 && types == 1) {
 			// Remaining seconds are elapsed time since ctime subtracted from total; the price is
 			// one diamond per started 900 seconds, e.g. 1801 seconds left costs 3.
-			int seconde = total - (Util.dt2time () - ctime);
-			int pay = Mathf.CeilToInt (seconde / 900.0f);
+			int remaining = total - (Util.dt2time () - ctime);
+			int pay = Mathf.CeilToInt (remaining / 900.0f);
 			if (UserData.instance.diamond < pay) {
 				UIDialog.instance.tips ("钻石不足");
 				return;
@@ -81,9 +81,9 @@ public class SpeedUpConfirm : UIDialogBase
 			UIStatus.instance.update ();
 			Adorn.instance.refresh ();
 
-			flag = true;
+			spedUp = true;
 		}
-		if (flag) {
+		if (spedUp) {
 			UIDialog.instance.hide ("UI_DIALOG_SPEED_UP_CONFIRM");
 		}
 	}
@@ -91,19 +91,19 @@ public class SpeedUpConfirm : UIDialogBase
 	public void setData(string _buildId){
 		SpeedType = 1;
 		buildId = _buildId;
-		BuildDataVo __b = UserData.instance.BUILD[buildId];
+		BuildDataVo build = UserData.instance.BUILD[buildId];
 		int itemId = 0;
 		// The icon shows what is being worked on: for type 4 the first queued work item, for type
 		// 1 args1, otherwise the building's first configured item.
-		if (__b.typeId == 4) {
-			itemId = __b.work [0];
-		} else if (__b.typeId == 1) {
-			itemId = __b.args1;
+		if (build.typeId == 4) {
+			itemId = build.work [0];
+		} else if (build.typeId == 1) {
+			itemId = build.args1;
 		} else {
-			itemId =Conf.build(__b.staticId).itemId1;
+			itemId =Conf.build(build.staticId).itemId1;
 		}
-		ItemVo __i = Conf.item (itemId);
-		Atlas.setName (__img_icon, __i.icon, 80);
+		ItemVo item = Conf.item (itemId);
+		Atlas.setName (__img_icon, item.icon, 80);
 
 		update ();
 		Guide.instance.OpenSpeedUpConfirm();
@@ -128,15 +128,15 @@ public class SpeedUpConfirm : UIDialogBase
 			__txt_submit2.text = UserData.instance.BUILD[buildId].aPrice().ToString();
 			__img_slider.fillAmount = UserData.instance.BUILD [buildId].fillAmount;
 		} else if (SpeedType == 2) {
-			int seconde = total - (Util.dt2time () - ctime);
+			int remaining = total - (Util.dt2time () - ctime);
 
-			__txt_cdtime.text = Util.sec2cd (seconde);
+			__txt_cdtime.text = Util.sec2cd (remaining);
 			// Elapsed over total gives the bar fill; total must be non-zero.
 			__img_slider.fillAmount =(float) (Util.dt2time () - ctime)/total;
 
-			string msg = Mathf.CeilToInt (seconde / 900.0f).ToString ();
+			string price = Mathf.CeilToInt (remaining / 900.0f).ToString ();
 			// Both buttons show the same price for area clearing, since there is one cost.
-			__txt_submit2.text = __txt_submit1.text = msg;
+			__txt_submit2.text = __txt_submit1.text = price;
 		}
 	}
 

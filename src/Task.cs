@@ -70,7 +70,7 @@ public class Task : UIDialogBase
 	}
 
 	private void display(){
-		Dictionary<int, TaskVo> _dataArr = BaseEntity<TaskVo>.list;
+		Dictionary<int, TaskVo> tasks = BaseEntity<TaskVo>.list;
 		elemList.Clear();
 
 		//清理子级
@@ -83,9 +83,9 @@ public class Task : UIDialogBase
 		//任务跨天了，清理前一天任务
 		if (!UserData.instance.TASK_TADAY.Equals (Util.TADAY)) {
 			List<int> clearTask = new List<int>();
-			foreach(int __key in UserData.instance.TASK.Keys){
-				if(Conf.task(__key).level != UserData.instance.level){
-					clearTask.Add(__key);
+			foreach(int taskId in UserData.instance.TASK.Keys){
+				if(Conf.task(taskId).level != UserData.instance.level){
+					clearTask.Add(taskId);
 				}
 			}
 			for(int i=0; i<clearTask.Count; i++){
@@ -94,7 +94,7 @@ public class Task : UIDialogBase
 
 			}
 			// A daily task claimed on an earlier day starts again.
-			UserData.instance.TASK_COMPLETE.RemoveAll(__id => Conf.task(__id).type == 2);
+			UserData.instance.TASK_COMPLETE.RemoveAll(taskId => Conf.task(taskId).type == 2);
 
 		}
 
@@ -102,47 +102,47 @@ public class Task : UIDialogBase
 		List<int> complete = new List<int>();
 		List<int> begin = new List<int>();
 		//执行完成的任务
-		foreach(int __key in UserData.instance.TASK.Keys){
-			if(int.Parse(UserData.instance.TASK[__key]["status"].ToString()) == 2){
-				complete.Add(__key);
+		foreach(int taskId in UserData.instance.TASK.Keys){
+			if(int.Parse(UserData.instance.TASK[taskId]["status"].ToString()) == 2){
+				complete.Add(taskId);
 			}else{
-				begin.Add(__key);
+				begin.Add(taskId);
 			}
 		}
 
 		//开始条件任务(没有进行中，没有已完成，开始条件满足，等级要大于）
-		foreach(int __key in _dataArr.Keys){
+		foreach(int taskId in tasks.Keys){
 			// A config task starts only if not finished, not listed, and the player's level
 			// reaches it.
-			if(!( UserData.instance.TASK_COMPLETE.Contains(__key) || complete.Contains(__key) || begin.Contains(__key) || UserData.instance.level < _dataArr[__key].level)){
-				if(_dataArr[__key].type == 1){
+			if(!( UserData.instance.TASK_COMPLETE.Contains(taskId) || complete.Contains(taskId) || begin.Contains(taskId) || UserData.instance.level < tasks[taskId].level)){
+				if(tasks[taskId].type == 1){
 					// require 0 means no prerequisite; otherwise that task must be completed.
-					if(_dataArr[__key].require == 0 || UserData.instance.TASK_COMPLETE.Contains(_dataArr[__key].require)){
-						begin.Add(__key);
-						Util.Call("_DATA_EYE_TASK_BEGIN_",__key+"|"+1);
-						UserData.instance.TASK.Add(__key, UserData.instance.newTaskData());
+					if(tasks[taskId].require == 0 || UserData.instance.TASK_COMPLETE.Contains(tasks[taskId].require)){
+						begin.Add(taskId);
+						Util.Call("_DATA_EYE_TASK_BEGIN_",taskId+"|"+1);
+						UserData.instance.TASK.Add(taskId, UserData.instance.newTaskData());
 					}
 				}
 				// Daily tasks (type 2) are added only when the stored day differs from today.
-				if(_dataArr[__key].type == 2 && !(Util.TADAY.Equals(UserData.instance.TASK_TADAY))){
-					if(_dataArr[__key].require == 0 || UserData.instance.TASK_COMPLETE.Contains(_dataArr[__key].require)){
-						begin.Add(__key);
-						Util.Call("_DATA_EYE_TASK_BEGIN_",__key+"|"+3);
-						UserData.instance.TASK.Add(__key, UserData.instance.newTaskData());
+				if(tasks[taskId].type == 2 && !(Util.TADAY.Equals(UserData.instance.TASK_TADAY))){
+					if(tasks[taskId].require == 0 || UserData.instance.TASK_COMPLETE.Contains(tasks[taskId].require)){
+						begin.Add(taskId);
+						Util.Call("_DATA_EYE_TASK_BEGIN_",taskId+"|"+3);
+						UserData.instance.TASK.Add(taskId, UserData.instance.newTaskData());
 					}
 				}
 			}
 		}
 
-		bool flag = false;
+		bool hasDaily = false;
 		// The day is stamped only if a daily task exists, so with none the day check repeats on
 		// the next display.
-		foreach(int __t in UserData.instance.TASK.Keys){
-			if(Conf.task(__t).type == 2){
-				flag = true;
+		foreach(int taskId in UserData.instance.TASK.Keys){
+			if(Conf.task(taskId).type == 2){
+				hasDaily = true;
 			}
 		}
-		if (flag) {
+		if (hasDaily) {
 			UserData.instance.TASK_TADAY = Util.TADAY;
 		}
 
@@ -156,11 +156,11 @@ public class Task : UIDialogBase
 		__go_content.GetComponent<RectTransform> ().sizeDelta = new Vector2 (0,height * complete.Count);
 
 		for(int i=0; i<complete.Count; i++){
-			GameObject item = GameObject.Instantiate(__go_item) as GameObject;
-			item.name = _dataArr[complete[i]].name;
+			GameObject item = GameObject.Instantiate(__go_item);
+			item.name = tasks[complete[i]].name;
 			item.transform.SetParent( __go_content.transform );
-			TaskItem obj = item.GetComponent<TaskItem>();
-			obj.setData(complete[i]);
+			TaskItem taskItem = item.GetComponent<TaskItem>();
+			taskItem.setData(complete[i]);
 			item.transform.localPosition = new Vector3(0, i*(height)*-1, 0);
 			item.transform.localScale = __go_item.transform.localScale;
 

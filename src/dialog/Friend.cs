@@ -123,7 +123,7 @@ namespace dialog
                         {
                             // Only the first returned user is shown.
                             foreach(string key in parse.msg.Inst_Object.Keys){
-                                showDetial(int.Parse(key), parse.msg[key]);
+                                showDetail(int.Parse(key), parse.msg[key]);
                                 break;
                             }
                         }
@@ -137,7 +137,7 @@ namespace dialog
             });
         }
 
-        private void showDetial(int userId, JsonData msg)
+        private void showDetail(int userId, JsonData msg)
         {
             UIDialog.instance.show("UI_DIALOG_USER_DETAIL");
             UserDetail.instance.setData(userId, int.Parse(msg["gender"].ToString()), int.Parse(msg["level"].ToString()), int.Parse(msg["vip"].ToString()), int.Parse(msg["buildCount"].ToString()), msg["nickname"].ToString(), msg["sign"].ToString());
@@ -195,33 +195,33 @@ namespace dialog
             __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, height * Mathf.CeilToInt(data.Count / 5f));//设置行数
             // FRIEND is rebuilt from this reply, so the count text matches the grid.
             UserData.instance.FRIEND.Clear();
-            int rown = 0;
+            int row = 0;
             int index = 0;
-            int rowindex = 0;
+            int col = 0;
             //保存数据
-            foreach (string roleId in data.Keys)
+            foreach (string userId in data.Keys)
             {
                 GameObject o = GameObject.Instantiate(__go_item);
-                o.name = roleId;
-                UserData.instance.FRIEND.Add(roleId, data[roleId]);
+                o.name = userId;
+                UserData.instance.FRIEND.Add(userId, data[userId]);
                 o.transform.SetParent(__go_content.transform);
-                o.GetComponent<FriendItem>().setData(int.Parse(roleId), 
-                    int.Parse(data[roleId]["gender"].ToString()), 
-                    int.Parse(data[roleId]["level"].ToString()), 
-                    int.Parse(data[roleId]["vip"].ToString()), 
-                    int.Parse(data[roleId]["buildCount"].ToString()),
-                    data[roleId]["nickname"].ToString(),
-                    data[roleId]["sign"].ToString());
-                o.transform.localPosition = new Vector3(width * rowindex, rown * height * -1, 0);
+                o.GetComponent<FriendItem>().setData(int.Parse(userId), 
+                    int.Parse(data[userId]["gender"].ToString()), 
+                    int.Parse(data[userId]["level"].ToString()), 
+                    int.Parse(data[userId]["vip"].ToString()), 
+                    int.Parse(data[userId]["buildCount"].ToString()),
+                    data[userId]["nickname"].ToString(),
+                    data[userId]["sign"].ToString());
+                o.transform.localPosition = new Vector3(width * col, row * height * -1, 0);
                 o.transform.localScale = __go_item.transform.localScale;
-                rowindex++;
+                col++;
                 index++;
                 // After the fifth cell in a row, the next one starts a new row at x = 0.
                 if (index == 5)
                 {
-                    rown++;
+                    row++;
                     index = 0;
-                    rowindex = 0;
+                    col = 0;
                 }
                 elemList.Add(o);
             }
