@@ -349,9 +349,9 @@ public class Build : MonoBehaviour {
         if(isDown){
             Vector3 temp = UICamera.currentCamera.ScreenToWorldPoint(Input.mousePosition);
             temp = __go_map.transform.InverseTransformPoint(temp);
-            // The map offset (-78, -780) must match the offset used in create.
-            px = temp.x-(-78f);
-            py = temp.y-(-780f);
+            // The map offset must match the offset used in create.
+            px = temp.x-Const.MAP.OFFSET_X;
+            py = temp.y-Const.MAP.OFFSET_Y;
             Vector2 cell = Util.getMouse(px,py);
 			mx = (int)cell.x;
 			my = (int)cell.y;
@@ -468,8 +468,8 @@ public class Build : MonoBehaviour {
     public void create( StoreVo store) {
         storeCreate = store;
 		BuildVo bvo = Conf.build(store.itemId);
-        float x = __go_camera.transform.localPosition.x - (-78f);
-        float y = __go_camera.transform.localPosition.y - (-780f);
+        float x = __go_camera.transform.localPosition.x - Const.MAP.OFFSET_X;
+        float y = __go_camera.transform.localPosition.y - Const.MAP.OFFSET_Y;
         Vector2 cell = Util.getMouse(x,y);
         // An earlier unconfirmed "-1" entry is overwritten, so only one pending purchase exists at
         // a time.

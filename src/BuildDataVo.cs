@@ -999,7 +999,7 @@ public class BuildDataVo
 		foreach(int key in pet.Keys)
 		{
 			Vector3 pos = Build.instance.__go_map.transform.InverseTransformPoint(pet[key].transform.position);
-			// Shifts the map-local point by the fixed offset (-78, -780) before turning it into
+			// Shifts the map-local point by the map offset before turning it into
 			// grid cell px/py; feeding() matches on these cells.
 			float _x = pos.x - Const.MAP.OFFSET_X;
 			float _y = pos.y - Const.MAP.OFFSET_Y;
