@@ -38,7 +38,7 @@ public class Guide : MonoBehaviour
 	private bool skipReset = false;
 
 	/// <summary>
-	/// Everything starts hidden; showNps and Update reveal parts as the step requires.
+	/// Everything starts hidden; showNpc and Update reveal parts as the step requires.
 	/// </summary>
 	void Start()
 	{
@@ -55,7 +55,7 @@ public class Guide : MonoBehaviour
 
 		// A dialogue step saved by an earlier start shows its text again.
 		if(UserData.instance.step > 1000 && UserData.instance.step < 1100 && Const.Session.userId == Const.Session.viewId) {
-			showNps();
+			showNpc();
 		}
 
 		// Other scripts reach the tutorial through this static; it stays null until Start has run.
@@ -95,7 +95,7 @@ public class Guide : MonoBehaviour
 		// evt_next; steps below 100 wait for a player action; 100 means the tutorial is finished.
 		if(UserData.instance.step <= 0) {
 			UserData.instance.step = 1001;
-			showNps();
+			showNpc();
 		}
 
 		else if(UserData.instance.step == 1) {
@@ -447,69 +447,69 @@ public class Guide : MonoBehaviour
 		// then 4.
 		if(UserData.instance.step == 1001) {
 			UserData.instance.step = 1002;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1002) {
 			UserData.instance.step = 1;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1003) {
 			UserData.instance.step = 1004;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1004) {
 			UserData.instance.step = 4;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1005) {
 			UserData.instance.step = 1006;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1006) {
 			UserData.instance.step = 8;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1007) {
 			// The task dialog is closed here so the shop button is reachable for step 801.
 			UserData.instance.step = 801;
 			UIDialog.instance.hide("UI_DIALOG_TASK");
-			hideNps();
+			hideNpc();
 		}
 		else if(UserData.instance.step == 1008) {
 			UserData.instance.step = 1009;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1009) {
 			UserData.instance.step = 10;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1010) {
 			UserData.instance.step = 1011;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1011) {
 			UserData.instance.step = 13;
 			// The UI pointer was hidden in FactoryDoWork while the helper spoke; step 13 needs it
 			// back on the speed button.
 			__ui_guide.SetActive(true);
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1012) {
 			UserData.instance.step = 16;
 			// The factory window is closed so the field arrow of step 16 can be reached.
 			Factory.instance.hide();
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1013) {
 			UserData.instance.step = 1014;
 			UIDialog.instance.hide("UI_DIALOG_TASK");
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1014) {
 			// Moves the camera to the first field only; the arrow for step 17 is set by Update.
@@ -524,82 +524,82 @@ public class Guide : MonoBehaviour
 			}
 			gotoPos(toPos);
 			UserData.instance.step = 17;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1015) {
 			UserData.instance.step = 1016;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1016) {
 			UserData.instance.step = 19;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1017) {
 			UserData.instance.step = 1018;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1018) {
 			UserData.instance.step = 23;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1019) {
 			UserData.instance.step = 1020;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1020) {
 			UserData.instance.step = 25;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1021) {
 			UserData.instance.step = 1022;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1022) {
 			UserData.instance.step = 32;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1023) {
 			UserData.instance.step = 1024;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1024) {
 			UserData.instance.step = 34;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1025) {
 			UserData.instance.step = 1026;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1026) {
 			__st_arrow.SetActive(true);
 
 			UserData.instance.step = 36;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1027) {
 			UserData.instance.step = 1028;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1028) {
 			UserData.instance.step = 38;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 1029) {
 			// 10291 is a holding step that Update leaves once level 4 is reached.
 			UserData.instance.step = 10291;
-			hideNps();
+			hideNpc();
 		}
 
 		else if(UserData.instance.step == 10292) {
-			// The step changes before showNps so the helper shows the text for 1030 and the camera
+			// The step changes before showNpc so the helper shows the text for 1030 and the camera
 			// moves to the typeId 6 building.
 			UserData.instance.step = 1030;
 			Vector3 toPos = Vector3.zero;
@@ -612,28 +612,28 @@ public class Guide : MonoBehaviour
 				}
 			}
 			gotoPos(toPos);
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1030) {
 			UserData.instance.step = 1031;
-			showNps();
+			showNpc();
 		}
 		else if(UserData.instance.step == 1031) {
 			UserData.instance.step = 42;
-			hideNps();
+			hideNpc();
 		}
 		else if(UserData.instance.step == 1032) {
 			// Reaching 100 ends the tutorial; every hook returns early from then on.
 			UserData.instance.step = 100;
-			hideNps();
+			hideNpc();
 		}
 	}
 
 	/// <summary>
-	/// Slides the helper and text off screen instead of deactivating them, so showNps can slide
+	/// Slides the helper and text off screen instead of deactivating them, so showNpc can slide
 	/// them back. Only the mask is turned off, so clicks reach the game again.
 	/// </summary>
-	private void hideNps()
+	private void hideNpc()
 	{
 		__go_mask.SetActive(false);
 		__go_npc.GetComponent<RectTransform>().DOAnchorPos(new Vector2(350, -270), 0.5f).SetEase(Ease.OutBack);
@@ -644,7 +644,7 @@ public class Guide : MonoBehaviour
 	/// Shows the text for the current step, so callers must set the step first. The mask blocks
 	/// input until the player presses the text.
 	/// </summary>
-	private void showNps()
+	private void showNpc()
 	{
 		__go_mask.SetActive(true);
 		__go_npc.SetActive(true);
@@ -909,7 +909,7 @@ public class Guide : MonoBehaviour
 			__ui_guide.transform.position = Factory.instance.__btn_speed.transform.position + new Vector3(0, 50, 0);
 			__ui_guide.SetActive(false);
 			UserData.instance.step = 1010;
-			showNps();
+			showNpc();
 		}
 
 		if(UserData.instance.step == 27) {
@@ -1035,15 +1035,15 @@ public class Guide : MonoBehaviour
 
 		if(UserData.instance.step == 9) {
 			UserData.instance.step = 1008;
-			showNps();
+			showNpc();
 		}
 		if(UserData.instance.step == 24) {
 			UserData.instance.step = 1019;
-			showNps();
+			showNpc();
 		}
 		if(UserData.instance.step == 33) {
 			UserData.instance.step = 1023;
-			showNps();
+			showNpc();
 		}
 
 		// Logs under the MoveBarCancel label.
@@ -1101,19 +1101,19 @@ public class Guide : MonoBehaviour
 		if(UserData.instance.step == 3 && itemId == 1001) {
 			__ui_hand.SetActive(false);
 			UserData.instance.step = 1003;
-			showNps();
+			showNpc();
 		}
 
 		if(UserData.instance.step == 18 && itemId == 1002) {
 			__ui_hand.SetActive(false);
 			UserData.instance.step = 1015;
-			showNps();
+			showNpc();
 		}
 
 		if(UserData.instance.step == 37) {
 			__ui_hand.SetActive(false);
 			UserData.instance.step = 1027;
-			showNps();
+			showNpc();
 		}
 
 		Debug.Log("ClickBubbleItem: " + before + " => " + UserData.instance.step + " itemId: " + itemId);
@@ -1132,7 +1132,7 @@ public class Guide : MonoBehaviour
 		if(UserData.instance.step == 7) {
 			__st_arrow.SetActive(false);
 			UserData.instance.step = 1005;
-			showNps();
+			showNpc();
 		}
 		if(UserData.instance.step == 16) {
 			__st_arrow.SetActive(false);
@@ -1141,17 +1141,17 @@ public class Guide : MonoBehaviour
 		if(UserData.instance.step == 22) {
 			__st_arrow.SetActive(false);
 			UserData.instance.step = 1017;
-			showNps();
+			showNpc();
 		}
 		if(UserData.instance.step == 31) {
 			__st_arrow.SetActive(false);
 			UserData.instance.step = 1021;
-			showNps();
+			showNpc();
 		}
 		if(UserData.instance.step == 41) {
 			__st_arrow.SetActive(false);
 			UserData.instance.step = 1029;
-			showNps();
+			showNpc();
 		}
 
 		Debug.Log("PlantCollect: " + before + " => " + UserData.instance.step);
@@ -1174,7 +1174,7 @@ public class Guide : MonoBehaviour
 		if(UserData.instance.step == 15) {
 			__ui_arrow.SetActive(false);
 			UserData.instance.step = 1012;
-			showNps();
+			showNpc();
 		}
 
 		if(UserData.instance.step == 21) {
@@ -1274,7 +1274,7 @@ public class Guide : MonoBehaviour
 		}
 		else if(UserData.instance.step != 1032) {
 			UserData.instance.step = 1032;
-			showNps();
+			showNpc();
 			UIDialog.instance.hide("UI_DIALOG_MAIN_STORE");
 		}
 		__ui_hand.SetActive(false);
@@ -1379,18 +1379,18 @@ public class Guide : MonoBehaviour
 
 		// Reopens dialogues 1007 and 1013 when another dialog closes over them.
 		if(UserData.instance.step == 1007) {
-			showNps();
+			showNpc();
 		}
 
 		if(UserData.instance.step == 1013) {
-			showNps();
+			showNpc();
 		}
 
 		// At step 36, only closing the shop counts as finishing the chicken purchase.
 		if(UserData.instance.step == 36 && name.Equals("UI_DIALOG_SHOP")) {
 			__st_arrow.SetActive(false);
 			UserData.instance.step = 1025;
-			showNps();
+			showNpc();
 		}
 
 		Debug.Log("closeDialog: " + before + " => " + UserData.instance.step);
