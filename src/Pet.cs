@@ -85,25 +85,25 @@ public class Pet : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Slots 1..5 place the pet relative to a base height yy; the small z offsets decide draw order
+	/// Slots 1..5 place the pet relative to a base height baseY; the small z offsets decide draw order
 	/// among neighbours. Other indexes leave the position unchanged.
 	/// </summary>
-	public void setPos(int index,float yy,float ox,float oy){
+	public void setPos(int index,float baseY,float ox,float oy){
 		switch (index) {
 		case 1:
-			transform.localPosition = new Vector3 (0,yy,-0.05f);
+			transform.localPosition = new Vector3 (0,baseY,-0.05f);
 			break;
 		case 2:
-			transform.localPosition = new Vector3 (-80-ox,yy,-0.05f);
+			transform.localPosition = new Vector3 (-80-ox,baseY,-0.05f);
 			break;
 		case 3:
-			transform.localPosition = new Vector3 (80+ox,yy,-0.05f);
+			transform.localPosition = new Vector3 (80+ox,baseY,-0.05f);
 			break;
 		case 4:
-			transform.localPosition = new Vector3 (0,yy-oy,-0.1f);
+			transform.localPosition = new Vector3 (0,baseY-oy,-0.1f);
 			break;
 		case 5:
-			transform.localPosition = new Vector3 (0,yy+oy,-0.01f);
+			transform.localPosition = new Vector3 (0,baseY+oy,-0.01f);
 			break;
 		}
 		flushStatus (status);
