@@ -83,7 +83,7 @@ public class EMail : UIDialogBase
     /// <summary>
     /// id must be a key from the last load, or the lookup throws.
     /// </summary>
-    public void detial(string id)
+    public void detail(string id)
     {
         __go_mail_list.SetActive(false);
         __go_mail_content.SetActive(true);

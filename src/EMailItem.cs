@@ -46,7 +46,7 @@ public class EMailItem : MonoBehaviour,IPointerClickHandler,IPointerDownHandler,
 
     public void OnPointerClick(PointerEventData data)
     {
-        EMail.instance.detial(id);
+        EMail.instance.detail(id);
     }
 
     public void OnPointerDown(PointerEventData data)

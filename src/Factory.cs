@@ -100,14 +100,14 @@ public partial class Factory : MonoBehaviour {
         listItem.Add(7, __go_listItem7);
         listItem.Add(8, __go_listItem8);
 
-        Util.o(__go_listItem1.GetComponent<Button>()).press(this.detial);
-        Util.o(__go_listItem2.GetComponent<Button>()).press(this.detial);
-        Util.o(__go_listItem3.GetComponent<Button>()).press(this.detial);
-        Util.o(__go_listItem4.GetComponent<Button>()).press(this.detial);
-        Util.o(__go_listItem5.GetComponent<Button>()).press(this.detial);
-        Util.o(__go_listItem6.GetComponent<Button>()).press(this.detial);
-        Util.o(__go_listItem7.GetComponent<Button>()).press(this.detial);
-        Util.o(__go_listItem8.GetComponent<Button>()).press(this.detial);
+        Util.o(__go_listItem1.GetComponent<Button>()).press(this.detail);
+        Util.o(__go_listItem2.GetComponent<Button>()).press(this.detail);
+        Util.o(__go_listItem3.GetComponent<Button>()).press(this.detail);
+        Util.o(__go_listItem4.GetComponent<Button>()).press(this.detail);
+        Util.o(__go_listItem5.GetComponent<Button>()).press(this.detail);
+        Util.o(__go_listItem6.GetComponent<Button>()).press(this.detail);
+        Util.o(__go_listItem7.GetComponent<Button>()).press(this.detail);
+        Util.o(__go_listItem8.GetComponent<Button>()).press(this.detail);
 
 		detailItem.Add (1, __go_detailItem1);
 		detailItem.Add (2, __go_detailItem2);
@@ -404,7 +404,7 @@ public partial class Factory : MonoBehaviour {
 	/*
 	 *显示产品详情，记下所需材料
 	 */
-	public void detial(GameObject go, string args) {
+	public void detail(GameObject go, string args) {
 		Sound.Play("ButtonOn");
 		ItemVo vo = Conf.item(int.Parse(go.name));
 		if (UserData.instance.level < vo.unlock) {
