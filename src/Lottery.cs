@@ -124,7 +124,7 @@ public class Lottery : UIDialogBase
         __img_luck_slider.fillAmount = (float)luck / Conf.lotlabel(focusId).luckTotal;
     }
 
-    private void evt_select_lable(GameObject go, string args)
+    private void evt_select_label(GameObject go, string args)
     {
         display(int.Parse(args));
     }
@@ -161,7 +161,7 @@ public class Lottery : UIDialogBase
         {
             LotlabelVo vo = BaseEntity<LotlabelVo>.list[labelId];
             __go_label[index].SetActive(true);
-            Util.o(__go_label[index].GetComponent<Button>()).press(evt_select_lable, labelId.ToString());
+            Util.o(__go_label[index].GetComponent<Button>()).press(evt_select_label, labelId.ToString());
             Text title = __go_label[index].transform.FindChild("txt").GetComponent<Text>();
             title.text = vo.name;            
             if (index == 0)

@@ -186,11 +186,11 @@ public class Market : UIDialogBase
 		expire = go.name;
 	}
 
-	void select(int lableId)
+	void select(int labelId)
 	{
 		// Re-clicking the active tab does nothing, avoiding a duplicate request.
-		if (focusLabelId == lableId) return;
-		if (lableId == 1)
+		if (focusLabelId == labelId) return;
+		if (labelId == 1)
 		{
 			__go_list.SetActive(true);
 			__go_sell.SetActive(false);
@@ -207,7 +207,7 @@ public class Market : UIDialogBase
 			refreshMyList();
 			myItemList();
 		}
-		focusLabelId = lableId;
+		focusLabelId = labelId;
 	}
 
 	/// <summary>
