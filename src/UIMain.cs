@@ -223,11 +223,11 @@ public class UIMain : MonoBehaviour {
 	/// it.
 	/// </summary>
 	public void getItem(Vector2 begin, int itemId) {
-		GameObject tmp = new GameObject ();
-		RectTransform trans = tmp.AddComponent<RectTransform> ();
+		GameObject icon = new GameObject ();
+		RectTransform trans = icon.AddComponent<RectTransform> ();
 		trans.SetParent (this.transform);
 		trans.localScale = new Vector3 (1, 1, 1);
-		Image img = tmp.AddComponent<Image>();
+		Image img = icon.AddComponent<Image>();
 		common.Atlas.setName(img, Conf.item(itemId).icon, 80f);
 		// begin is an anchored position, while the target below is a world position.
 		trans.anchoredPosition = begin;
@@ -241,7 +241,7 @@ public class UIMain : MonoBehaviour {
 		trans.DOLocalRotate (new Vector3 (0, 0, 359f), 0.5f, RotateMode.FastBeyond360).SetEase (Ease.Linear).SetLoops (99);
 		// Shrinking starts after 1 s and lasts 1 s, so the icon is destroyed at about 2 s.
 		trans.DOScale(new Vector3(0.2f, 0.2f, 0.2f), 1f).SetDelay (1f).OnComplete (() => {
-			Destroy(tmp);});
+			Destroy(icon);});
 	}
 
 	/// <summary>
@@ -249,11 +249,11 @@ public class UIMain : MonoBehaviour {
 	/// it is removed.
 	/// </summary>
 	public void getExp(Vector3 begin) {
-		GameObject tmp = new GameObject ();
-		RectTransform trans = tmp.AddComponent<RectTransform> ();
+		GameObject icon = new GameObject ();
+		RectTransform trans = icon.AddComponent<RectTransform> ();
 		trans.SetParent (this.transform);
 		trans.localScale = new Vector3 (1, 1, 1);
-		Image img = tmp.AddComponent<Image>();
+		Image img = icon.AddComponent<Image>();
 		common.Atlas.setName(img, "Icon_exp", 80f);
 		trans.anchoredPosition = begin;
 		trans.DOMoveX (UIMain.instance.__rect_left_up.transform.position.x + 270f, 2f).SetEase (Ease.Unset);
@@ -263,7 +263,7 @@ public class UIMain : MonoBehaviour {
 		});
 		trans.DOLocalRotate (new Vector3 (0, 0, 359f), 0.5f, RotateMode.FastBeyond360).SetEase (Ease.Linear).SetLoops (99);
 		trans.DOScale(new Vector3(0.2f, 0.2f, 0.2f), 1f).SetDelay (1f).OnComplete (() => {
-			Destroy(tmp);
+			Destroy(icon);
 			Sound.Play("GetExp");
 		});
 	}
@@ -273,11 +273,11 @@ public class UIMain : MonoBehaviour {
 	/// shrinks to 0.1.
 	/// </summary>
 	public void getGold(Vector3 begin) {
-		GameObject tmp = new GameObject ();
-		RectTransform trans = tmp.AddComponent<RectTransform> ();
+		GameObject icon = new GameObject ();
+		RectTransform trans = icon.AddComponent<RectTransform> ();
 		trans.SetParent (this.transform);
 		trans.localScale = new Vector3 (1, 1, 1);
-		Image img = tmp.AddComponent<Image>();
+		Image img = icon.AddComponent<Image>();
 		common.Atlas.setName(img, "gold", 80f);
 		trans.anchoredPosition = begin;
 		trans.DOMoveX (Storage.instance.__btn_storage.transform.position.x, 2f).SetEase (Ease.Unset);
@@ -286,7 +286,7 @@ public class UIMain : MonoBehaviour {
 		});
 		trans.DOLocalRotate (new Vector3 (0, 0, 359f), 0.5f, RotateMode.FastBeyond360).SetEase (Ease.Linear).SetLoops (99);
 		trans.DOScale(new Vector3(0.1f, 0.1f, 0.1f), 1f).SetDelay (1f).OnComplete (() => {
-			Destroy(tmp);});
+			Destroy(icon);});
 	}
 
 	public void Callback(string msg) {
@@ -298,18 +298,18 @@ public class UIMain : MonoBehaviour {
 	/// then destroyed.
 	/// </summary>
 	public void SeedItem(Vector3 begin, int itemId) {
-		GameObject tmp = new GameObject ();		
-		tmp.layer = 13;
-		SpriteRenderer img = tmp.AddComponent<SpriteRenderer>();
-		tmp.transform.SetParent (Build.instance.transform);	
-		tmp.transform.localScale = new Vector3 (100, 100, 100);
+		GameObject icon = new GameObject ();		
+		icon.layer = 13;
+		SpriteRenderer img = icon.AddComponent<SpriteRenderer>();
+		icon.transform.SetParent (Build.instance.transform);	
+		icon.transform.localScale = new Vector3 (100, 100, 100);
 		common.Atlas.setName(img, Conf.item(itemId).icon, 45f);
 		// Subtracting (0, -0.25, 0.1) puts the sprite 0.25 above begin and 0.1 nearer in z.
-		tmp.transform.position = begin - new Vector3(0f, -0.25f, 0.1f);
+		icon.transform.position = begin - new Vector3(0f, -0.25f, 0.1f);
 		// With the start at begin.y + 0.25 and the target at begin.y + 0.1, the sprite moves down
 		// 0.15 over 1 s.
-		tmp.transform.DOMoveY (begin.y + 0.1f, 1f).OnComplete (() => {
-			Destroy (tmp);
+		icon.transform.DOMoveY (begin.y + 0.1f, 1f).OnComplete (() => {
+			Destroy (icon);
 		});
 	}
 }
