@@ -69,27 +69,27 @@ namespace dialog
         
 		public void select(int id){
 			Sound.Play("ButtonOff");
-			List<KeyValuePair<string,int>> temp = new List<KeyValuePair<string, int>> ();
+			List<KeyValuePair<string,int>> bonuses = new List<KeyValuePair<string, int>> ();
 			//条件添加参数 任务交货经验 任务交货金币 售卖经验 售卖金币 生产经验 生产时间
 			if (Conf.role (id).taskExp > 0)
-				temp.Add (new KeyValuePair<string, int> ("任务经验", Conf.role (id).taskExp));
+				bonuses.Add (new KeyValuePair<string, int> ("任务经验", Conf.role (id).taskExp));
 			if (Conf.role (id).taskGold > 0)
-				temp.Add (new KeyValuePair<string, int> ("任务金币", Conf.role (id).taskGold));
+				bonuses.Add (new KeyValuePair<string, int> ("任务金币", Conf.role (id).taskGold));
 			if (Conf.role (id).sellExp > 0)
-				temp.Add (new KeyValuePair<string, int> ("售卖经验", Conf.role (id).sellExp));
+				bonuses.Add (new KeyValuePair<string, int> ("售卖经验", Conf.role (id).sellExp));
 			if (Conf.role (id).sellGold > 0)
-				temp.Add (new KeyValuePair<string, int> ("售卖金币", Conf.role (id).sellGold));
+				bonuses.Add (new KeyValuePair<string, int> ("售卖金币", Conf.role (id).sellGold));
 			if (Conf.role (id).yieldExp > 0)
-				temp.Add (new KeyValuePair<string, int> ("生产经验", Conf.role (id).yieldExp));
+				bonuses.Add (new KeyValuePair<string, int> ("生产经验", Conf.role (id).yieldExp));
 			if (Conf.role (id).yieldTime > 0)
-				temp.Add (new KeyValuePair<string, int> ("生产时间", Conf.role (id).yieldTime));
+				bonuses.Add (new KeyValuePair<string, int> ("生产时间", Conf.role (id).yieldTime));
 
 			__txt_args1.text = "无加成";
 			__txt_args2.text = "无加成";
-			if (temp.Count > 0) {
-				__txt_args1.text = temp [0].Key + "+" + temp [0].Value + "%";
-				if (temp.Count > 1)
-					__txt_args2.text = temp [1].Key + "+" + temp [1].Value + "%";
+			if (bonuses.Count > 0) {
+				__txt_args1.text = bonuses [0].Key + "+" + bonuses [0].Value + "%";
+				if (bonuses.Count > 1)
+					__txt_args2.text = bonuses [1].Key + "+" + bonuses [1].Value + "%";
 			}
 
 			elemList[selected].unActive ();
