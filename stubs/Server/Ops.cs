@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the ops the client sends (see shared/PROTOCOL.md) and their replies.
+// Stand-in for the game's server: the ops the client sends and their replies.
 using System;
 using System.Collections.Generic;
 using System.Linq;
